@@ -1,0 +1,17 @@
+using System.Text;
+
+namespace DG.Outspoken.Core.DeStringParser
+{
+    internal static class SPExtensions
+    {
+        public static void MoveTo(this StringBuilder strb, string str, ref int continueFromIndex, int toIndex)
+        {
+            while (continueFromIndex <= toIndex)
+            {
+                char c = str[continueFromIndex];
+                strb.Append(c);
+                ++continueFromIndex;
+            }
+        }
+    }
+}

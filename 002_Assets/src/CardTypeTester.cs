@@ -1,0 +1,8 @@
+using OL;
+using UnityEngine;
+
+namespace FootballDrama
+{
+    public class CardTypeTester : MonoBehaviour
+    {}
+}

@@ -1,0 +1,106 @@
+using DG.DeInspektor.Attributes;
+using DG.Debugging;
+using System;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+
+namespace FootballDrama
+{
+    public class EmulatorManagerWithTester : EmulatorManager
+    {
+        [DeHeader("Tester specific", "FFFFFFFF", "9F9F9FFF", FontStyle.Bold, 11)]
+        public RectTransform DebugPanel;
+        public RectTransform ConfigButtonPanel;
+        public UnityEngine.UI.Button ConfigButtonPrefab;
+        public TextMeshProUGUI SuccessButtonText;
+        public TextMeshProUGUI KeepButtonText;
+
+        #region dito_singleton
+        public static EmulatorManagerWithTester I;
+        void Awake()
+        {
+            if (I == null ) 
+            {
+                I = this;
+                Setup();
+            } 
+            else 
+            {
+                Debug.Log("EmulatorManagerWithTester duplicated instance");
+                GameObject.Destroy(gameObject);
+            }
+        }
+        #endregion
+
+        void Start()
+        {
+            OpenCloseDebug();   
+        }
+
+        public void OpenCloseDebug() 
+        {
+            if (!DebugPanel.gameObject.activeSelf) 
+            {
+                UnityEngine.UI.Button prefabBtn;
+
+                foreach (Transform child in ConfigButtonPanel.transform) {
+                    Destroy(child.gameObject);
+                }
+
+                aFilePaths = Directory.GetFiles("Assets/Resources/Emulator/DirectorConfigs/");
+
+                foreach (ActionConfigAsset config in AllConfigs) {
+                    prefabBtn = Instantiate(ConfigButtonPrefab, ConfigButtonPanel) as UnityEngine.UI.Button;
+                    prefabBtn.name = config.Name;
+
+                    string thumb = config.Name;
+                    thumb = thumb.Replace("_", " ");
+
+                    (prefabBtn.GetComponentInChildren<TextMeshProUGUI>() as TextMeshProUGUI).text = thumb;
+
+                    ActionConfigAsset child = config;
+                    prefabBtn.onClick.AddListener(() => {
+                            StopAllActionAndReset();  
+                            RestoreConfig(Resources.Load("Emulator/DirectorConfigs/" + child.Name) as ActionConfigAsset); });
+                }
+
+                SuccessButtonText.text = "GOAL " + ActionSuccessful.ToString();
+                KeepButtonText.text = "DKP " + DefenceKeepsPossession.ToString();
+
+                DebugPanel.gameObject.SetActive(true);
+            }
+            else
+            {
+                DebugPanel.gameObject.SetActive(false);
+            }
+        }
+
+        public void SetSuccess() {
+            ActionSuccessful = !ActionSuccessful;
+            SuccessButtonText.text = "GOAL " + ActionSuccessful.ToString();
+        }
+
+
+        public void SetPossession() {
+            DefenceKeepsPossession = !DefenceKeepsPossession;
+            KeepButtonText.text = "DKP " + DefenceKeepsPossession.ToString();
+        }
+
+        public override void OnEmulatorCompleted(EmulatorResult result)
+        {
+            Delogger.Log (this, "OnEmulatorCompleted "+ result);
+        }
+
+        public override void OnBallInNet(EmulatorResult result)
+        {
+            Delogger.Log("OnBallInNet", result);
+        }
+
+
+    }
+
+
+}

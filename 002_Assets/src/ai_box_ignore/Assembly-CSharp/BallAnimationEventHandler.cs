@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace FootballDrama
+{
+    public class BallAnimationEventHandler : MonoBehaviour
+    {
+        [SerializeField] 
+        private List<Transform> Fxs;
+
+        void Awake()
+        {
+            foreach (var fx in Fxs)
+            {
+                fx.gameObject.SetActive(true);
+                fx.GetComponent<ParticleSystem>().Stop();
+            }
+        }
+
+        /// <summary>
+        /// Start this and only this fx in the animation frame
+        /// </summary>
+        /// <param name="fxObjectName1"></param>
+        public void PlayParticles(string fxObjectName1)
+        {
+            foreach (var fx in Fxs)
+            {
+                GameObject fx1 = fx.gameObject;
+                fx1.GetComponent<ParticleSystem>().Stop();
+            }
+            
+            AddPlayParticles(fxObjectName1);
+        }
+        
+        /// <summary>
+        /// If playing 1 single fx, call this after stopping all of them,
+        /// otherwise use the new syntax of method above (PlayParticles)
+        /// to also stop all the other fxs.
+        /// </summary>
+        /// <param name="fxObjectName1"></param>
+        public void AddPlayParticles(string fxObjectName1)
+        {
+            if (!string.IsNullOrWhiteSpace(fxObjectName1))
+            {
+                OL.TT.Search(transform, fxObjectName1).gameObject.GetComponent<ParticleSystem>().Play();   
+            }
+        }
+    }
+}
