@@ -231,7 +231,7 @@ namespace FootballDrama
                     FieldActorPerformer.CelebrateGoalPlayer(this);
                     return;
                 }
-                else if (EmulatorManager.I().ActionPhase == EmulatorManager.ActionPhaseConst.STOPPED)
+                else if (EmulatorManager.I().ActionPhase == EmulatorManager.ActionPhaseConst.REFEREE_STOPPED)
                 {
                     return;
                 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine.SceneManagement;
 using OL;
-using DIA;
 using DG.DeInspektor.Attributes;
 using UnityEngine.UI;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using OL;
-using DIA;
 using DG.DeInspektor.Attributes;
 using UnityEngine;
 using DG.DeExtensions;

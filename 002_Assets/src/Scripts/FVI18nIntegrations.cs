@@ -1,5 +1,4 @@
 using UnityEngine;
-using DIA;
 using OL;
 
 namespace FootballDrama

@@ -1,7 +1,6 @@
 using OL;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using DIA;
 using DG.Tweening;
 using UnityEngine.Audio;
 

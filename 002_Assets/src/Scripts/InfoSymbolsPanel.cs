@@ -1,5 +1,4 @@
 using UnityEngine;
-using DIA;
 using DG.DeInspektor.Attributes;
 using UnityEngine.UI;
 

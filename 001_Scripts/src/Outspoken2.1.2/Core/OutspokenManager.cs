@@ -112,7 +112,7 @@ namespace DG.Outspoken
         /// <param name="lang">Starting language (pass null to use the first language defined in your DialogueProject)</param>
         public static YieldInstruction LoadProject(string adbProjectPath, SystemLanguage? lang = null)
         {
-            return FileManager.LoadProject(adbProjectPath, loadAllDialogues:false, lang.HasValue ? lang.ToString() : null);
+            return FileManager.LoadProject(adbProjectPath, andLoadAllDialogues:false, lang.HasValue ? lang.ToString() : null);
         }
         /// <summary>
         /// Loads the given project and optionally loads and locks all its dialogues, too

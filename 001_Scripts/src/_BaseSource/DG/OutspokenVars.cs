@@ -42,7 +42,7 @@ namespace DG.Outspoken
 
     /// <summary>Used to assign or compare variables in dialogues</summary>
     [Serializable]
-    public class DialogueVarReference : OutspokenReference
+    public class DialogueVarReference : Core.OutspokenReference
     {
         public enum VarMode
         {

@@ -506,7 +506,7 @@ namespace FootballDrama {
                     h: ofsetOne / 2 + // Prev half height (gets center of Prev Balloon)
                     h / 2 + // Next half height (gets center of Next Balloon)
                     30, // Padding
-                    t: 150); // Rate of movement scaled (negative means inverse)
+                    translation: 150); // Rate of movement scaled (negative means inverse)
             }
         }
 
@@ -543,7 +543,7 @@ namespace FootballDrama {
             FocusedNodeBalloon = Instantiate(DUI.BalloonPrefab, DUI.BalloonsContainer, false);
             FocusedNodeBalloon.BalloonGroup.alpha = 0;
 
-            FocusedNodeBalloon.Setup(isLeft: isLeft, on: true, backgroundColor: actor.secondaryColor, content: content, addTrigger: addTrigger);
+            FocusedNodeBalloon.Setup(left: isLeft, showTail: true, color: actor.secondaryColor, content: content, addTrigger: addTrigger);
             
             FocusedNodeLastTimeShaken = SimpleGameTimeManager.GameElapsedTime + 2;
             shakeState = ShakeState.BALLOON;

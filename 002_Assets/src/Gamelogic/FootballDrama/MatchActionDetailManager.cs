@@ -4,7 +4,6 @@ using System.Linq;
 using DG.DeExtensions;
 using DG.DeInspektor.Attributes;
 using DG.Tweening;
-using ExoticUnity.Debugging;
 using OL;
 using TMPro;
 using UnityEngine;

@@ -6,6 +6,13 @@ namespace FootballDrama
 {
     public static class FVAudioManager
     {
+        public const DeAudioGroupId _GROUP_AMBIENT = DeAudioGroupId.Ambience;
+
+        public static class AudioGroup
+        {
+            public const DeAudioGroupId AUDIO_BG = DeAudioGroupId.BACKGROUND;
+        }
+
         public static void Play(string name, bool loop = false)
         {
             var d = FVManager.I().Audios.GetAudioByGroup(name);

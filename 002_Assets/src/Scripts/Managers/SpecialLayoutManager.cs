@@ -6,7 +6,7 @@ using DG.DeExtensions;
 using DG.DeInspektor.Attributes;
 using DG.Outspoken;
 using FootballDrama;
-using OL.SimpleGameTimeManager;
+using OL;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

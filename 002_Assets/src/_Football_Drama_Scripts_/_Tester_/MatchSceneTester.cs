@@ -71,14 +71,14 @@ namespace FootballDrama
 
         public void EndHalf ()
         {
-            TheMatch.I.RS.AddPlayMinutes(40, bonusStoppageTime: 0);
+            TheMatch.I.RS.AddPlayMinutes(40, extraTime: 0);
             OpenCloseDebug();
         }
 
         public void EndGame ()
         {
             TheMatch.I.RS.CurrentPeriod = TheMatchRunningState.Period.SECOND_HALF;
-            TheMatch.I.RS.AddPlayMinutes(100, bonusStoppageTime: 0);
+            TheMatch.I.RS.AddPlayMinutes(100, extraTime: 0);
             TheMatch.I.FirstHalfState.End();
             TheMatch.I.SecondHalfState.SetupCompleted();
             TheMatch.I.SecondHalfState.Run();

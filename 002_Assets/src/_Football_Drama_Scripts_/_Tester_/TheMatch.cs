@@ -277,7 +277,7 @@ namespace FootballDrama
             BeforeTeamPerformed();
             bool isTackle = defence == TypeOfDefence.TACKLE;
             /// fromFreeKick doesn't affect stats yet
-            RS.UpdateBothTeamStatsOnManoeuvreEffort(withRisk: true, isTackle);
+            RS.UpdateBothTeamStatsOnManoeuvreEffort(attackIsStrained: true, isTackle);
             InitiativeHandler.InitiativeOutcome outcome = InitiativeHandler.DetermineInitiativeOutcome(attack, defence, RS);
             RS.DefenceGrabOnInitiatives.AddEpisode(outcome.ToString());
             if (InitiativeOutcomeForcedForDebug != InitiativeHandler.InitiativeOutcome.NONE)
@@ -327,11 +327,11 @@ namespace FootballDrama
                         /// an "action" happens even if the team loses control
                         MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(
                             new MatchEvent(
-                                calc: RS.CalcHasPossession,
+                                concerningCalc: RS.CalcHasPossession,
                                 position: RS.CurrentPitchState.CurrentPosition(),
-                                calcScore: RS.CurrentMatch.HomeScore,
-                                oppScore: RS.CurrentMatch.VisitorsScore,
-                                createAnAction: false,
+                                homeScore: RS.CurrentMatch.HomeScore,
+                                visitorsScore: RS.CurrentMatch.VisitorsScore,
+                                updateFields: false,
                                 howExciting: MatchEvent.HowExcitingKind.EXCITING)
                             { CardPlayed = move.Card, Type = move.Card.GenerateEventType(), ConcerningCalc = true },
                             RS);

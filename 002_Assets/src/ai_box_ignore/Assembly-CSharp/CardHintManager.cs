@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Cytaria.AI;
 using DG.Tweening;
 using OL;
 using TMPro;

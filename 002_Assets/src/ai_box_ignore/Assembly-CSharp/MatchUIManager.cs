@@ -184,7 +184,7 @@ namespace FootballDrama
             IntroVisitors.overrideSprite = RS.CurrentMatch.Visitors().GetConfig().Logo;
             IntroHome.overrideSprite = RS.CurrentMatch.Home().GetConfig().Logo;
 
-            if (RS.CurrentMatch.Home().ID == ClubInstance.ClubName.CALC)
+            if (RS.CurrentMatch.Home().ID == ClubInstance.ClubName.Calchester_Assembled)
             {
                 IntroHomePin.color = UI.PaleReddish;
                 IntroVisitorsPin.color = UI.Blueish;

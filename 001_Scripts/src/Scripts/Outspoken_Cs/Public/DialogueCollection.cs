@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DG.Outspoken.Core;
 using DG.Outspoken.Core.Logging;
-using DG.Outspoken.Core.LocalDataStore;
+using static DG.Outspoken.Core.LocalDataStore;
 using UnityEngine;
 
 namespace DG.Outspoken {

@@ -4,7 +4,7 @@ using DG.DeExtensions;
 using DG.DemiLib;
 using DG.Outspoken.Core;
 using DG.Outspoken.Core.Logging;
-using DG.Outspoken.Core.LocalDataStore;
+using static DG.Outspoken.Core.LocalDataStore;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -59,7 +59,7 @@ namespace DG.Outspoken
         public float time;
         [FormerlySerializedAs("ed_overlay")] public GUINodeOverlay overlay;
         public float x, y;
-        public int locMode;
+        public NodeLocMode locMode;
 
         /// <summary>
         /// Comment for this specific node as written in the editor window.
@@ -103,7 +103,7 @@ namespace DG.Outspoken
             nodeConnectionsGuids = new List<string> {null};
             mood = "";
             time = 2.5f;
-            locMode = 1;
+            locMode = NodeLocMode.Localized;
             comment = "";
             this.x = x;
             this.y = y;

@@ -287,7 +287,7 @@ namespace FootballDrama
 
 			
 			
-			if (FVState.ShowTutorials == FVState.TutorialState.SHOW_FIRST && !FVManager.I().MatchJumpToMatch)
+			if (FVState.ShowTutorials == FVState.TutorialState.TO_BE_SHOWN && !FVManager.I().MatchJumpToMatch)
 			{
 				matchEvent.CallbackOnDisplay = () => { TutorialController.I.NextOrClose(); };
 			}

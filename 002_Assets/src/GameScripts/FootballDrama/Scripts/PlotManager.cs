@@ -382,7 +382,7 @@ namespace FootballDrama
         else
         {
           Match.ResultType result = FVI.LatestCompletedCalcMatch.CalcResult();
-          if (result == Match.ResultType.LOST)
+          if (result == Match.ResultType.LOSS)
           {
             FVI.Splatter.FixedMatchOutcome = FifaPresident.FixedMatchResult.LOST_SPLATTER_GAINED;
           }

@@ -131,8 +131,8 @@ namespace DG.Outspoken.Core.DeStringParser
                             // End of a SEStatement
                             if (spString.parseElements == null) spString.parseElements = new List<SPElement>();
                             StringExpressionSystem.SEStatement newStatement = new StringExpressionSystem.SEStatement(
-                                str.Substring(newStatementStartIndex, i - newStatementStartIndex + 1), newStatementStartIndex, isForceReturn
-                            );
+                                str.Substring(newStatementStartIndex, i - newStatementStartIndex + 1), newStatementStartIndex
+                            ) { forceReturn = isForceReturn };
                             newStatement.Parse(node, globalVars, localVars, asCondition);
                             spString.parseElements.Add(newStatement);
                             isOpenStatement = false;

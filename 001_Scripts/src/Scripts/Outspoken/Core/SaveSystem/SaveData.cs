@@ -18,8 +18,8 @@ namespace DG.Outspoken.Core.SaveSystem
         {
             this.dialogueGuid = dialogueGuid;
             this.nodeGuid = nodeGuid;
+            globalVars = new SDGlobalVars();
             if (saveDialoguesLocalData) {
-                globalVars = new SDGlobalVars();
                 dialoguesLocalData = new List<SDDialogueLocalData>();
                 LocalDataStore.SaveAllTo(dialoguesLocalData);
             }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DG.DeExtensions;
 using DG.Outspoken.Core;
 using DG.Outspoken.Core.Logging;
+using DeStringParser = DG.Outspoken.Core.DeStringParser;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -4,6 +4,7 @@ using DG.DeExtensions;
 using DG.DeInspektor.Attributes;
 using DG.Debugging;
 using DG.Tweening;
+using OL;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -137,7 +138,7 @@ namespace FootballDrama {
 			}
 
 			if (Setup.IsToBeSetupped()) {
-				UISettings UIS = FVManager.I().UISettings;
+				GlobalUISettings UIS = FVManager.I().UISettings;
 
 				Setup.SetupCompleted(false);
 
@@ -187,7 +188,7 @@ namespace FootballDrama {
 		public void CelebrateEnding() {
 			LocalAndCloudSaveLoad.I.DeleteSavedGame();
 			
-			FVState FVS = FVManager.I().FrameworkAndPlayState;
+			OL.State FVS = FVManager.I().FrameworkAndPlayState;
 			FVS.Pause();
 
 			CalchesterBadge.transform.DOScale(0.6f, 1f).SetEase(Ease.OutQuad);

@@ -111,7 +111,7 @@ namespace FootballDrama
                 // Anyway, the  general likelyhood is 75 - 80% to score
 
                 // if they guessed right, compensate and let the defence be stronger
-                if( (attack == TheMatch.TypeOfAttack.TEAM_2PASSES && defence == TheMatch.TypeOfDefence.CONTROLLER) 
+                if( (attack == TheMatch.TypeOfAttack.TEAM && defence == TheMatch.TypeOfDefence.MARK) 
                 || (attack == TheMatch.TypeOfAttack.HERO && defence == TheMatch.TypeOfDefence.TACKLE) )
                 {
                     defenceResult += defenceResult + 2;

@@ -88,7 +88,7 @@ namespace FootballDrama
 
 
             float pressureAndFocusAverage = (attackControl.Focus.CurrentLevelPerc + attackControl.Pressure.CurrentLevelPerc)/2;
-            float attackWave = manoeuvre == TheMatch.TypeOfManoeuvre.ADVANCE ? attackControl.Surprise.CurrentLevelPerc : pressureAndFocusAverage;
+            float attackWave = manoeuvre == TheMatch.TypeOfManoeuvre.RISK ? attackControl.Surprise.CurrentLevelPerc : pressureAndFocusAverage;
             int aResultingDominance = (int)(attackDominance * Mathf.Max(0.1f, attackWave));
 
             // bonuses

@@ -51,6 +51,7 @@ namespace FootballDrama
 		public enum ActorAnimation
 		{
 			NONE = 0,
+			NORMAL = NONE,
 			ICHING
 		}
 

@@ -2,7 +2,6 @@ using DG.DeInspektor.Attributes;
 using DG.Tweening;
 using FootballDrama;
 using OL;
-using OLShared;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -145,7 +144,7 @@ namespace FootballDrama
 				wonCard.GetComponentInChildren<TextMeshProUGUI>().text = "won card";
 				wonCard.GetComponent<Button>().onClick.AddListener(() =>
 				{
-					WonCardManager.I.WonCard("test", CardType.CardTypes.Values.ToList()[Random.Range(0, 10)]);
+					WonCardManager.I.WonCard("test", CardType.CardTypes.Values.ToList()[Random.Range(0, 10)], null);
 				});
 			}
 
@@ -217,7 +216,7 @@ namespace FootballDrama
 				var j = FVI.DialogueJumpMatch;
 
 				ChampionshipGenerator.AddToChampionshipWeek(9);
-				FVI.Splatter.FixMatchDealResult = FifaPresident.FixMatchDeal.MAYBE_DEAL;
+				FVI.Splatter.FixMatchDealResult = FifaPresident.FixMatchDealConst.MAYBE_DEAL;
 				FVI.Rocco.Inventory.Add(CardsConfig.InventoryItem.RECORDING_CALL);
 				FVI.Rocco.Inventory.Add(CardsConfig.InventoryItem.SPLATTER_BET_RECEIPT);
 				FVI.Rocco.WalletFromNotLosses = 30;

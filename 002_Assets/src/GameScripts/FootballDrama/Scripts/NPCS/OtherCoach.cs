@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SimpleJSON; // http://wiki.unity3d.com/index.php?title=SimpleJSON
 using DG.Tweening;
 using OL;
 using DG.Outspoken;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJSON; // http://wiki.unity3d.com/index.php?title=SimpleJSON
 using DG.Tweening;
 using OL;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SimpleJSON; // http://wiki.unity3d.com/index.php?title=SimpleJSON
 using System.Linq;
 using DG.Tweening;
 using DG.Outspoken;

@@ -243,7 +243,7 @@ namespace FootballDrama {
 
                 ClubInstance ci = ClubInstance.ClubInstances[s.Name];
 
-                if(ci.ID == ClubInstance.ClubID.Calc) {
+                if(ci.ID == ClubInstance.ClubName.Calchester_Assembled) {
                     calcAtRow = i;
                 }
 

@@ -26,7 +26,7 @@ namespace FootballDrama
                 atEvent++;
                 MatchUIManager.I.InfoPitchText.text = "";
 
-                if (me.EmulatorAnimation == true) {
+                if (me.EmulatorAnimation != EmulatorConfiguration.ActionGroup.NONE) {
                     MatchUIButtonsManager.I.TurnPlayerButtonsOff(false);
                     MatchEventEmulator.ShowAnimation(atEvent, me, RS);
                     return;
@@ -59,7 +59,7 @@ namespace FootballDrama
             GlobalUISettings UI = FVManager.I().UISettings;
             EmulatorManagerForWorld EM = EmulatorManagerForWorld.I;
 
-            if (me.EmulatorAnimation == true) {
+            if (me.EmulatorAnimation != EmulatorConfiguration.ActionGroup.NONE) {
                 MatchUIManager.I.CommentatorMessage.text = "";
                 MatchUIManager.I.CommentatorMessage.SetAlpha(0);
                 MatchUIManager.I.CommentatorMessagePanel.SetAlpha(0);

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UI = FVUIViewerNamespace.UI;
 using TMPro;
 using DG.Tweening;
 using DG.Outspoken;
@@ -11,7 +10,6 @@ using FootballDrama;
 using DG.DeInspektor.Attributes;
 using DG.DeInspektor;
 using TT = OL.TT;
-using FVSimpleAudioNameSpace;
 
 namespace FootballDrama
 {

@@ -123,7 +123,7 @@ namespace FootballDrama
             }
             MatchUIManager.I.PanelTransitionIn();
             this.PickerPanel.gameObject.SetActive(true);
-            if (FVState.ShowTutorials == FVState.STATE_BOOLEAN.YES)
+            if (FVState.ShowTutorials == FVState.TutorialState.TO_BE_SHOWN)
             {
                 this.IntroPanel.gameObject.SetActive(true);
                 this.IntroPanel.alpha = 1f;

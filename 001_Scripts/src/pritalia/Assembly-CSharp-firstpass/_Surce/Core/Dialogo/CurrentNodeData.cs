@@ -98,7 +98,7 @@ namespace DG.Outspoken.Core
             }
 
             TextData textData = _textData[forTextIndex];
-            foreach (SEStatement statement in textData.ignoredAssignStatements) statement.Evaluate();
+            foreach (SEStatement statement in textData.ignoredAssignStatements) statement.Evaluate(StringParserMode.Default);
             for (int i = 0; i < textData.ignoredLocalVars.Count; i++) _dialogue.localVars.SetString(textData.ignoredLocalVars[i], textData.ignoredLocalVarsValues[i]);
         }
 

@@ -123,7 +123,7 @@ public class FileManager
 
         if (tmpLoadList == null && !preventPooling && poolLimit > 0) Pool();
 
-        result = new Dialogue();
+        result = new Dialogue(null);
         DialoguesBeingLoaded.Add(dialogueGuid);
         string path = _currProjectSAPath + relativePath;
         return OutspokenManager.component.StartCoroutine(CO_LoadDialogue(dialogueGuid, path, result, options, fromNodeGuid, tmpLoadList));
@@ -405,14 +405,14 @@ public class FileManager
             yield return OutspokenUtils.WebRequest.WaitForLoad(dialogueSAPath, loadResult);
             if (loadResult.error) {
                 Outlogger.IntLogError(nameof(FileManager), $"Error while loading dialogue file \"{dialogueSAPath}\"");
-                yield break; // Error
+                DialoguesBeingLoaded.Remove(dialogueGuid); yield break; // Error
             }
             loadedDialogue = JsonUtility.FromJson<Dialogue>(loadResult.text.Trim());
             result.CopyValuesFromTempAndSetupNodes(loadedDialogue, projectRefs);            
         } else {
             if (!File.Exists(dialogueSAPath)) {
                 Outlogger.IntLogError(nameof(FileManager), $"Dialogue file doesn't exist: \"{dialogueSAPath}\"");
-                yield break; // Error
+                DialoguesBeingLoaded.Remove(dialogueGuid); yield break; // Error
             }
 
             if (OutspokenData.I.options.simulateLoadingTimes) {
@@ -602,7 +602,7 @@ public class FileManager
     static void Pool(int totToAdd = 1)
     {
         int resultCount = LoadedDialogues.Count + totToAdd;
-        if (resultCount < poolLimit) return;
+        if (poolLimit <= 0 || resultCount < poolLimit) return;
 
         int toUnload = resultCount - poolLimit;
         int unloaded = 0;

@@ -285,7 +285,7 @@ namespace FootballDrama
                      RS.CalcHasPossession, 
                      RS.CurrentPitchState.CurrentPosition(), 
                      RS.CurrentMatch.HomeScore, 
-                     RS.CurrentMatch.VisitorsScore){
+                     RS.CurrentMatch.VisitorsScore, false, MatchEvent.HowExcitingKind.SO_SO){
                     Type = MatchEventType.Get("COACH_MOVE")
 				}, RS);
 

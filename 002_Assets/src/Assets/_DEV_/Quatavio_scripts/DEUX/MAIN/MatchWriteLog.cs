@@ -247,7 +247,7 @@ namespace FootballDrama
             GlobalUISettings UI = FVManager.I().UISettings;
             MatchUIManager.I.CommentingCover.DOFade(0f, UI.FadeMedium);
             BallAnimationManager.I.BallAnimator.speed = 1f;
-            if (me.EmulatorAnimation != EmulatorAnimations.None)
+            if (me.EmulatorAnimation != EmulatorConfiguration.ActionGroup.NONE)
                 DOVirtual.DelayedCall(TheMatch.I.Config.EmulatorDescriptionPostPause,
                     delegate
                     {

@@ -50,7 +50,7 @@ namespace FootballDrama {
 
       if (!alreadyDone && RS.BoredomLevel > 1) {
 
-        if (RS.CurrentMatch.CalcResult() == Match.ResultType.DEFEAT) {
+        if (RS.CurrentMatch.CalcResult() == Match.ResultType.LOSS) {
           string text = RS.NoBoredomEvents.GetMostFresh(new() {"SUPPORTERS_WE_LOSE_1", "SUPPORTERS_WE_LOSE_2"});
           if (RS.NoBoredomEvents.EpisodeCurrentMemory(text) < 0.1f) {
             alreadyDone = true;

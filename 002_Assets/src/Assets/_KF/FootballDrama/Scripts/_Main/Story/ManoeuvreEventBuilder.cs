@@ -107,7 +107,7 @@ namespace FootballDrama {
       PitchState.FieldZone chosenCornerZone;
       PitchState trackedState = RS.CurrentPitchState;
       PitchState.FieldZone pastPosition = trackedState.CurrentPosition();
-      if (trackedState.CurrentPosition() == PitchState.FieldZone.SOUTH_MIDFIELD || trackedState.CurrentPosition() == PitchState.FieldZone.MIDFIELD_NORTH) {
+      if (trackedState.CurrentPosition() == PitchState.FieldZone.MIDFIELD_SOUTH || trackedState.CurrentPosition() == PitchState.FieldZone.MIDFIELD_NORTH) {
         chosenCornerZone = TT.BoolRND() ? PitchState.FieldZone.NORTH_WEST : PitchState.FieldZone.NORTH_EAST;
       } else {
         chosenCornerZone = TT.BoolRND() ? PitchState.FieldZone.SOUTH_WEST : PitchState.FieldZone.SOUTH_EAST;

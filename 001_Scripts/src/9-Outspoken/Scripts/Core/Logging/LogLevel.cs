@@ -1,0 +1,12 @@
+namespace DG.Outspoken.Core.Logging
+{
+    public enum LogLevel
+    {
+        Normal,
+        Verbose,
+        Debug,
+        DebugVerbose,
+        WarningsOnly,
+        ErrorsOnly
+    }
+}

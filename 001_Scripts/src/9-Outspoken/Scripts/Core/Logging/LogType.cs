@@ -1,0 +1,9 @@
+namespace DG.Outspoken.Core.Logging
+{
+    internal enum LogType
+    {
+        Normal,
+        Warning,
+        Error
+    }
+}

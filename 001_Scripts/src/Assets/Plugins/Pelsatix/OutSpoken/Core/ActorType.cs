@@ -1,0 +1,7 @@
+namespace DG.Outspoken
+{
+    public enum ActorType
+    {
+        Default
+    }
+}

@@ -1,0 +1,8 @@
+namespace DG.Outspoken.Core.DeStringParser
+{
+    internal enum SPElementType
+    {
+        Statement,
+        Block
+    }
+}

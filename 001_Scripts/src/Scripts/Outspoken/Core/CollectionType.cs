@@ -1,0 +1,7 @@
+namespace DG.Outspoken.Core
+{
+    public enum CollectionType
+    {
+        Standard
+    }
+}

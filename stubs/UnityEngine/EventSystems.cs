@@ -1,0 +1,164 @@
+// Stand-in for UnityEngine.EventSystems (Unity UI): EventSystem with a geometric raycast over UI graphics, EventTrigger, pointer event data and handlers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
+        internal EventSystem currentInputModule;
+        public GameObject selectedObject { get; set; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+        public GameObject pointerPress { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public float distance;
+        public int depth;
+        public Vector3 worldPosition;
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, e) => h.OnPointerEnter((PointerEventData)e);
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, e) => h.OnPointerExit((PointerEventData)e);
+
+        /// <summary>Sends the event to the target's enabled handlers; true when there was one.</summary>
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null) return false;
+            T[] handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
+            foreach (T handler in handlers)
+            {
+                try { functor(handler, eventData); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return handlers.Length > 0;
+        }
+
+        /// <summary>Sends the event to the first object up the hierarchy from root that handles it, and returns that object.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+            return null;
+        }
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move,
+        InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem _current;
+        /// <summary>The one set, else the first active and enabled EventSystem; null when none is enabled.</summary>
+        public static EventSystem current
+        {
+            get { return _current != null && _current.isActiveAndEnabled ? _current : FindObjectsOfType<EventSystem>().FirstOrDefault(e => e.enabled); }
+            set { _current = value; }
+        }
+
+        /// <summary>Host entry point, what the input module does for a tap on the target: nothing when event systems exist and none is enabled,
+        /// or when the target is inactive or under a CanvasGroup that blocks no raycasts; else pointer down, up and click go to the first
+        /// handler of each up the hierarchy. True when a click handler got it.</summary>
+        public static bool Click(GameObject target)
+        {
+            if (target == null || !target.activeInHierarchy) return false;
+            if (current == null && FindObjectOfType<EventSystem>() != null) return false;
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && !group.blocksRaycasts) return false;
+                if (group != null && group.ignoreParentGroups) break;
+            }
+            PointerEventData data = new PointerEventData(current) { position = target.transform.position, pointerPress = target };
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
+        }
+
+        /// <summary>The raycast-target graphics of active objects whose rectangle holds the point, topmost (drawn last) first;
+        /// a CanvasGroup with blocksRaycasts off hides its children.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            List<Graphic> hits = new List<Graphic>();
+            foreach (Transform root in Transform.roots.ToArray()) Collect(root, eventData.position, hits);
+            for (int i = hits.Count - 1; i >= 0; i--)
+                raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject, depth = i, worldPosition = eventData.position });
+        }
+
+        static void Collect(Transform t, Vector2 point, List<Graphic> hits)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.enabled && !group.blocksRaycasts) return;
+            Graphic g = t.GetComponent<Graphic>();
+            if (g != null && g.enabled && g.raycastTarget && t is RectTransform rt)
+            {
+                Rect r = rt.rect;
+                Vector3 min = rt.TransformPoint(new Vector3(r.xMin, r.yMin)), max = rt.TransformPoint(new Vector3(r.xMax, r.yMax));
+                if (point.x >= Math.Min(min.x, max.x) && point.x <= Math.Max(min.x, max.x) && point.y >= Math.Min(min.y, max.y) && point.y <= Math.Max(min.y, max.y)) hits.Add(g);
+            }
+            foreach (Transform child in t.children.ToArray()) Collect(child, point, hits);
+        }
+    }
+
+    /// <summary>Runs the callbacks of its entries whose eventID matches the pointer event received.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        [SerializeField] List<Entry> m_Delegates;
+        public List<Entry> triggers { get { return m_Delegates ??= new List<Entry>(); } set { m_Delegates = value; } }
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry entry in triggers.ToArray()) if (entry.eventID == id) entry.callback?.Invoke(eventData);
+        }
+        public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
+        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
+        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
+        public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
+        public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
+    }
+}

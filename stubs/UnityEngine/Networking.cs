@@ -1,0 +1,77 @@
+// Stand-in for UnityEngine.Networking.UnityWebRequest (Unity engine): GET requests handed on to HttpClient (file:// URLs read from disk).
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        public byte[] data { get; internal set; }
+        public string text { get { return data == null ? null : Encoding.UTF8.GetString(data); } }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
+        static readonly HttpClient _client = new HttpClient();
+        volatile bool _done;
+
+        public UnityWebRequest(string url) { this.url = url; }
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri); }
+
+        public string url { get; set; }
+        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
+        public Result result { get; private set; }
+        public string error { get; private set; }
+        public long responseCode { get; private set; }
+        public bool isDone { get { return _done; } }
+        public bool isHttpError { get { return result == Result.ProtocolError; } }
+        public bool isNetworkError { get { return result == Result.ConnectionError; } }
+
+        /// <summary>Starts the request on a worker; the operation is done (and the fields set) when the response arrived.</summary>
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+            op.doneWhen = () => _done;
+            Task.Run(Send);
+            return op;
+        }
+
+        async Task Send()
+        {
+            try
+            {
+                if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                {
+                    downloadHandler.data = await File.ReadAllBytesAsync(new Uri(url).LocalPath);
+                    responseCode = 200;
+                    result = Result.Success;
+                    return;
+                }
+                using HttpResponseMessage response = await _client.GetAsync(url);
+                responseCode = (long)response.StatusCode;
+                downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
+                result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
+                if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+            }
+            catch (Exception e)
+            {
+                result = Result.ConnectionError;
+                error = e.Message;
+                downloadHandler.data ??= Array.Empty<byte>();
+            }
+            finally { _done = true; }
+        }
+
+        public void Dispose() { }
+    }
+}

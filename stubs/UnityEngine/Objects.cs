@@ -1,0 +1,240 @@
+// Stand-in for UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour and ScriptableObject (Unity engine): live objects, hierarchy, lifecycle.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int _nextId;
+        internal int instanceId = ++_nextId;
+        internal bool isDestroyed;
+        internal string resourcePath;
+        string _name;
+
+        public string name
+        {
+            get { return this is Component c ? c.gameObject.name : _name; }
+            set { if (this is Component c) c.gameObject.name = value; else _name = value; }
+        }
+
+        public int GetInstanceID() { return instanceId; }
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+        public override int GetHashCode() { return instanceId; }
+        public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
+
+        static bool IsNull(Object o) { return (object)o == null || o.isDestroyed; }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = IsNull(a), bNull = IsNull(b);
+            return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+
+        public static void Destroy(Object obj, float t = 0f) { if (obj != null) EngineLoop.ScheduleDestroy(obj, t); }
+        public static void DestroyImmediate(Object obj) { if (obj != null) Lifecycle.DestroyNow(obj); }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target is Component c ? c.gameObject : target as GameObject;
+            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            T clone = (T)Cloner.Clone(original, parent);
+            Transform t = clone is Component c ? c.transform : (clone as GameObject)?.transform;
+            if (t != null) { t.position = position; t.rotation = rotation; }
+            return clone;
+        }
+        public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
+        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
+
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)Find(typeof(T), includeInactive).FirstOrDefault(); }
+        public static Object FindObjectOfType(Type type) { return Find(type, false).FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return Find(typeof(T), false).Cast<T>().ToArray(); }
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return Find(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public static Object[] FindObjectsOfType(Type type) { return Find(type, false).ToArray(); }
+
+        static IEnumerable<Object> Find(Type type, bool includeInactive)
+        {
+            foreach (GameObject go in GameObject.live.ToArray())
+            {
+                if (go.isDestroyed || !includeInactive && !go.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(go)) yield return go;
+                foreach (Component c in go.components.ToArray()) if (type.IsInstanceOfType(c) && !c.isDestroyed) yield return c;
+            }
+            foreach (Object o in ScriptableObject.live) if (type.IsInstanceOfType(o) && !o.isDestroyed) yield return o;
+        }
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal static readonly List<GameObject> live = new List<GameObject>();
+        internal static bool creatingAsset;
+        internal readonly List<Component> components = new List<Component>();
+        internal readonly bool isAsset;
+        internal bool dontDestroy;
+        internal bool _activeSelf = true;
+
+        public string tag = "Untagged";
+        public int layer;
+        public Transform transform { get; private set; }
+        public GameObject gameObject { get { return this; } }
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            isAsset = creatingAsset;
+            transform = new RectTransform();
+            transform.Attach(this);
+            this.components.Add(transform);
+            if (!isAsset) { live.Add(this); Transform.roots.Add(transform); }
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public bool activeSelf { get { return _activeSelf; } }
+        public bool activeInHierarchy { get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
+        public UnityEngine.SceneManagement.Scene scene { get { return new UnityEngine.SceneManagement.Scene(transform.root.gameObject.dontDestroy ? "DontDestroyOnLoad" : UnityEngine.SceneManagement.SceneManager.activeName); } }
+
+        public void SetActive(bool value)
+        {
+            if (_activeSelf == value) return;
+            _activeSelf = value;
+            Lifecycle.RefreshTree(this);
+        }
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type)) return transform;
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1 })
+                    if (req != null && GetComponent(req) == null) AddComponent(req);
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c.Attach(this);
+            components.Add(c);
+            Lifecycle.Added(c);
+            return c;
+        }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.isDestroyed); }
+        public T[] GetComponents<T>() { return components.Where(c => c is T && !c.isDestroyed).Cast<T>().ToArray(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return InChildren(type, includeInactive).FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return InChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
+        public T GetComponentInParent<T>() { return (T)(object)InParent(typeof(T)).FirstOrDefault(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return InParent(typeof(T)).Cast<T>().ToArray(); }
+
+        internal IEnumerable<Component> InChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) yield break;
+            foreach (Component c in components.ToArray()) if (type.IsInstanceOfType(c) && !c.isDestroyed) yield return c;
+            foreach (Transform child in transform.children.ToArray())
+                foreach (Component c in child.gameObject.InChildren(type, includeInactive)) yield return c;
+        }
+
+        IEnumerable<Component> InParent(Type type)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.components.ToArray()) if (type.IsInstanceOfType(c) && !c.isDestroyed) yield return c;
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains('/'))
+            {
+                string[] parts = name.TrimStart('/').Split('/', 2);
+                Transform root = Transform.roots.FirstOrDefault(r => r.name == parts[0] && r.gameObject.activeInHierarchy);
+                Transform found = root?.Find(parts[1]);
+                return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+            }
+            return live.FirstOrDefault(g => !g.isDestroyed && g.name == name && g.activeInHierarchy);
+        }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject FindGameObjectWithTag(string tag) { return live.FirstOrDefault(g => !g.isDestroyed && g.tag == tag && g.activeInHierarchy); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return live.Where(g => !g.isDestroyed && g.tag == tag && g.activeInHierarchy).ToArray(); }
+    }
+
+    public class Component : Object
+    {
+        GameObject _gameObject;
+        internal int order;
+        internal bool awoken, on, started;
+
+        internal void Attach(GameObject go) { _gameObject = go; }
+
+        public GameObject gameObject { get { return _gameObject; } }
+        public Transform transform { get { return _gameObject.transform; } }
+        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+        public bool CompareTag(string tag) { return _gameObject.tag == tag; }
+
+        public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
+    }
+
+    public class Behaviour : Component
+    {
+        bool _enabled = true;
+        public bool enabled
+        {
+            get { return _enabled; }
+            set { if (_enabled == value) return; _enabled = value; Lifecycle.Refresh(this); }
+        }
+        internal void SetEnabledQuiet(bool value) { _enabled = value; }
+        public bool isActiveAndEnabled { get { return _enabled && gameObject != null && gameObject.activeInHierarchy; } }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) return null;
+            if (!gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutine.Start(this, routine);
+        }
+        public void StopCoroutine(IEnumerator routine) { Coroutine.Stop(this, c => c.routine == routine); }
+        public void StopCoroutine(Coroutine routine) { Coroutine.Stop(this, c => c == routine); }
+        public void StopAllCoroutines() { Coroutine.Stop(this, c => true); }
+    }
+
+    public class ScriptableObject : Object
+    {
+        internal static readonly List<ScriptableObject> live = new List<ScriptableObject>();
+
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        public static ScriptableObject CreateInstance(Type type) { return Create(type, true); }
+
+        internal static ScriptableObject Create(Type type, bool callMessages)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            live.Add(so);
+            if (!callMessages) return so;
+            Lifecycle.Call(so, "Awake");
+            Lifecycle.Call(so, "OnEnable");
+            return so;
+        }
+    }
+}
