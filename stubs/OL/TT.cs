@@ -141,6 +141,14 @@ namespace OL
             return string.IsNullOrWhiteSpace(text);
         }
 
+        /// <summary>"RRGGBB" or "RRGGBBAA", with or without a leading #, as a colour</summary>
+        public static Color HexToColor(this string hex)
+        {
+            hex = hex.Trim().TrimStart('#');
+            float Channel(int i) => i + 2 <= hex.Length ? System.Convert.ToInt32(hex.Substring(i, 2), 16) / 255f : 1f;
+            return new Color(Channel(0), Channel(2), Channel(4), Channel(6));
+        }
+
         /// <summary>The text followed by the paragraph, a blank line between them</summary>
         public static string AddNewParagraph(string text, string paragraph)
         {

@@ -265,7 +265,7 @@ namespace UnityEngine
             else if (type.IsEnum) sb.Append(Convert.ToInt64(value, CultureInfo.InvariantCulture));
             else if (type == typeof(float) || type == typeof(double))
             {
-                string s = Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
+                string s = value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : ((double)value).ToString("R", CultureInfo.InvariantCulture);
                 sb.Append(s.Contains('.') || s.Contains('E') || s.Contains('N') || s.Contains('I') ? s : s + ".0");
             }
             else if (type.IsPrimitive) sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 
@@ -161,9 +162,23 @@ namespace UnityEngine
             finally { GameObject.creatingAsset = false; }
         }
 
+        /// <summary>In the loaded assemblies, else in those they reference (loaded then).</summary>
         internal static Type FindType(string fullName)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(fullName)).FirstOrDefault(t => t != null);
+            Type found = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(fullName)).FirstOrDefault(t => t != null);
+            HashSet<string> seen = new HashSet<string>();
+            Queue<Assembly> queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            while (found == null && queue.Count > 0)
+                foreach (AssemblyName name in queue.Dequeue().GetReferencedAssemblies())
+                {
+                    if (!seen.Add(name.FullName)) continue;
+                    Assembly assembly;
+                    try { assembly = Assembly.Load(name); }
+                    catch (IOException) { continue; }
+                    if ((found = assembly.GetType(fullName)) != null) break;
+                    queue.Enqueue(assembly);
+                }
+            return found;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace FootballDrama.Tests.Outspoken
             Assert.Equal(Project.Path, loadedPath);
             Assert.Equal("English", OutspokenManager.currLanguage);
             Assert.Equal("Story", OutspokenManager.currProject.collections.Single().name);
-            Assert.Equal(new[] { "Cat" }, OutspokenManager.GetProjectDialogueNames());
+            Assert.Equal(new[] { "CAT_DIALOGUE" }, OutspokenManager.GetProjectDialogueNames());
             Assert.Equal(new[] { "Rocco", "Cat" }, Actor.GetAll().Select(a => a.name));
             // Every variable of the OutVar facade is declared, with its type
             var declared = OutspokenManager.currVars.globalVars.ToDictionary(v => v.id, v => v.type);
@@ -64,8 +64,8 @@ namespace FootballDrama.Tests.Outspoken
             }
 
             Assert.Equal(new[] {
-                "Start cat-hello", "Enter cat-hello", "Exit cat-hello", "LayoutCloud thought", "Enter rocco-thought", "Exit rocco-thought", "Enter rocco-choice",
-                "Exit rocco-choice", "Enter cat-leaves", "Exit cat-leaves", "End cat-leaves"
+                "Start cat-hello", "Enter cat-hello", "Exit cat-hello", "LayoutCloud thought", "Enter rocco-thought",
+                "Exit rocco-thought", "Enter rocco-choice", "Exit rocco-choice", "Enter cat-leaves", "Exit cat-leaves", "End cat-leaves"
             }, steps);
             Assert.Equal(DialoguePlayState.None, dialogue.playState);
             Assert.Equal("Shoo it away", dialogue.History(-1).parsedText);
@@ -163,8 +163,8 @@ namespace FootballDrama.Tests.Outspoken
             Assert.Equal("Italian", changedTo);
             Assert.Equal("Italian", OutspokenManager.currLanguage);
             Assert.Equal("Miao. Benvenuto a Calchester, mister.", Project.Text(hello));
-            Assert.Equal("Un gatto parlante... Il mio karma è 0, il mio caos è 0.", Project.Text(dialogue.Next()));
-            Assert.Equal(new[] { "Accarezza il gatto", "Scaccialo" }, Project.Texts(dialogue.Next()));
+            Assert.Equal("Una gatta parlante... Il mio karma è 0, il mio caos è 0.", Project.Text(dialogue.Next()));
+            Assert.Equal(new[] { "Accarezza la gatta", "Scacciala" }, Project.Texts(dialogue.Next()));
         }
     }
 }

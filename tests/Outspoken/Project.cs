@@ -8,8 +8,8 @@ namespace FootballDrama.Tests.Outspoken
     /// <summary>The game's dialogue project (002_Assets/StreamingAssets) and ways to play it</summary>
     static class Project
     {
-        public const string Path = "Assets/StreamingAssets/Outspoken/FootballDrama";
-        public const string CatGuid = "dlg-cat";
+        public const string Path = "Assets/StreamingAssets/FootballDrama";
+        public const string CatGuid = "CAT_DIALOGUE";
 
         /// <summary>Fresh engine and Outspoken, with the game's project loaded (local files load at once)</summary>
         public static void Load(SystemLanguage lang = SystemLanguage.English)

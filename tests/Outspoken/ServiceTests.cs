@@ -69,12 +69,11 @@ namespace FootballDrama.Tests.Outspoken
         }
 
         [Fact]
-        public void LoadProject_FromUrl()
+        public void LoadProject_FromUrl_WithItsLocale()
         {
-            int port;
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             string root = Application.streamingAssetsPath;
             HttpListener server = new HttpListener();
@@ -85,6 +84,7 @@ namespace FootballDrama.Tests.Outspoken
             try {
                 Engine.Reset();
                 OutspokenManager.LoadProject(Project.Path, SystemLanguage.Italian);
+                Assert.False(OutspokenManager.IsProjectLoaded(Project.Path)); // Web requests answer in later frames
                 Assert.True(Engine.RunUntil(() => OutspokenManager.IsProjectLoaded(Project.Path)));
                 Assert.Equal("Cat", Actor.ByGuid("act-cat").name);
 
@@ -96,7 +96,6 @@ namespace FootballDrama.Tests.Outspoken
             } finally {
                 Environment.SetEnvironmentVariable("FD_STREAMING_ASSETS", null);
                 server.Stop();
-                Engine.Reset();
             }
         }
 

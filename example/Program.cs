@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace FootballDrama.Example
+{
+    /// <summary>
+    /// Unity's part: loads the first scene of the build, "Intro", and runs the player loop as the commands read from standard input say.
+    /// </summary>
+    public static class Program
+    {
+        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts | scene <name> | quit";
+
+        public static void Main()
+        {
+            Scenes.Register();
+            SceneManager.LoadScene("Intro");
+            Console.WriteLine(Help);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                Console.WriteLine("> " + line);
+                if (line == "quit")
+                {
+                    break;
+                }
+                try
+                {
+                    Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine((e is TargetInvocationException ? e.InnerException : e).ToString());
+                }
+            }
+        }
+
+        static void Run(string[] words)
+        {
+            switch (words[0])
+            {
+                case "call":
+                    Call(words[1], words.Skip(2).ToArray());
+                    break;
+                case "click":
+                    GameObject button = GameObject.Find(words[1]);
+                    if (!EventSystem.Click(button))
+                    {
+                        Console.WriteLine("no active button '" + words[1] + "' took the click");
+                    }
+                    break;
+                case "wait":
+                    EngineLoop.Advance(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                case "texts":
+                    PrintTexts();
+                    break;
+                case "scene":
+                    SceneManager.LoadScene(words[1]);
+                    break;
+                default:
+                    Console.WriteLine(Help);
+                    break;
+            }
+        }
+
+        /// <summary>What a button's OnClick does: a public method of an active component, the arguments converted to its parameters</summary>
+        static void Call(string target, string[] arguments)
+        {
+            string[] typeAndMethod = target.Split('.');
+            MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+                .FirstOrDefault(c => c.isActiveAndEnabled && IsOrInherits(c.GetType(), typeAndMethod[0]));
+            if (component == null)
+            {
+                Console.WriteLine("no active " + typeAndMethod[0]);
+                return;
+            }
+            MethodInfo method = component.GetType().GetMethods()
+                .FirstOrDefault(m => m.Name == typeAndMethod[1] && arguments.Length <= m.GetParameters().Length
+                    && m.GetParameters().Skip(arguments.Length).All(p => p.IsOptional));
+            if (method == null)
+            {
+                Console.WriteLine("no public " + target + " taking " + arguments.Length + " arguments");
+                return;
+            }
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] values = parameters.Select((p, i) => i < arguments.Length ? Scenes.Convert(arguments[i], p.ParameterType) : p.DefaultValue).ToArray();
+            method.Invoke(component, values);
+        }
+
+        static bool IsOrInherits(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                if (type.Name == name)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The active text components (UI Text and TextMesh Pro) that show something, with their object paths</summary>
+        static void PrintTexts()
+        {
+            IEnumerable<(Component, string)> texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Select(t => ((Component)t, t.text))
+                .Concat(UnityEngine.Object.FindObjectsOfType<Text>().Select(t => ((Component)t, t.text)));
+            foreach ((Component component, string text) in texts)
+            {
+                if (((Behaviour)component).enabled && !string.IsNullOrWhiteSpace(text))
+                {
+                    Console.WriteLine(PathOf(component.transform) + ": " + text.Replace("\n", "\\n"));
+                }
+            }
+        }
+
+        static string PathOf(Transform transform)
+        {
+            return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
+        }
+    }
+}
