@@ -9,8 +9,7 @@ namespace UnityEngine
         float _startedAt = -1f;
         public AudioClip clip;
         public float volume = 1f, pitch = 1f;
-        public bool loop, mute;
-        public Audio.AudioMixerGroup outputAudioMixerGroup;
+        public bool loop;
 
         public bool isPlaying { get { return _startedAt >= 0f && clip != null && (loop || Time.time - _startedAt < clip.length / System.Math.Max(pitch, 0.01f)); } }
         public void Play() { _startedAt = Time.time; }

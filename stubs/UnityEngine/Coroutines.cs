@@ -1,4 +1,4 @@
-// Stand-in for Unity coroutines (Unity engine): Coroutine, YieldInstruction, WaitForSeconds(Realtime), WaitUntil/WaitWhile, WaitForEndOfFrame, AsyncOperation.
+// Stand-in for Unity coroutines (Unity engine): Coroutine, YieldInstruction, WaitForSeconds, WaitForSecondsRealtime, AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,45 +14,17 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
+    /// <summary>Waits unscaled time.</summary>
+    public sealed class WaitForSecondsRealtime : YieldInstruction
     {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return !_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return _predicate(); } }
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
     public class AsyncOperation : YieldInstruction
     {
         internal Func<bool> doneWhen = () => true;
-        public bool allowSceneActivation = true;
         public bool isDone { get { return doneWhen(); } }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { completed?.Invoke(this); }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -62,7 +34,6 @@ namespace UnityEngine
         readonly MonoBehaviour _owner;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         Func<bool> _waiting;
-        bool _atEndOfFrame;
         internal bool done;
 
         Coroutine(MonoBehaviour owner, IEnumerator routine) { _owner = owner; this.routine = routine; _stack.Push(routine); }
@@ -80,11 +51,11 @@ namespace UnityEngine
             foreach (Coroutine c in running.ToArray()) if (c._owner == (object)owner && which(c)) c.Finish();
         }
 
-        internal static void RunAll(bool endOfFrame)
+        internal static void RunAll()
         {
             foreach (Coroutine c in running.ToArray())
             {
-                if (c.done || c._atEndOfFrame != endOfFrame) continue;
+                if (c.done) continue;
                 if (c._owner.isDestroyed || !c._owner.gameObject.activeInHierarchy) { c.Finish(); continue; }
                 if (c._waiting == null || !c._waiting()) c.Resume();
             }
@@ -95,7 +66,6 @@ namespace UnityEngine
         void Resume()
         {
             _waiting = null;
-            _atEndOfFrame = false;
             while (!done)
             {
                 IEnumerator top = _stack.Peek();
@@ -123,10 +93,9 @@ namespace UnityEngine
                     float until = Time.time + w.seconds;
                     _waiting = () => Time.frameCount <= frame || Time.time < until;
                     return true;
-                case WaitForEndOfFrame _:
-                    int endFrame = EngineLoop.inFrame ? frame : frame + 1;
-                    _atEndOfFrame = true;
-                    _waiting = () => Time.frameCount < endFrame;
+                case WaitForSecondsRealtime r:
+                    float realUntil = Time.realtimeSinceStartup + r.seconds;
+                    _waiting = () => Time.frameCount <= frame || Time.realtimeSinceStartup < realUntil;
                     return true;
                 case Coroutine nested:
                     if (nested.done) return false;

@@ -11,8 +11,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
@@ -23,23 +21,18 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         internal EventSystem currentInputModule;
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public float distance;
         public int depth;
-        public Vector3 worldPosition;
     }
 
     public static class ExecuteEvents
@@ -49,8 +42,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, e) => h.OnPointerEnter((PointerEventData)e);
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, e) => h.OnPointerExit((PointerEventData)e);
 
         /// <summary>Sends the event to the target's enabled handlers; true when there was one.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -91,40 +82,31 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>Host entry point, what the input module does for a tap on the target: nothing when event systems exist and none is enabled,
-        /// or when the target is inactive or under a CanvasGroup that blocks no raycasts; else pointer down, up and click go to the first
-        /// handler of each up the hierarchy. True when a click handler got it.</summary>
+        /// or when the target is inactive; else pointer down, up and click go to the first handler of each up the hierarchy.
+        /// True when a click handler got it.</summary>
         public static bool Click(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
             if (current == null && FindObjectOfType<EventSystem>() != null) return false;
-            for (Transform t = target.transform; t != null; t = t.parent)
-            {
-                CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled && !group.blocksRaycasts) return false;
-                if (group != null && group.ignoreParentGroups) break;
-            }
-            PointerEventData data = new PointerEventData(current) { position = target.transform.position, pointerPress = target };
+            PointerEventData data = new PointerEventData(current) { position = target.transform.position };
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
         }
 
-        /// <summary>The raycast-target graphics of active objects whose rectangle holds the point, topmost (drawn last) first;
-        /// a CanvasGroup with blocksRaycasts off hides its children.</summary>
+        /// <summary>The raycast-target graphics of active objects whose rectangle holds the point, topmost (drawn last) first.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
             List<Graphic> hits = new List<Graphic>();
             foreach (Transform root in Transform.roots.ToArray()) Collect(root, eventData.position, hits);
             for (int i = hits.Count - 1; i >= 0; i--)
-                raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject, depth = i, worldPosition = eventData.position });
+                raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject, depth = i });
         }
 
         static void Collect(Transform t, Vector2 point, List<Graphic> hits)
         {
             if (!t.gameObject.activeInHierarchy) return;
-            CanvasGroup group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.enabled && !group.blocksRaycasts) return;
             Graphic g = t.GetComponent<Graphic>();
             if (g != null && g.enabled && g.raycastTarget && t is RectTransform rt)
             {
@@ -137,7 +119,7 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>Runs the callbacks of its entries whose eventID matches the pointer event received.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler
     {
         [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -158,7 +140,5 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
         public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
         public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-        public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
-        public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
     }
 }

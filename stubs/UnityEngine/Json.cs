@@ -103,7 +103,7 @@ namespace UnityEngine
     /// <summary>Instantiate: a copy of a GameObject with its children and components' serialized fields, or of a ScriptableObject or asset.</summary>
     static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays = false)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -116,25 +116,28 @@ namespace UnityEngine
                     if (pair.Key is Component) SerializedFields.CopyFields(pair.Key, pair.Value, map);
                 root.name = source.name + "(Clone)";
                 if (parent != null) root.transform.Link(parent);
+                if (parent != null && worldPositionStays) { root.transform.position = source.transform.position; root.transform.rotation = source.transform.rotation; }
                 foreach (Component added in created) Lifecycle.Added(added);
                 return map[original];
             }
             if (original is ScriptableObject so)
             {
-                ScriptableObject copy = ScriptableObject.CreateInstance(so.GetType());
+                ScriptableObject copy = ScriptableObject.Create(so.GetType(), false);
                 SerializedFields.CopyFields(so, copy, map);
                 copy.name = so.name + "(Clone)";
+                Lifecycle.Call(copy, "Awake");
+                Lifecycle.Call(copy, "OnEnable");
                 return copy;
             }
             Object clone = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-            clone.instanceId = new Object().instanceId;
+            clone.instanceId = Object.NewId();
             clone.resourcePath = null;
             return clone;
         }
 
         static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map, List<Component> created)
         {
-            GameObject copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            GameObject copy = new GameObject(source.name) { tag = source.tag };
             copy._activeSelf = source.activeSelf;
             map[source] = copy;
             map[source.transform] = copy.transform;

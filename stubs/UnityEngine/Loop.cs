@@ -26,11 +26,10 @@ namespace UnityEngine
             {
                 foreach (Component c in Lifecycle.Behaviours()) if (c.on && !c.started) { c.started = true; Lifecycle.Call(c, "Start"); }
                 foreach (Component c in Lifecycle.Behaviours()) if (c.on && c.started) Lifecycle.Call(c, "Update");
-                Coroutine.RunAll(false);
+                Coroutine.RunAll();
                 try { AfterUpdate?.Invoke(); }
                 catch (Exception e) { Debug.LogException(e); }
                 foreach (Component c in Lifecycle.Behaviours()) if (c.on && c.started) Lifecycle.Call(c, "LateUpdate");
-                Coroutine.RunAll(true);
                 for (int i = 0; i < _pendingDestroy.Count; i++)
                 {
                     if (_pendingDestroy[i].time > Time.time) continue;
@@ -50,7 +49,7 @@ namespace UnityEngine
             while (Time.unscaledTime < end) Step(Math.Min(1f / 30f, Math.Max(end + 0.0001f - Time.unscaledTime, 0.0001f)));
         }
 
-        /// <summary>Destroys every object (DontDestroyOnLoad ones too), forgets scenes and builders' state, sets Time back to 0.</summary>
+        /// <summary>Destroys every object (DontDestroyOnLoad ones too) and loaded asset, forgets the active scene (builders stay registered), sets Time back to 0.</summary>
         public static void Reset()
         {
             Resetting?.Invoke();
@@ -78,11 +77,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get { return _timeScale; } set { _timeScale = Math.Max(0f, value); } }
-        internal static float levelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -92,7 +88,7 @@ namespace UnityEngine
             deltaTime = dt * _timeScale;
             time += deltaTime;
         }
-        internal static void ResetClock() { time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f; frameCount = 0; _timeScale = 1f; }
+        internal static void ResetClock() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0f; frameCount = 0; _timeScale = 1f; }
     }
 
     /// <summary>Calls the MonoBehaviour messages (found by reflection, private ones too) and keeps the enabled/awake state of components.</summary>

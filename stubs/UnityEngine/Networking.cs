@@ -32,7 +32,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone { get { return _done; } }
         public bool isHttpError { get { return result == Result.ProtocolError; } }
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
@@ -53,15 +52,13 @@ namespace UnityEngine.Networking
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 {
                     downloadHandler.data = await File.ReadAllBytesAsync(new Uri(url).LocalPath);
-                    responseCode = 200;
                     result = Result.Success;
                     return;
                 }
                 using HttpResponseMessage response = await _client.GetAsync(url);
-                responseCode = (long)response.StatusCode;
                 downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
                 result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-                if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (Exception e)
             {

@@ -9,7 +9,7 @@ namespace UnityEngine
     public class Object
     {
         static int _nextId;
-        internal int instanceId = ++_nextId;
+        internal int instanceId = NewId();
         internal bool isDestroyed;
         internal string resourcePath;
         string _name;
@@ -20,6 +20,7 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else _name = value; }
         }
 
+        internal static int NewId() { return ++_nextId; }
         public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return instanceId; }
@@ -35,7 +36,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public static void Destroy(Object obj, float t = 0f) { if (obj != null) EngineLoop.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj != null) Lifecycle.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -45,30 +45,17 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = (T)Cloner.Clone(original, parent);
-            Transform t = clone is Component c ? c.transform : (clone as GameObject)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)Find(typeof(T), includeInactive).FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return Find(type, false).FirstOrDefault(); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return Find(typeof(T), false).Cast<T>().ToArray(); }
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return Find(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Find(type, false).ToArray(); }
+        public static T FindObjectOfType<T>() where T : Object { return Find(typeof(T)).Cast<T>().FirstOrDefault(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return Find(typeof(T)).Cast<T>().ToArray(); }
 
-        static IEnumerable<Object> Find(Type type, bool includeInactive)
+        /// <summary>Active objects and their components, then loaded ScriptableObjects.</summary>
+        static IEnumerable<Object> Find(Type type)
         {
             foreach (GameObject go in GameObject.live.ToArray())
             {
-                if (go.isDestroyed || !includeInactive && !go.activeInHierarchy) continue;
+                if (go.isDestroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (Component c in go.components.ToArray()) if (type.IsInstanceOfType(c) && !c.isDestroyed) yield return c;
             }
@@ -86,7 +73,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
 
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
 
@@ -104,7 +90,6 @@ namespace UnityEngine
 
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy { get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public UnityEngine.SceneManagement.Scene scene { get { return new UnityEngine.SceneManagement.Scene(transform.root.gameObject.dontDestroy ? "DontDestroyOnLoad" : UnityEngine.SceneManagement.SceneManager.activeName); } }
 
         public void SetActive(bool value)
         {
@@ -135,8 +120,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type type, bool includeInactive = false) { return InChildren(type, includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return InChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public T GetComponentInParent<T>() { return (T)(object)InParent(typeof(T)).FirstOrDefault(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return InParent(typeof(T)).Cast<T>().ToArray(); }
 
         internal IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
@@ -144,12 +127,6 @@ namespace UnityEngine
             foreach (Component c in components.ToArray()) if (type.IsInstanceOfType(c) && !c.isDestroyed) yield return c;
             foreach (Transform child in transform.children.ToArray())
                 foreach (Component c in child.gameObject.InChildren(type, includeInactive)) yield return c;
-        }
-
-        IEnumerable<Component> InParent(Type type)
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-                foreach (Component c in t.gameObject.components.ToArray()) if (type.IsInstanceOfType(c) && !c.isDestroyed) yield return c;
         }
 
         public static GameObject Find(string name)
@@ -163,7 +140,6 @@ namespace UnityEngine
             }
             return live.FirstOrDefault(g => !g.isDestroyed && g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return live.FirstOrDefault(g => !g.isDestroyed && g.tag == tag && g.activeInHierarchy); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return live.Where(g => !g.isDestroyed && g.tag == tag && g.activeInHierarchy).ToArray(); }
     }
@@ -186,8 +162,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component

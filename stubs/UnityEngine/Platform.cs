@@ -16,8 +16,6 @@ namespace UnityEngine
         ChineseSimplified, ChineseTraditional, Unknown
     }
 
-    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer }
-
     public static class Application
     {
         static string _root;
@@ -62,10 +60,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return false; } }
-        public static RuntimePlatform platform
-        {
-            get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
-        }
         public static string unityVersion { get { return "stand-in"; } }
         public static string version { get { return typeof(Application).Assembly.GetName().Version.ToString(); } }
         public static int targetFrameRate { get; set; } = -1;
@@ -96,16 +90,13 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Console.Out.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
@@ -150,7 +141,7 @@ namespace UnityEngine
         public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
     /// <summary>Size from env FD_SCREEN ("1080x1920" by default), resolutions from FD_RESOLUTIONS ("1280x720,1920x1080"); Configure sets them for tests.</summary>
     public static class Screen
@@ -158,7 +149,6 @@ namespace UnityEngine
         static int _width, _height;
         static Rect? _safeArea;
         static Resolution[] _resolutions;
-        static ScreenOrientation? _orientation;
 
         static void Init()
         {
@@ -178,14 +168,10 @@ namespace UnityEngine
 
         public static int width { get { Init(); return _width; } }
         public static int height { get { Init(); return _height; } }
-        public static float dpi { get { return 96f; } }
         public static bool fullScreen { get; set; }
         public static Rect safeArea { get { return _safeArea ?? new Rect(0f, 0f, width, height); } }
-        public static ScreenOrientation orientation
-        {
-            get { return _orientation ?? (height >= width ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft); }
-            set { _orientation = value; }
-        }
+        /// <summary>Portrait when the screen is at least as high as wide.</summary>
+        public static ScreenOrientation orientation { get { return height >= width ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions
         {
@@ -210,7 +196,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static string deviceModel { get { return Environment.MachineName; } }
     }
 
     public static class QualitySettings
@@ -223,22 +208,16 @@ namespace UnityEngine
     public static class Cursor
     {
         internal static Texture2D texture;
-        public static bool visible { get; set; } = true;
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, F = 102, G = 103 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
-    /// <summary>No input device: the host drives the game through components, so no key is ever held.</summary>
+    /// <summary>No input device: the host drives the game through components, so no key is ever held; the pointer stays where a host put it.</summary>
     public static class Input
     {
         public static Vector3 mousePosition { get; set; }
         public static bool GetKey(string name) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static int touchCount { get { return 0; } }
     }
 }

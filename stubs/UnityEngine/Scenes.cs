@@ -9,7 +9,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { this.name = name; }
         public string name { get; }
         public bool isLoaded { get { return name == SceneManager.activeName; } }
-        public bool IsValid() { return !string.IsNullOrEmpty(name); }
     }
 
     public static class SceneManager
@@ -40,7 +39,6 @@ namespace UnityEngine.SceneManagement
                 foreach (Transform root in Transform.roots.ToArray())
                     if (!root.gameObject.dontDestroy) Lifecycle.DestroyNow(root.gameObject);
                 activeName = sceneName;
-                Time.levelLoadTime = Time.time;
                 Lifecycle.Build(build);
             }
             finally { _loading = false; }

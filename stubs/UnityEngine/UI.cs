@@ -7,16 +7,11 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     [Serializable]
     public class RectOffset
     {
         public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
     }
 }
 
@@ -28,25 +23,15 @@ namespace UnityEngine.UI
         public bool raycastTarget = true;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] float m_FillAmount = 1f;
-        public Type type = Type.Simple;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public bool preserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         /// <summary>Shown instead of sprite when set.</summary>
@@ -54,24 +39,15 @@ namespace UnityEngine.UI
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture2D texture;
-    }
-
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
-        public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
         /// <summary>Interactable itself and not blocked by a non-interactable CanvasGroup above it.</summary>
@@ -82,7 +58,6 @@ namespace UnityEngine.UI
             {
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
                 if (group != null && group.enabled && !group.interactable) return false;
-                if (group != null && group.ignoreParentGroups) break;
             }
             return true;
         }
@@ -102,23 +77,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
-    {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
-        [SerializeField] bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        public bool isOn { get { return m_IsOn; } set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); } }
-        public void OnPointerClick(PointerEventData eventData) { if (isActiveAndEnabled && IsInteractable()) isOn = !isOn; }
-    }
-
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
         public float minValue, maxValue = 1f;
-        public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
@@ -126,7 +90,6 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
@@ -140,7 +103,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
-        public float size = 0.2f;
         public Direction direction = Direction.LeftToRight;
         public ScrollEvent onValueChanged = new ScrollEvent();
         public float value
@@ -151,49 +113,34 @@ namespace UnityEngine.UI
         public void SetDirection(Direction direction, bool includeRectLayouts) { this.direction = direction; }
     }
 
-    /// <summary>Scroll positions, kept in step with the scrollbars (0 = bottom/left, 1 = top/right).</summary>
+    /// <summary>The vertical scroll position (0 = bottom, 1 = top), kept in step with its scrollbar.</summary>
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
-        public bool horizontal = true, vertical = true;
-        public Scrollbar horizontalScrollbar, verticalScrollbar;
-        [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
+        public Scrollbar verticalScrollbar;
+        [SerializeField] float m_VerticalNormalizedPosition = 1f;
 
         public float verticalNormalizedPosition
         {
-            get { return m_NormalizedPosition.y; }
-            set { m_NormalizedPosition.y = Mathf.Clamp01(value); if (verticalScrollbar != null) verticalScrollbar.value = ScrollbarValue(verticalScrollbar, m_NormalizedPosition.y); }
-        }
-        public float horizontalNormalizedPosition
-        {
-            get { return m_NormalizedPosition.x; }
-            set { m_NormalizedPosition.x = Mathf.Clamp01(value); if (horizontalScrollbar != null) horizontalScrollbar.value = ScrollbarValue(horizontalScrollbar, m_NormalizedPosition.x); }
-        }
-        static float ScrollbarValue(Scrollbar bar, float position)
-        {
-            return bar.direction == Scrollbar.Direction.TopToBottom || bar.direction == Scrollbar.Direction.RightToLeft ? 1f - position : position;
+            get { return m_VerticalNormalizedPosition; }
+            set
+            {
+                m_VerticalNormalizedPosition = Mathf.Clamp01(value);
+                if (verticalScrollbar != null)
+                    verticalScrollbar.value = verticalScrollbar.direction == Scrollbar.Direction.TopToBottom ? 1f - m_VerticalNormalizedPosition : m_VerticalNormalizedPosition;
+            }
         }
     }
 
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
-        public float minWidth = -1f, minHeight = -1f, preferredWidth = -1f, preferredHeight = -1f, flexibleWidth = -1f, flexibleHeight = -1f;
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] RectOffset m_Padding = new RectOffset();
-        public TextAnchor childAlignment;
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-        public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class VerticalLayoutGroup : LayoutGroup { }
 }

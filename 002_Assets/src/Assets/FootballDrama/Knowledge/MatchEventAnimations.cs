@@ -1,4 +1,5 @@
 using DG.DeExtensions;
+using DG.DeAudio;
 using DG.Tweening;
 using OL;
 using System;
