@@ -129,7 +129,7 @@ namespace FootballDrama.Example
 
         /// <summary>
         /// The asset fields of a component, as the scene file links them: an NPC from "NPC/&lt;field&gt;", another ScriptableObject from
-        /// "Config/&lt;its type&gt;", a TextAsset from "Data/&lt;field without File&gt;", art from "Images/&lt;field&gt;" and clips from "Audio/&lt;field&gt;".
+        /// "Config/&lt;its type&gt;", a TextAsset from "Data/&lt;field without File&gt;" ("Data/Cards" for CardFile), art from "Images/&lt;field&gt;" and clips from "Audio/&lt;field&gt;".
         /// </summary>
         static void Wire(Component component)
         {
@@ -142,7 +142,7 @@ namespace FootballDrama.Example
                 }
                 string path = typeof(NPC).IsAssignableFrom(type) ? "NPC/" + field.Name
                     : typeof(ScriptableObject).IsAssignableFrom(type) ? "Config/" + type.Name
-                    : type == typeof(TextAsset) ? "Data/" + field.Name.Replace("File", "")
+                    : type == typeof(TextAsset) ? "Data/" + (field.Name == "CardFile" ? "Cards" : field.Name.Replace("File", ""))
                     : type == typeof(Sprite) || type == typeof(Texture2D) ? "Images/" + field.Name
                     : type == typeof(AudioClip) ? "Audio/" + field.Name
                     : null;

@@ -79,6 +79,28 @@ namespace UnityEngine
             return result;
         }
 
+        /// <summary>As Unity's deserializer leaves a scene object or asset: no null string, array, list or [Serializable] class field
+        /// (an empty one, or a new instance filled the same way), down to a depth of 10.</summary>
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            if (depth > 10) return;
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                object value = f.GetValue(target);
+                if (value == null && !typeof(Object).IsAssignableFrom(t))
+                    f.SetValue(target, value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : New(t));
+                if (value is string || value is Object || value == null || t.IsPrimitive || t.IsEnum) continue;
+                if (value is IList items)
+                {
+                    foreach (object item in items) if (item != null && !(item is Object) && !item.GetType().IsValueType) FillDefaults(item, depth + 1);
+                    continue;
+                }
+                FillDefaults(value, depth + 1);
+                if (t.IsValueType) f.SetValue(target, value);
+            }
+        }
+
         /// <summary>As a scene or prefab file would have them: each empty single reference to a GameObject or component gets a new child object named as the field.</summary>
         internal static List<Component> FillReferences(Component owner)
         {
@@ -117,6 +139,7 @@ namespace UnityEngine
                 root.name = source.name + "(Clone)";
                 if (parent != null) root.transform.Link(parent);
                 if (parent != null && worldPositionStays) { root.transform.position = source.transform.position; root.transform.rotation = source.transform.rotation; }
+                foreach (Component added in created) SerializedFields.FillDefaults(added);
                 foreach (Component added in created) Lifecycle.Added(added);
                 return map[original];
             }

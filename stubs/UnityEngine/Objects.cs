@@ -110,6 +110,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);
+            SerializedFields.FillDefaults(c);
             Lifecycle.Added(c);
             return c;
         }
@@ -205,6 +206,7 @@ namespace UnityEngine
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
             live.Add(so);
+            SerializedFields.FillDefaults(so);
             if (!callMessages) return so;
             Lifecycle.Call(so, "Awake");
             Lifecycle.Call(so, "OnEnable");

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -20,14 +21,17 @@ namespace UnityEngine
     {
         static string _root;
 
-        /// <summary>The folder holding FootballDrama.sln: env FD_ROOT, else found walking up from the current directory, then from the program's directory.</summary>
+        /// <summary>The folder holding FootballDrama.sln: env FD_ROOT, else found walking up from the current directory, then from the program's
+        /// directory, then from the repository this stand-in was built in.</summary>
         internal static string RootPath
         {
             get
             {
                 string env = Environment.GetEnvironmentVariable("FD_ROOT");
                 if (!string.IsNullOrEmpty(env)) return Path.GetFullPath(env);
-                return _root ??= FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory) ?? Directory.GetCurrentDirectory();
+                if (_root != null) return _root;
+                string built = typeof(Application).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "BuiltInRepository")?.Value;
+                return _root = FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory) ?? FindRoot(built ?? "/") ?? Directory.GetCurrentDirectory();
             }
         }
         static string FindRoot(string dir)

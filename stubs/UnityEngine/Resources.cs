@@ -133,6 +133,7 @@ namespace UnityEngine
             asset.resourcePath = path;
             _loaded[path + "|asset"] = asset;
             JsonUtility.FromJsonOverwrite(json, asset);
+            SerializedFields.FillDefaults(asset);
             Lifecycle.Call(asset, "Awake");
             Lifecycle.Call(asset, "OnEnable");
             return asset;

@@ -128,6 +128,7 @@ namespace FootballDrama
                 Legio.Setup();
                 Press.Setup();
                 Ted.Setup();
+                News.Setup();
                 OtherCoach.Setup();
                 Pasolini.Setup();
                 GlobalStateSetup_3.SetupCompleted(false);
@@ -321,10 +322,11 @@ namespace FootballDrama
             MatchEventType.MatchEvents = new List<MatchEventType>();
             if (FVManager.I().DownloadData())
             {
+                int loaded = 0;
                 Action<string, bool> callback = (csv, isMeta) =>
                 {
                     MatchEventType.SetupCommentary(csv, isMeta);
-                    EventsAndMetaSetup_6.SetupCompleted(false);
+                    if (++loaded == 2) EventsAndMetaSetup_6.SetupCompleted(false);
                 };
                 StartCoroutine(DownloadCSVCoroutine("YOUR_SPREADSHEET_DOC_ID", callback, false, saveAsset: true, assetName: "Data/Commentary", sheetId: 12145372.ToString()));
                 StartCoroutine(DownloadCSVCoroutine("YOUR_SPREADSHEET_DOC_ID", callback, true, saveAsset: true, assetName: "Data/MetaCommentary", sheetId: 234640934.ToString()));

@@ -50,7 +50,7 @@ namespace FootballDrama
                     Destroy(child.gameObject);
                 }
 
-                aFilePaths = Directory.GetFiles("Assets/Resources/Emulator/DirectorConfigs/");
+                aFilePaths = Directory.GetFiles(Application.dataPath + "/Resources/Emulator/DirectorConfigs/");
 
                 foreach (ActionConfigAsset config in AllConfigs) {
                     prefabBtn = Instantiate(ConfigButtonPrefab, ConfigButtonPanel) as UnityEngine.UI.Button;

@@ -26,6 +26,8 @@ namespace FootballDrama
 			cG.OppPower = RS.Opposition.MatchStatePersistent.TotalScore();
 			cG.CalcWoods = RS.CalcLocalMatchState.NumberOfWoods;
 			cG.OppWoods = RS.OppLocalMatchState.NumberOfWoods;
+			cG.SuccessfullCards = RS.CurrentMatch.NumberOfCalcCardsPlayedSuccess;
+			cG.FailedCards = RS.CurrentMatch.NumberOfCalcCardsPlayedFailure;
 			ClassifiedMatches.Add(cG);
 		}
 
@@ -186,11 +188,11 @@ namespace FootballDrama
 			FVI.LatestCompletedCalcMatch = RS.CurrentMatch;
 				
 			Match.ResultType result = RS.CurrentMatch.CalcResult();
-			if (result == Match.ResultType.DRAW)
+			if (result == Match.ResultType.DRAW && TheMatch.I.SecondHalfState.IsEnded())
 			{
 				FVI.Rocco.WalletFromNotLosses += 1;
 			}
-			else if (result == Match.ResultType.VICTORY)
+			else if (result == Match.ResultType.VICTORY && TheMatch.I.SecondHalfState.IsEnded())
 			{
 				FVI.Rocco.WalletFromNotLosses += 3;
 			}

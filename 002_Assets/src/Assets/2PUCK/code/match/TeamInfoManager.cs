@@ -99,7 +99,7 @@ namespace FootballDrama {
 
             var info = "";
             info += hiColor + OL.I18n.T("MATCH_POWER_EXT") + spanColor + fakeTab + matchPower + "\n";
-            var ballPoss = S.ComputePossession(isHome == S.IsCalcHome);
+            var ballPoss = S.ComputePossession(isHome);
             if (!float.IsNaN(ballPoss)) {
                 info += hiColor + OL.I18n.T("MATCH_POSSESSION_EXT") + spanColor + fakeTab + (int)ballPoss + "%" + "\n";
             }

@@ -242,7 +242,7 @@ namespace FootballDrama
 				{
 					FVManager.I().PlayedMatches[week, match] = previousCalcMatch;
 				}
-				else
+				else if (FVManager.I().PlayedMatches[week, match] == null)
 				{
 					Match m = new Match();
 					m.HomeID = pair[0];

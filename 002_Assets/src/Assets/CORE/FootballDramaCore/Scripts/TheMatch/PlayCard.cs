@@ -271,6 +271,7 @@ namespace FootballDrama
 			FVManager.I().Rocco.PlayedCard(selected);
 
 			TheMatchRunningState RS = TheMatch.I.RS;
+			RS.CardsPlayedInThisSession.Add(selected);
 
 			TriggerableCoachMove move = new TriggerableCoachMove();
 			move.GaveOrderAtMinute = RS.PlayMinute();

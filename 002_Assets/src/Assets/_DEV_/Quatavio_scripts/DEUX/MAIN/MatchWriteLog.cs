@@ -159,6 +159,7 @@ namespace FootballDrama
                         else
                         {
                             CloseMatchLogWriting(me, callback);
+                            callbackOnTypeEnded?.Invoke();
                         }
                     },
                     CallbackOnTypeEnded = () =>
