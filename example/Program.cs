@@ -16,7 +16,7 @@ namespace FootballDrama.Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts | scene <name> | quit";
+        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts [path prefix] | scene <name> | quit";
 
         public static void Main()
         {
@@ -65,7 +65,7 @@ namespace FootballDrama.Example
                     EngineLoop.Advance(float.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 case "texts":
-                    PrintTexts();
+                    PrintTexts(words.Length > 1 ? words[1] : "");
                     break;
                 case "scene":
                     SceneManager.LoadScene(words[1]);
@@ -112,16 +112,17 @@ namespace FootballDrama.Example
             return false;
         }
 
-        /// <summary>The active text components (UI Text and TextMesh Pro) that show something, with their object paths</summary>
-        static void PrintTexts()
+        /// <summary>The active text components (UI Text and TextMesh Pro) that show something, with their object paths (those starting with the prefix)</summary>
+        static void PrintTexts(string prefix)
         {
             IEnumerable<(Component, string)> texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Select(t => ((Component)t, t.text))
                 .Concat(UnityEngine.Object.FindObjectsOfType<Text>().Select(t => ((Component)t, t.text)));
             foreach ((Component component, string text) in texts)
             {
-                if (((Behaviour)component).enabled && !string.IsNullOrWhiteSpace(text))
+                string path = PathOf(component.transform);
+                if (((Behaviour)component).enabled && !string.IsNullOrWhiteSpace(text) && path.StartsWith(prefix))
                 {
-                    Console.WriteLine(PathOf(component.transform) + ": " + text.Replace("\n", "\\n"));
+                    Console.WriteLine(path + ": " + text.Replace("\n", "\\n"));
                 }
             }
         }

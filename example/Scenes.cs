@@ -4,9 +4,12 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using DG.DeAudio;
+using OL;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace FootballDrama.Example
 {
@@ -14,9 +17,11 @@ namespace FootballDrama.Example
     /// The scenes of the build, as their scene files would have them: per scene, its objects, the components each holds
     /// and the values set on them. Assets come from Resources by the field's type (see Wire).
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
-        /// <summary>An object of a scene: its name, its components, and "Field=value" settings of those components</summary>
+        /// <summary>An object of a scene: its name ("Parent/Child" for a child), its components, and settings: "Field=value" of those components,
+        /// "Field=@Object" (a component of the field's type on another object of the table, "@A,@B" for a list), "Field=prefab:Path"
+        /// (a Resources prefab), "tag=Tag", "inactive"</summary>
         public class Thing
         {
             public string Name;
@@ -55,6 +60,19 @@ namespace FootballDrama.Example
             O("DialogueManager", T(typeof(DialogueManager), typeof(DialogueAudioManager))),
             O("DialogueUIManager", T(typeof(DialogueUIManager))),
             O("DialogueUIElements", T(typeof(DialogueUIElements))),
+            O("DialogueUIElements/FirstActorImage", T(typeof(Image), typeof(Animator))),
+            O("DialogueUIElements/FirstActorImage/Blinker", T(typeof(Image)), "tag=" + TT.FirstImage),
+            O("DialogueUIElements/FirstActorImage/Smoke", T(typeof(Image)), "tag=" + TT.SecondImage),
+            O("DialogueUIElements/SecondActorImage", T(typeof(Image), typeof(Animator))),
+            O("DialogueUIElements/ClickCollector", T(typeof(Image), typeof(EventTrigger))),
+            O("DialogueUIElements/PopupImageContainer", T(typeof(CanvasGroup), typeof(Animator))),
+            O("DialogueUIElements/ChoicesContainer", T(typeof(CanvasGroup))),
+            O("DialogueUIElements/ChoicesContainer/ChoiceNode (1)", T(typeof(Button))),
+            O("DialogueUIElements/ChoicesContainer/ChoiceNode (1)/Text", T(typeof(TextMeshProUGUI))),
+            O("DialogueUIElements/ChoicesContainer/ChoiceNode (2)", T(typeof(Button))),
+            O("DialogueUIElements/ChoicesContainer/ChoiceNode (2)/Text", T(typeof(TextMeshProUGUI))),
+            O("DialogueUIElements/ChoicesContainer/ChoiceNode (3)", T(typeof(Button))),
+            O("DialogueUIElements/ChoicesContainer/ChoiceNode (3)/Text", T(typeof(TextMeshProUGUI))),
             O("SpecialLayoutManager", T(typeof(SpecialLayoutManager))),
             O("WonCardManager", T(typeof(WonCardManager))),
             O("InventoryUIManager", T(typeof(InventoryUIManager))),
@@ -68,25 +86,25 @@ namespace FootballDrama.Example
             ["Intro"] = Common("NO_GAME").Concat(new[]
             {
                 O("IntroManager", T(typeof(IntroManager))),
+                O("IntroManager/NewGameButton", T(typeof(Button))),
+                O("IntroManager/NewGameButton/NewGameText", T(typeof(TextMeshProUGUI))),
+                O("IntroManager/ContinueButton", T(typeof(Button))),
+                O("IntroManager/ContinueButton/ContinueText", T(typeof(TextMeshProUGUI))),
                 O("StoryStateManager", T(typeof(StoryStateManager))),
                 O("StoryTestManager", T(typeof(StoryTestManager))),
+                O("StoryTestManager/DebugPanel", T()),
+                O("StoryTestManager/DebugPanel/ButtonsRowRoot", T()),
+                O("StoryTestManager/ButtonsRowPrefab", T(), "inactive"),
+                O("StoryTestManager/ButtonsPrefab", T(typeof(Button)), "inactive"),
+                O("StoryTestManager/ButtonsPrefab/Text", T(typeof(TextMeshProUGUI))),
             }).ToArray(),
             ["Dialogues"] = DialogueScene,
             ["Theme"] = DialogueScene,
             ["MatchReport"] = Common("FROM_CURRENT_MATCH").Concat(new[]
             {
-                O("TheMatch", T(typeof(TheMatch), typeof(MatchStatsManager), typeof(TrainingManager), typeof(SingleMatchIntro))),
-                O("MatchUIManager", T(typeof(MatchUIManager), typeof(MatchUIButtonsManager), typeof(TeamInfoManager), typeof(TutorialController))),
                 O("PitchManager", T(typeof(PitchManager), typeof(BallAnimationManager), typeof(WeatherManager))),
                 O("EmulatorManager", T(typeof(EmulatorManagerForWorld), typeof(VirtualGrid))),
-                O("MatchActionDetailManager", T(typeof(MatchActionDetailManager))),
-                O("PlayCard", T(typeof(PlayCard), typeof(PlayCardEffect), typeof(MatchDeckBuilder), typeof(CardHintManager))),
-                O("MatchMessageWriter", T(typeof(MatchMessageWriter), typeof(VoidTapCollector), typeof(WhackCommentators))),
-                O("KarmaKaosWalkManager", T(typeof(KarmaKaosWalkManager))),
-                O("WonCardManager", T(typeof(WonCardManager))),
-                O("CardImageZoomer", T(typeof(CardImageZoomer))),
-                O("MatchSceneTester", T(typeof(MatchSceneTester))),
-            }).ToArray(),
+            }).Concat(MatchParts()).ToArray(),
             ["PostMatch"] = Common("FROM_LATEST_MATCH").Concat(new[]
             {
                 O("PostMatchSceneManager", T(typeof(PostMatchSceneManager), typeof(ResultsAndStandingManager), typeof(PressConferenceManager))),
@@ -112,17 +130,67 @@ namespace FootballDrama.Example
 
         static void Build(Thing[] things)
         {
+            Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
+            List<Action> references = new List<Action>();
             foreach (Thing thing in things)
             {
-                GameObject gameObject = new GameObject(thing.Name);
+                int slash = thing.Name.LastIndexOf('/');
+                GameObject gameObject = made[thing.Name] = new GameObject(thing.Name.Substring(slash + 1));
                 List<Component> components = thing.Components.Select(gameObject.AddComponent).ToList();
                 components.ForEach(Wire);
+                if (slash > 0)
+                {
+                    Link(made[thing.Name.Substring(0, slash)], gameObject);
+                }
                 foreach (string setting in thing.Settings)
                 {
                     string[] nameAndValue = setting.Split('=', 2);
-                    Component owner = components.First(c => Field(c.GetType(), nameAndValue[0]) != null);
-                    FieldInfo field = Field(owner.GetType(), nameAndValue[0]);
-                    field.SetValue(owner, Convert(nameAndValue[1], field.FieldType));
+                    if (setting == "inactive")
+                    {
+                        gameObject.SetActive(false);
+                    }
+                    else if (nameAndValue[0] == "tag")
+                    {
+                        gameObject.tag = nameAndValue[1];
+                    }
+                    else if (!Refer(made, references, components, nameAndValue))
+                    {
+                        Component owner = components.First(c => Field(c.GetType(), nameAndValue[0]) != null);
+                        FieldInfo field = Field(owner.GetType(), nameAndValue[0]);
+                        field.SetValue(owner, Convert(nameAndValue[1], field.FieldType));
+                    }
+                }
+            }
+            references.ForEach(set => set());
+        }
+
+        /// <summary>A child object given in the table ("Parent/Child", or "Parent/Child (2)" for the next item of an array) goes in the field
+        /// named as it on the parent or the nearest ancestor having one</summary>
+        static void Link(GameObject parent, GameObject child)
+        {
+            child.transform.SetParent(parent.transform, false);
+            string name = child.name.Split(" (")[0];
+            for (Transform ancestor = parent.transform; ancestor != null; ancestor = ancestor.parent)
+            {
+                foreach (Component owner in ancestor.GetComponents<Component>())
+                {
+                    FieldInfo field = Field(owner.GetType(), name);
+                    if (field == null)
+                    {
+                        continue;
+                    }
+                    Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+                    object value = type == typeof(GameObject) ? child : child.GetComponent(type);
+                    if (field.FieldType.IsArray)
+                    {
+                        Array items = (Array)field.GetValue(owner) ?? Array.CreateInstance(type, 0);
+                        Array more = Array.CreateInstance(type, items.Length + 1);
+                        items.CopyTo(more, 0);
+                        more.SetValue(value, items.Length);
+                        value = more;
+                    }
+                    field.SetValue(owner, value);
+                    return;
                 }
             }
         }
@@ -178,6 +246,11 @@ namespace FootballDrama.Example
             if (type == typeof(string))
             {
                 return text;
+            }
+            if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
+            {
+                GameObject named = GameObject.Find(text);
+                return type == typeof(GameObject) ? named : named?.GetComponent(type);
             }
             if (type.IsEnum)
             {

@@ -4,8 +4,8 @@ using UnityEngine;
 namespace OL
 {
     /// <summary>Values by key, and the saved game: a snapshot of the game manager (SimpleGameManager.InjectedReferrableInstance)
-    /// taken by StateSnapshot, kept as JSON under the key "[prefix]_State", the prefix being the manager's class name
-    /// without "Manager" (FVManager: "FV_State")</summary>
+    /// taken by StateSnapshot, kept as JSON under the key "[prefix]_StepName", the prefix being the manager's class name
+    /// without "Manager" (FVManager: "FV_StepName", the key the game deletes to drop the saved game)</summary>
     public class LocalAndCloudSaveLoad
     {
         static LocalAndCloudSaveLoad instance;
@@ -74,7 +74,7 @@ namespace OL
                 {
                     prefix = prefix.Substring(0, prefix.Length - "Manager".Length);
                 }
-                return prefix + "_State";
+                return prefix + "_StepName";
             }
         }
 

@@ -13,6 +13,8 @@ namespace OL
     /// <summary>What is saved: the game manager's fields declared by the game's own classes (public or [SerializeField], not
     /// [NonSerialized]; static ones too), and all that they hold: numbers, strings, enums, lists, arrays (2D too), sets,
     /// dictionaries and objects by their fields (an object held twice is saved once and comes back shared).
+    /// Besides, the static fields of the game's own plain classes (those of the manager's assembly that are no engine objects,
+    /// e.g. the clubs and their karma and chaos), saved the same way under their class's name.
     /// A ScriptableObject held (e.g. an NPC asset) is saved once, by type and name, and restored in place into the asset of
     /// that name the manager holds; other engine objects (components, sprites, texts, prefabs) are not saved and stay as they are.</summary>
     static class StateSnapshot
@@ -22,7 +24,12 @@ namespace OL
             Writer writer = new Writer();
             JsonObject root = new JsonObject();
             writer.WriteFields(manager, ManagerFields(manager.GetType()), root);
-            return new JsonObject { ["Root"] = root, ["Assets"] = writer.Assets }.ToJsonString();
+            JsonObject statics = new JsonObject();
+            foreach (KeyValuePair<Type, List<FieldInfo>> type in GameStatics(manager.GetType()))
+            {
+                writer.WriteFields(null, type.Value, (JsonObject)(statics[type.Key.FullName] = new JsonObject()));
+            }
+            return new JsonObject { ["Root"] = root, ["Statics"] = statics, ["Assets"] = writer.Assets }.ToJsonString();
         }
 
         public static void Restore(SimpleGameManager manager, string json)
@@ -32,6 +39,32 @@ namespace OL
             JsonObject saved = JsonNode.Parse(json).AsObject();
             Reader reader = new Reader(saved["Assets"].AsObject(), live.AssetObjects);
             reader.ReadFields(manager, saved["Root"].AsObject(), ManagerFields(manager.GetType()));
+            foreach (KeyValuePair<Type, List<FieldInfo>> type in GameStatics(manager.GetType()))
+            {
+                if (saved["Statics"]?[type.Key.FullName] is JsonObject fields)
+                {
+                    reader.ReadFields(null, fields, type.Value);
+                }
+            }
+        }
+
+        /// <summary>The saved static fields of each plain class in the manager's assembly that has some</summary>
+        static Dictionary<Type, List<FieldInfo>> GameStatics(Type managerType)
+        {
+            Dictionary<Type, List<FieldInfo>> statics = new Dictionary<Type, List<FieldInfo>>();
+            foreach (Type type in managerType.Assembly.GetTypes())
+            {
+                List<FieldInfo> fields = new List<FieldInfo>();
+                if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.ContainsGenericParameters)
+                {
+                    AddSavedFields(fields, type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+                }
+                if (fields.Count > 0)
+                {
+                    statics[type] = fields;
+                }
+            }
+            return statics;
         }
 
         static List<FieldInfo> ManagerFields(Type type)

@@ -217,11 +217,21 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Escape = 27 }
 
-    /// <summary>No input device: the host drives the game through components, so no key is ever held; the pointer stays where a host put it.</summary>
+    /// <summary>No input device: the host holds keys (Hold) or presses one for the next frame (Press); the pointer stays where a host put it.</summary>
     public static class Input
     {
+        static readonly HashSet<string> _held = new HashSet<string>();
+        static readonly Dictionary<KeyCode, int> _pressedForFrame = new Dictionary<KeyCode, int>();
+
+        static Input() { EngineLoop.Resetting += () => { _held.Clear(); _pressedForFrame.Clear(); }; }
+
         public static Vector3 mousePosition { get; set; }
-        public static bool GetKey(string name) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKey(string name) { return _held.Contains(name); }
+        public static bool GetKeyDown(KeyCode key) { return _pressedForFrame.TryGetValue(key, out int frame) && frame == Time.frameCount; }
+
+        /// <summary>Host entry: the key (by its name, e.g. "f") is held down until released.</summary>
+        public static void Hold(string name, bool held) { if (held) _held.Add(name); else _held.Remove(name); }
+        /// <summary>Host entry: GetKeyDown(key) answers true during the next frame.</summary>
+        public static void Press(KeyCode key) { _pressedForFrame[key] = Time.frameCount + 1; }
     }
 }

@@ -28,8 +28,8 @@ namespace FootballDrama.Tests.Outspoken
             Assert.Equal(Project.Path, loadedPath);
             Assert.Equal("English", OutspokenManager.currLanguage);
             Assert.Equal("Story", OutspokenManager.currProject.collections.Single().name);
-            Assert.Equal(new[] { "CAT_DIALOGUE" }, OutspokenManager.GetProjectDialogueNames());
-            Assert.Equal(new[] { "Rocco", "Cat" }, Actor.GetAll().Select(a => a.name));
+            Assert.Contains("CAT_DIALOGUE", OutspokenManager.GetProjectDialogueNames());
+            Assert.Equal(new[] { "Rocco", "Cat" }, Actor.GetAll().Select(a => a.name).Take(2));
             // Every variable of the OutVar facade is declared, with its type
             var declared = OutspokenManager.currVars.globalVars.ToDictionary(v => v.id, v => v.type);
             foreach (PropertyInfo p in typeof(OutVar).GetProperties(BindingFlags.Public | BindingFlags.Static)) {

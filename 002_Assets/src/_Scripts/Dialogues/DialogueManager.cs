@@ -165,6 +165,7 @@ namespace FootballDrama
 				OutspokenManager.UnloadDialogue(dialogue.guid);
 			}
 			DialogueUIManager.I.EndDialogue();
+			DialogueEnded();
 		}
 
 		//	≡≡≡ DEBUG ≡≡≡

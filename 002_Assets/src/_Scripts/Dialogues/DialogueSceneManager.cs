@@ -35,6 +35,7 @@ namespace FootballDrama
 			StoryStateManager.I.Root.alpha = 1;
 			StoryStateManager.I.Container.gameObject.SetActive(false);
 			StoryStateManager.I.Root.gameObject.SetActive(true);
+			DialogueManager.I.DialogueEnded += OnDialogueEnd;
 		}
 
 		void Update()
@@ -101,7 +102,7 @@ namespace FootballDrama
 			
 		}
 		
-		private void OnDeactivate()
+		private void OnDisable()
 		{
 			DialogueManager.I.DialogueEnded -= OnDialogueEnd;
 		}
