@@ -12,7 +12,8 @@ using UnityEngine.UI;
 namespace FootballDrama.Example
 {
     /// <summary>
-    /// Unity's part: loads the first scene of the build, "Intro", and runs the player loop as the commands read from standard input say.
+    /// Unity's part: loads the first scene of the build, "Intro", and runs the player loop as the commands read from standard input say,
+    /// until "quit", the end of the input or the game quitting.
     /// </summary>
     public static class Program
     {
@@ -23,8 +24,10 @@ namespace FootballDrama.Example
             Scenes.Register();
             SceneManager.LoadScene("Intro");
             Console.WriteLine(Help);
+            bool quitting = false;
+            Application.quitting += () => quitting = true;
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (!quitting && (line = Console.ReadLine()) != null)
             {
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#"))
@@ -44,6 +47,10 @@ namespace FootballDrama.Example
                 {
                     Console.WriteLine((e is TargetInvocationException ? e.InnerException : e).ToString());
                 }
+            }
+            if (!quitting)
+            {
+                Application.Quit();
             }
         }
 
@@ -112,7 +119,7 @@ namespace FootballDrama.Example
             return false;
         }
 
-        /// <summary>The active text components (UI Text and TextMesh Pro) that show something, with their object paths (those starting with the prefix)</summary>
+        /// <summary>The active text components (UI Text and TextMesh Pro) that show something, not faded out, with their object paths (those starting with the prefix)</summary>
         static void PrintTexts(string prefix)
         {
             IEnumerable<(Component, string)> texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Select(t => ((Component)t, t.text))
@@ -120,11 +127,25 @@ namespace FootballDrama.Example
             foreach ((Component component, string text) in texts)
             {
                 string path = PathOf(component.transform);
-                if (((Behaviour)component).enabled && !string.IsNullOrWhiteSpace(text) && path.StartsWith(prefix))
+                if (((Behaviour)component).enabled && !string.IsNullOrWhiteSpace(text) && path.StartsWith(prefix) && Shown((Graphic)component))
                 {
                     Console.WriteLine(path + ": " + text.Replace("\n", "\\n"));
                 }
             }
+        }
+
+        /// <summary>Not faded out: neither the text nor a canvas group holding it is transparent</summary>
+        static bool Shown(Graphic text)
+        {
+            for (Transform holder = text.transform; holder != null; holder = holder.parent)
+            {
+                CanvasGroup group = holder.GetComponent<CanvasGroup>();
+                if (group != null && group.alpha <= 0f)
+                {
+                    return false;
+                }
+            }
+            return text.color.a > 0f;
         }
 
         static string PathOf(Transform transform)

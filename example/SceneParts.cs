@@ -56,8 +56,8 @@ namespace FootballDrama.Example
             return path == known ? made[known] : made[known].transform.Find(path.Substring(known.Length + 1)).gameObject;
         }
 
-        /// <summary>The object, or its component of that type; a [Serializable] item is made from the object, each field holding the
-        /// components of its type found on the object and below it</summary>
+        /// <summary>The object, or its component of that type; a [Serializable] item is made from the object: a component field takes the
+        /// one on its child named as the field, else the first found on the object or below it, a list all those, a value the object's name</summary>
         static object Part(GameObject gameObject, Type type)
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -68,7 +68,13 @@ namespace FootballDrama.Example
             foreach (FieldInfo field in type.GetFields())
             {
                 Type element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.IsGenericType ? field.FieldType.GetGenericArguments()[0] : null;
-                object[] found = gameObject.GetComponentsInChildren<Component>(true).Where(c => (element ?? field.FieldType).IsInstanceOfType(c)).ToArray();
+                if (element == null && !typeof(Component).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(item, Convert(gameObject.name.Split(" (")[0], field.FieldType));
+                    continue;
+                }
+                Transform named = gameObject.transform.Find(field.Name);
+                object[] found = (named ?? gameObject.transform).GetComponentsInChildren<Component>(true).Where(c => (element ?? field.FieldType).IsInstanceOfType(c)).ToArray();
                 field.SetValue(item, element == null ? found.FirstOrDefault() : Items(field.FieldType, element, found));
             }
             return item;
@@ -104,10 +110,10 @@ namespace FootballDrama.Example
             }
         }
 
-        /// <summary>"@Path 1,@Path 2,..." for the objects Many made</summary>
-        static string All(string path, int count)
+        /// <summary>"@Path 1,@Path 2,..." for the objects Many made (or "@Path 1/Child,..." for a child of each)</summary>
+        static string All(string path, int count, string child = "")
         {
-            return string.Join(",", Enumerable.Range(1, count).Select(i => "@" + path + " " + i));
+            return string.Join(",", Enumerable.Range(1, count).Select(i => "@" + path + " " + i + child));
         }
     }
 }

@@ -39,13 +39,12 @@ namespace FootballDrama.Example
             return components;
         }
 
-        /// <summary>What every scene holds: the game manager (it stays from the first scene on, later copies remove themselves), audio, input and the scene's settings</summary>
+        /// <summary>What every scene holds: the game manager (it stays from the first scene on, later copies remove themselves), input, the scene's settings and menus</summary>
         static Thing[] Common(string sidePanels)
         {
             return new[]
             {
                 O("FVManager", T(typeof(FVManager), typeof(FVTimeManager), typeof(AchievementManager), typeof(PlatformHapticManager)), "NoDownloadData=true"),
-                O("DeAudioManager", T(typeof(DeAudioManager))),
                 O("EventSystem", T(typeof(EventSystem))),
                 O("Scene", T(typeof(FVSceneManager), typeof(EasyResizer))),
                 O("Canvas", T(typeof(Canvas), typeof(SafeAreaHelper))),
@@ -85,6 +84,7 @@ namespace FootballDrama.Example
         {
             ["Intro"] = Common("NO_GAME").Concat(new[]
             {
+                O("DeAudioManager", T(typeof(DeAudioManager))),
                 O("IntroManager", T(typeof(IntroManager))),
                 O("IntroManager/NewGameButton", T(typeof(Button))),
                 O("IntroManager/NewGameButton/NewGameText", T(typeof(TextMeshProUGUI))),

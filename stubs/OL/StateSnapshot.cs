@@ -58,6 +58,7 @@ namespace OL
                 if (!typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.ContainsGenericParameters)
                 {
                     AddSavedFields(fields, type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+                    fields.RemoveAll(field => !IsSaved(field.FieldType));
                 }
                 if (fields.Count > 0)
                 {

@@ -30,16 +30,22 @@ namespace UnityEngine
                 try { AfterUpdate?.Invoke(); }
                 catch (Exception e) { Debug.LogException(e); }
                 foreach (Component c in Lifecycle.Behaviours()) if (c.on && c.started) Lifecycle.Call(c, "LateUpdate");
-                for (int i = 0; i < _pendingDestroy.Count; i++)
-                {
-                    if (_pendingDestroy[i].time > Time.time) continue;
-                    Object target = _pendingDestroy[i].target;
-                    _pendingDestroy.RemoveAt(i--);
-                    Lifecycle.DestroyNow(target);
-                }
+                DestroyDue();
             }
             finally { inFrame = false; }
             SceneManagement.SceneManager.LoadPending();
+        }
+
+        /// <summary>Destroys the objects whose Destroy time has come (at the end of a frame, and before a scene loads outside a frame).</summary>
+        internal static void DestroyDue()
+        {
+            for (int i = 0; i < _pendingDestroy.Count; i++)
+            {
+                if (_pendingDestroy[i].time > Time.time) continue;
+                Object target = _pendingDestroy[i].target;
+                _pendingDestroy.RemoveAt(i--);
+                Lifecycle.DestroyNow(target);
+            }
         }
 
         /// <summary>Steps frames of 1/30 s until that much unscaled time has passed.</summary>

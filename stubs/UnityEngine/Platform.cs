@@ -106,11 +106,18 @@ namespace UnityEngine
         public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
     }
 
-    /// <summary>Kept in memory, written to persistentDataPath/PlayerPrefs.json on Save (and when the process ends).</summary>
+    /// <summary>Kept in memory, written to persistentDataPath/PlayerPrefs.json on Save (and when the process ends);
+    /// read again from the file after EngineLoop.Reset, as by a new run of the program.</summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, string[]> _values;
         static string _file;
+
+        static PlayerPrefs()
+        {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Save();
+            EngineLoop.Resetting += () => _values = null;
+        }
 
         static Dictionary<string, string[]> Values
         {
@@ -118,7 +125,6 @@ namespace UnityEngine
             {
                 string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
                 if (_values != null && file == _file) return _values;
-                if (_values == null) AppDomain.CurrentDomain.ProcessExit += (s, e) => Save();
                 _file = file;
                 _values = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(file)) : new Dictionary<string, string[]>();
                 return _values;
@@ -147,12 +153,15 @@ namespace UnityEngine
 
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
-    /// <summary>Size from env FD_SCREEN ("1080x1920" by default), resolutions from FD_RESOLUTIONS ("1280x720,1920x1080"); Configure sets them for tests.</summary>
+    /// <summary>Size from env FD_SCREEN ("1080x1920" by default), resolutions from FD_RESOLUTIONS ("1280x720,1920x1080"), safe area from
+    /// FD_SAFE_AREA ("x,y,width,height", else the whole screen); Configure sets them for tests, EngineLoop.Reset goes back to the env's.</summary>
     public static class Screen
     {
         static int _width, _height;
         static Rect? _safeArea;
         static Resolution[] _resolutions;
+
+        static Screen() { EngineLoop.Resetting += () => { _width = 0; _safeArea = null; _resolutions = null; }; }
 
         static void Init()
         {
@@ -160,6 +169,9 @@ namespace UnityEngine
             string[] size = (Environment.GetEnvironmentVariable("FD_SCREEN") ?? "1080x1920").Split('x');
             _width = int.Parse(size[0], CultureInfo.InvariantCulture);
             _height = int.Parse(size[1], CultureInfo.InvariantCulture);
+            string[] area = Environment.GetEnvironmentVariable("FD_SAFE_AREA")?.Split(',');
+            if (area != null) _safeArea = new Rect(float.Parse(area[0], CultureInfo.InvariantCulture), float.Parse(area[1], CultureInfo.InvariantCulture),
+                float.Parse(area[2], CultureInfo.InvariantCulture), float.Parse(area[3], CultureInfo.InvariantCulture));
         }
 
         public static void Configure(int width, int height, Rect? safeArea = null)
@@ -173,7 +185,7 @@ namespace UnityEngine
         public static int width { get { Init(); return _width; } }
         public static int height { get { Init(); return _height; } }
         public static bool fullScreen { get; set; }
-        public static Rect safeArea { get { return _safeArea ?? new Rect(0f, 0f, width, height); } }
+        public static Rect safeArea { get { Init(); return _safeArea ?? new Rect(0f, 0f, width, height); } }
         /// <summary>Portrait when the screen is at least as high as wide.</summary>
         public static ScreenOrientation orientation { get { return height >= width ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }

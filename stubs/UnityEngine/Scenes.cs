@@ -36,6 +36,7 @@ namespace UnityEngine.SceneManagement
             _loading = true;
             try
             {
+                EngineLoop.DestroyDue();
                 foreach (Transform root in Transform.roots.ToArray())
                     if (!root.gameObject.dontDestroy) Lifecycle.DestroyNow(root.gameObject);
                 activeName = sceneName;

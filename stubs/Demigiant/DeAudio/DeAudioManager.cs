@@ -1,5 +1,6 @@
 // Stand-in for DG.DeAudio.DeAudioManager (Demigiant DeAudio): the audio groups, their volumes and what plays in them,
-// with fades run as tweens; no sound. Destroying the manager's object stops everything and forgets the groups.
+// with fades run as tweens; no sound. The first manager stays across scenes (a later scene's copy removes itself);
+// destroying it stops everything and forgets the groups.
 using System.Collections.Generic;
 using DG.DeAudio.LowLevel;
 using DG.Tweening;
@@ -26,9 +27,25 @@ namespace DG.DeAudio
             EngineLoop.Resetting += Forget;
         }
 
+        static DeAudioManager instance;
+
+        void Awake()
+        {
+            if (instance != null && instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+        }
+
         void OnDestroy()
         {
-            Forget();
+            if (instance == this)
+            {
+                Forget();
+            }
         }
 
         static void Forget()

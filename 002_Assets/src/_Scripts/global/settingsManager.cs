@@ -84,7 +84,7 @@ namespace FootballDrama
 
             if (Application.isMobilePlatform)
             {
-                if (OutlineBorder != null)
+                if (OutlinePanelBorder != null)
                 {
                     OutlinePanelBorder.gameObject.SetActive(false);
                     OutlinePanelBorder.GetComponent<Image>().SetAlpha(0);

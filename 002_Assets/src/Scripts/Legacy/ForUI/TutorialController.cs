@@ -32,6 +32,7 @@ namespace FootballDrama
         [SerializeField] private List<ConfiguredPanel> Panels;
         private int atPanel;
         private GlobalUISettings UI;
+        private readonly Dictionary<TextMeshProUGUI, string> keysOfTexts = new Dictionary<TextMeshProUGUI, string>();
 
         [SerializeField, DeEmptyAlert()] private TextMeshProUGUI HomeText;
         [SerializeField, DeEmptyAlert()] private TextMeshProUGUI AwayText;
@@ -130,7 +131,7 @@ namespace FootballDrama
                 Button.GetComponent<UIButtonDefault>().enabled = false;
                 foreach (TextMeshProUGUI actualText in Panels[atPanel].TextsToTranslate)
                 {
-                    actualText.text = OL.I18n.T(actualText.text);
+                    actualText.text = OL.I18n.T(keysOfTexts.TryGetValue(actualText, out string key) ? key : keysOfTexts[actualText] = actualText.text);
                 }
 
                 if (atPanel > 0)

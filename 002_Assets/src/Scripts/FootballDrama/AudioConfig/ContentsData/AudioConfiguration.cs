@@ -85,7 +85,7 @@ namespace FootballDrama {
 
             }
 
-            throw new System.Exception("no AudioEntry for " + name);
+            return null;
         }
 
 
