@@ -17,7 +17,7 @@ namespace FootballDrama.Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts [path prefix] | scene <name> | quit";
+        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts [path prefix] | where <ObjectName>... | scene <name> | quit";
 
         public static void Main()
         {
@@ -76,6 +76,13 @@ namespace FootballDrama.Example
                     break;
                 case "scene":
                     SceneManager.LoadScene(words[1]);
+                    break;
+                case "where":
+                    foreach (string name in words.Skip(1))
+                    {
+                        GameObject found = GameObject.Find(name);
+                        Console.WriteLine(name + ": " + (found == null ? "not on screen" : found.transform.position.ToString()));
+                    }
                     break;
                 default:
                     Console.WriteLine(Help);

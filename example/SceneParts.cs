@@ -10,12 +10,18 @@ namespace FootballDrama.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// The settings that point elsewhere or hold no field: "Field=@Path" (set once every object of the table exists: the field's type on
-        /// that object, or the object; "@A,@B" for a list or an array), "Field=prefab:Path" (a Resources prefab) and "Property=value".
+        /// The settings that point elsewhere or hold no field: "onClick=Component.Method [argument...]" (a button's listener), "Field=@Path" (set once every object of the table exists: the field's type on
+        /// that object, or the object; "@A,@B" for a list or an array), "Field=prefab:Path" (a Resources prefab), "Field=json:[...]" (a value in JSON, e.g. an array of [Serializable] items) and "Property=value".
         /// FALSE if the setting is a plain "Field=value"
         /// </summary>
         static bool Refer(Dictionary<string, GameObject> made, List<Action> references, List<Component> components, string[] nameAndValue)
         {
+            if (nameAndValue[0] == "onClick")
+            {
+                UnityEngine.UI.Button button = components.OfType<UnityEngine.UI.Button>().First();
+                references.Add(() => button.onClick.AddListener(Listener(made, nameAndValue[1].Split(' '))));
+                return true;
+            }
             Component owner = components.FirstOrDefault(c => Field(c.GetType(), nameAndValue[0]) != null);
             if (owner == null)
             {
@@ -30,12 +36,29 @@ namespace FootballDrama.Example
                 references.Add(() => field.SetValue(owner, Reference(made, nameAndValue[1], field.FieldType)));
                 return true;
             }
+            if (nameAndValue[1].StartsWith("json:"))
+            {
+                JsonUtility.FromJsonOverwrite("{\"" + field.Name + "\":" + nameAndValue[1].Substring("json:".Length) + "}", owner);
+                return true;
+            }
             if (nameAndValue[1].StartsWith("prefab:"))
             {
                 field.SetValue(owner, Part(Resources.Load<GameObject>(nameAndValue[1].Substring("prefab:".Length)), field.FieldType));
                 return true;
             }
             return false;
+        }
+
+        /// <summary>A button's persistent listener, "Component.Method [argument...]": the method of that component among the scene's objects
+        /// (or of the object so named, e.g. "Panel.SetActive False")</summary>
+        static UnityEngine.Events.UnityAction Listener(Dictionary<string, GameObject> made, string[] call)
+        {
+            string[] typeAndMethod = call[0].Split('.');
+            object target = (object)made.Values.SelectMany(o => o.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == typeAndMethod[0])
+                ?? made.First(o => o.Key.Split('/').Last() == typeAndMethod[0]).Value;
+            MethodInfo method = target.GetType().GetMethods().First(m => m.Name == typeAndMethod[1] && m.GetParameters().Length == call.Length - 1);
+            object[] arguments = method.GetParameters().Select((p, i) => Convert(call[i + 1], p.ParameterType)).ToArray();
+            return () => method.Invoke(target, arguments);
         }
 
         static object Reference(Dictionary<string, GameObject> made, string value, Type type)

@@ -53,31 +53,7 @@ namespace FootballDrama.Example
             };
         }
 
-        static readonly Thing[] DialogueScene = Common("FROM_CHAMPIONSHIP").Concat(new[]
-        {
-            O("DialoguesSceneManager", T(typeof(DialoguesSceneManager))),
-            O("DialogueManager", T(typeof(DialogueManager), typeof(DialogueAudioManager))),
-            O("DialogueUIManager", T(typeof(DialogueUIManager))),
-            O("DialogueUIElements", T(typeof(DialogueUIElements))),
-            O("DialogueUIElements/FirstActorImage", T(typeof(Image), typeof(Animator))),
-            O("DialogueUIElements/FirstActorImage/Blinker", T(typeof(Image)), "tag=" + TT.FirstImage),
-            O("DialogueUIElements/FirstActorImage/Smoke", T(typeof(Image)), "tag=" + TT.SecondImage),
-            O("DialogueUIElements/SecondActorImage", T(typeof(Image), typeof(Animator))),
-            O("DialogueUIElements/ClickCollector", T(typeof(Image), typeof(EventTrigger))),
-            O("DialogueUIElements/PopupImageContainer", T(typeof(CanvasGroup), typeof(Animator))),
-            O("DialogueUIElements/ChoicesContainer", T(typeof(CanvasGroup))),
-            O("DialogueUIElements/ChoicesContainer/ChoiceNode (1)", T(typeof(Button))),
-            O("DialogueUIElements/ChoicesContainer/ChoiceNode (1)/Text", T(typeof(TextMeshProUGUI))),
-            O("DialogueUIElements/ChoicesContainer/ChoiceNode (2)", T(typeof(Button))),
-            O("DialogueUIElements/ChoicesContainer/ChoiceNode (2)/Text", T(typeof(TextMeshProUGUI))),
-            O("DialogueUIElements/ChoicesContainer/ChoiceNode (3)", T(typeof(Button))),
-            O("DialogueUIElements/ChoicesContainer/ChoiceNode (3)/Text", T(typeof(TextMeshProUGUI))),
-            O("SpecialLayoutManager", T(typeof(SpecialLayoutManager))),
-            O("WonCardManager", T(typeof(WonCardManager))),
-            O("InventoryUIManager", T(typeof(InventoryUIManager))),
-            O("CardImageZoomer", T(typeof(CardImageZoomer))),
-            O("StoryStateManager", T(typeof(StoryStateManager))),
-        }).ToArray();
+        static readonly Thing[] DialogueScene = Common("FROM_CHAMPIONSHIP").Concat(DialogueParts()).ToArray();
 
         /// <summary>Scene name -> its objects</summary>
         public static readonly Dictionary<string, Thing[]> Table = new Dictionary<string, Thing[]>
@@ -102,17 +78,11 @@ namespace FootballDrama.Example
             ["Theme"] = DialogueScene,
             ["MatchReport"] = Common("FROM_CURRENT_MATCH").Concat(new[]
             {
-                O("PitchManager", T(typeof(PitchManager), typeof(BallAnimationManager), typeof(WeatherManager))),
-                O("EmulatorManager", T(typeof(EmulatorManagerForWorld), typeof(VirtualGrid))),
-            }).Concat(MatchParts()).ToArray(),
-            ["PostMatch"] = Common("FROM_LATEST_MATCH").Concat(new[]
-            {
-                O("PostMatchSceneManager", T(typeof(PostMatchSceneManager), typeof(ResultsAndStandingManager), typeof(PressConferenceManager))),
-            }).ToArray(),
-            ["PlotEvents"] = Common("FROM_CHAMPIONSHIP").Concat(new[]
-            {
-                O("PlotEventsManager", T(typeof(PlotEventsManager), typeof(ResultsAndStandingManager))),
-            }).ToArray(),
+                O("PitchManager", T(typeof(PitchManager), typeof(BallAnimationManager), typeof(WeatherManager)), ZoneConfigs()),
+            }).Concat(PitchParts()).Concat(EmulatorWorld()).Concat(MatchParts()).ToArray(),
+            ["PostMatch"] = Common("FROM_LATEST_MATCH").Concat(PostMatchParts()).ToArray(),
+            ["PlotEvents"] = Common("FROM_CHAMPIONSHIP").Concat(PlotEventsParts()).ToArray(),
+            ["EmulatorTester"] = Common("NO_GAME").Concat(EmulatorTester()).ToArray(),
             ["FlowTester"] = Common("NO_GAME").Concat(new[]
             {
                 O("TheMatchFlowTester", T(typeof(TheMatchFlowTester))),
@@ -255,6 +225,10 @@ namespace FootballDrama.Example
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text, true);
+            }
+            if (type == typeof(Color))
+            {
+                return text.HexToColor();
             }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DG.DeAudio;
 using DG.Tweening;
 using FootballDrama.Example;
@@ -35,6 +36,7 @@ namespace FootballDrama.Tests.Intro
             Directory.Delete(persistent, true);
             I18n.CurrentLanguage = "EN";
             FVState.ChoseLanguage = false;
+            DOTween.timeScale = 1;
         }
 
         /// <summary>A run of the program: the engine from scratch, PlayerPrefs read from the file, "Intro" loaded and set up</summary>
@@ -45,7 +47,7 @@ namespace FootballDrama.Tests.Intro
             Scenes.Register();
             SceneManager.LoadScene("Intro");
             Assert.True(Engine.RunUntil(() => FVManager.I() != null && FVManager.I().FrameworkAndPlayState.IsRunning()));
-            EngineLoop.Advance(1f);
+            EngineLoop.Advance(2.5f);
             return FVManager.I();
         }
 
@@ -54,9 +56,15 @@ namespace FootballDrama.Tests.Intro
             get { return UnityEngine.Object.FindObjectOfType<IntroManager>(); }
         }
 
-        static string Text(string path)
+        /// <summary>A part a component holds in its field (as the scene links it)</summary>
+        static T Part<T>(object owner, string field)
         {
-            return GameObject.Find(path).GetComponent<TMP_Text>().text;
+            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static string Text(object owner, string field)
+        {
+            return Part<TMP_Text>(owner, field).text;
         }
 
         static void RunUntilScene(string scene)
@@ -77,19 +85,19 @@ namespace FootballDrama.Tests.Intro
         public void PickedLanguageReachesIntroI18nAndTheDialogues()
         {
             Run();
-            Assert.Equal("New game", Text("IntroManager/NewGameButton/NewGameText"));
+            Assert.Equal("New game", Text(Intro, "NewGameText"));
             Intro.DOChooseLanguage();
             EngineLoop.Advance(1f);
             Assert.True(Intro.LanguagePanel.gameObject.activeSelf);
 
             Intro.SetDefaultLanguage("IT");
-            Assert.Equal("Nuova partita", Text("IntroManager/NewGameButton/NewGameText"));
+            Assert.Equal("Nuova partita", Text(Intro, "NewGameText"));
             Assert.Equal("IT", LocalAndCloudSaveLoad.I.GetString("LANG"));
-            Assert.Equal("Lingua", Text("SettingsManager/LanguageTitle"));
+            Assert.Equal("Lingua", Text(SettingsManager.I, "LanguageTitle"));
 
             Intro.DoNewGame();
             RunUntilScene("Dialogues");
-            Assert.Equal("Una gatta in ufficio", Text("DialogueUIElements/IntroductionTitle"));
+            Assert.Equal("Una gatta in ufficio", Text(DialogueUIElements.I, "IntroductionTitle"));
             DialogueUIManager.I.CloseIntro();
             EngineLoop.Advance(3f);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<Balloon>(), balloon => balloon.Content.text.StartsWith("Miao. Benvenuto"));
@@ -122,8 +130,9 @@ namespace FootballDrama.Tests.Intro
             Assert.Null(FVI.CurrentStoryStep);
             Assert.True(Intro.ContinueButton.interactable);
             Intro.DoContinue();
-            Assert.True(Engine.RunUntil(() => StoryStateManager.I.Container.gameObject.activeSelf));
+            Assert.True(Engine.RunUntil(() => FVI.CurrentStoryStep != null));
             Assert.Equal(Step.MEET_PRESIDENT, FVI.CurrentStoryStep.Step);
+            Assert.True(StoryStateManager.I.Container.gameObject.activeSelf);
             Assert.Equal(7, FVI.Rocco.Karma());
             Assert.StartsWith("Week 3 / 18", StoryStateManager.I.StateText.text);
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
@@ -139,7 +148,7 @@ namespace FootballDrama.Tests.Intro
             Run();
             Intro.DoNewGame();
             EngineLoop.Advance(1f);
-            CanvasGroup warning = GameObject.Find("IntroManager/WarningPanel").GetComponent<CanvasGroup>();
+            CanvasGroup warning = Part<CanvasGroup>(Intro, "WarningPanel");
             Assert.Equal(1f, warning.alpha);
             Intro.CancelNewGame();
             EngineLoop.Advance(1f);
@@ -149,6 +158,22 @@ namespace FootballDrama.Tests.Intro
             Intro.NewGame();
             RunUntilScene("Dialogues");
             Assert.False(LocalAndCloudSaveLoad.I.ExistsSavedGame());
+        }
+
+        [Fact]
+        public void GameOverDeletesTheSaveAndQuittingThereKeepsItDeleted()
+        {
+            SavedGameAt(Step.THEME);
+            FVManager FVI = Run();
+            FVI.SetStoryStep(Step.GAME_OVER_SIMPLY_GOT_AXED);
+            SceneManager.LoadScene("PlotEvents");
+            EngineLoop.Advance(1f);
+            Assert.True(LocalAndCloudSaveLoad.I.ExistsSavedGame());
+            UnityEngine.Object.FindObjectOfType<PlotEventsManager>().CelebrateEnding();
+            Assert.False(LocalAndCloudSaveLoad.I.ExistsSavedGame());
+            Application.Quit();
+            Run();
+            Assert.False(Intro.ContinueButton.interactable);
         }
 
         [Fact]
@@ -173,19 +198,19 @@ namespace FootballDrama.Tests.Intro
             Assert.True(FVI.FrameworkAndPlayState.IsPaused());
             Assert.Equal("musicCutoffSnapshot", DeAudioManager.GetMixerGroup(0).audioMixer.currentSnapshot.name);
 
-            GameObject.Find("SettingsManager/AudioSlider").GetComponent<Slider>().value = 0.3f;
+            Part<Slider>(SettingsManager.I, "AudioSlider").value = 0.3f;
             settings.AudioChanged();
             Assert.Equal(0.3f, DeAudioManager.globalVolume);
             settings.ChangeLanguage("it");
-            Assert.Equal("Ricomincia", Text("SettingsManager/RestartText"));
+            Assert.Equal("Ricomincia", Text(settings, "RestartText"));
             settings.CloseSettings();
             EngineLoop.Advance(1f);
             Assert.True(FVI.FrameworkAndPlayState.IsRunning());
 
             settings.OpenInfo();
             EngineLoop.Advance(2f);
-            Assert.StartsWith("Football Drama v. ", Text("SettingsManager/AboutText"));
-            Assert.Equal(1f, GameObject.Find("SettingsManager/InfoPanel").GetComponent<CanvasGroup>().alpha);
+            Assert.StartsWith("Football Drama v. ", Text(settings, "AboutText"));
+            Assert.Equal(1f, Part<CanvasGroup>(settings, "InfoPanel").alpha);
             settings.CloseInfo();
 
             settings.Restart();
@@ -193,7 +218,7 @@ namespace FootballDrama.Tests.Intro
             Assert.Equal("Intro", SceneManager.GetActiveScene().name);
             EngineLoop.Advance(2f);
             Assert.Equal(0.3f, DeAudioManager.globalVolume);
-            Assert.Equal("Nuova partita", Text("IntroManager/NewGameButton/NewGameText"));
+            Assert.Equal("Nuova partita", Text(Intro, "NewGameText"));
         }
 
         [Fact]
@@ -201,7 +226,7 @@ namespace FootballDrama.Tests.Intro
         {
             Run();
             SettingsManager.I.OpenSettings();
-            GameObject.Find("SettingsManager/AudioSlider").GetComponent<Slider>().value = 0.4f;
+            Part<Slider>(SettingsManager.I, "AudioSlider").value = 0.4f;
             SettingsManager.I.AudioChanged();
             SettingsManager.I.ChangeLanguage("IT");
             SettingsManager.I.Quit();
@@ -210,8 +235,32 @@ namespace FootballDrama.Tests.Intro
             Run();
             EngineLoop.Advance(1f);
             Assert.Equal(0.4f, DeAudioManager.globalVolume);
-            Assert.Equal(0.4f, GameObject.Find("SettingsManager/AudioSlider").GetComponent<Slider>().value);
-            Assert.Equal("Nuova partita", Text("IntroManager/NewGameButton/NewGameText"));
+            Assert.Equal(0.4f, Part<Slider>(SettingsManager.I, "AudioSlider").value);
+            Assert.Equal("Nuova partita", Text(Intro, "NewGameText"));
+        }
+
+        [Fact]
+        public void TutorialReopenedFromTheSettingsShowsItsTextsAgainInTheNewLanguage()
+        {
+            Run();
+            Intro.DoSingleMatch();
+            RunUntilScene("MatchReport");
+            TheMatch.I.RS.IsCalcHome = false;
+            TutorialController tutorial = TutorialController.I;
+            for (int i = 0; i < Part<System.Collections.IList>(tutorial, "Panels").Count + 2; i++)
+            {
+                tutorial.NextOrClose();
+                EngineLoop.Advance(1f);
+            }
+            Assert.Equal("Away", Text(tutorial, "HomeText"));
+
+            Input.Press(KeyCode.Escape);
+            EngineLoop.Step();
+            Assert.True(FVManager.I().FrameworkAndPlayState.IsPaused());
+            SettingsManager.I.ChangeLanguage("IT");
+            SettingsManager.I.ReopenTutorial();
+            EngineLoop.Advance(1f);
+            Assert.Equal(("Come si gioca", "Trasferta", "Casa"), (Text(tutorial, "Title"), Text(tutorial, "HomeText"), Text(tutorial, "AwayText")));
         }
 
         [Fact]
@@ -223,14 +272,14 @@ namespace FootballDrama.Tests.Intro
             Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
             SettingsManager settings = SettingsManager.I;
             settings.NextResolution(false);
-            Assert.Equal("1280 x 720 (60)", Text("SettingsManager/VideoResolution"));
+            Assert.Equal("1280 x 720 (60)", Text(settings, "VideoResolution"));
             settings.ApplySettings();
             Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
             settings.NextResolution(false);
             settings.NextResolution(false);
-            Assert.Equal("Full screen", Text("SettingsManager/VideoResolution"));
+            Assert.Equal("Full screen", Text(settings, "VideoResolution"));
             settings.NextResolution(true);
-            Assert.Equal("1920 x 1080 (60)", Text("SettingsManager/VideoResolution"));
+            Assert.Equal("1920 x 1080 (60)", Text(settings, "VideoResolution"));
         }
 
         [Fact]
@@ -240,7 +289,7 @@ namespace FootballDrama.Tests.Intro
             DeAudioGroup crowd = DeAudioManager.GetAudioGroup(DeAudioGroupId.Sfx_MatchCrowd);
             FVAudioManager.Play("MATCH_CROWD_SHORT", true);
             FVAudioManager.Play("MATCH_CROWD_SHORT", true);
-            Assert.Equal(new[] { "Audio/MATCH_CROWD_SHORT_1", "Audio/MATCH_CROWD_SHORT_2" }, crowd.sources.Select(source => source.clip.name).OrderBy(name => name));
+            Assert.Equal(new[] { "MATCH_CROWD_SHORT_1", "MATCH_CROWD_SHORT_2" }, crowd.sources.Select(source => source.clip.name).OrderBy(name => name));
 
             bool faded = false;
             FVAudioManager.FadeOut(DeAudioGroupId.Sfx_MatchCrowd, 1f, () => faded = true);
@@ -284,10 +333,11 @@ namespace FootballDrama.Tests.Intro
         public void WideScreenFillsTheSidePanelsAndResizes()
         {
             Run(1920, 1080);
+            EngineLoop.Advance(3f);
             Assert.True(OuterCanvasesManager.SideCanvasesEnabled && EasyResizer.BackgroundCanvasesEnabled);
-            Assert.Equal(0.7f, GameObject.Find("OuterCanvasesManager/Root").GetComponent<CanvasGroup>().alpha, 2);
-            Assert.Contains(I18n.T("CALCHESTER_LEFT_INTRO"), Text("OuterCanvasesManager/Root/Home/HomeText"));
-            Assert.Contains("?", Text("OuterCanvasesManager/Root/Right/KarmaText"));
+            Assert.Equal(0.7f, Part<CanvasGroup>(OuterCanvasesManager.I, "Root").alpha, 2);
+            Assert.Contains(I18n.T("CALCHESTER_LEFT_INTRO"), Text(OuterCanvasesManager.I, "HomeText"));
+            Assert.Contains("?", Text(OuterCanvasesManager.I, "KarmaText"));
             Assert.Equal(40, Application.targetFrameRate);
         }
 
@@ -301,14 +351,14 @@ namespace FootballDrama.Tests.Intro
             FVI.SetStoryStep(Step.MEET_PRESIDENT);
             SceneManager.LoadScene("Dialogues");
             EngineLoop.Advance(2f);
-            Assert.StartsWith("<b><size=50>Calchester Assembled", Text("OuterCanvasesManager/Root/Home/HomeText"));
-            Assert.False(GameObject.Find("OuterCanvasesManager/Root/Visitor/VisitorText").activeSelf);
+            Assert.StartsWith("<b><size=50>Calchester Assembled", Text(OuterCanvasesManager.I, "HomeText"));
+            Assert.False(Part<TMP_Text>(OuterCanvasesManager.I, "VisitorText").gameObject.activeSelf);
 
             FVI.SetStoryStep(Step.COACH_DRAMA);
             SceneManager.LoadScene("Dialogues");
             EngineLoop.Advance(2f);
-            Assert.StartsWith("<size=100>3 </size>", Text("OuterCanvasesManager/Root/Home/HomeText"));
-            Assert.StartsWith("<size=100>1 </size>", Text("OuterCanvasesManager/Root/Visitor/VisitorText"));
+            Assert.StartsWith("<size=100>3 </size>", Text(OuterCanvasesManager.I, "HomeText"));
+            Assert.StartsWith("<size=100>1 </size>", Text(OuterCanvasesManager.I, "VisitorText"));
         }
 
         [Fact]
@@ -319,9 +369,11 @@ namespace FootballDrama.Tests.Intro
             Scenes.Register();
             SceneManager.LoadScene("Intro");
             Assert.True(Engine.RunUntil(() => FVManager.I() != null && FVManager.I().FrameworkAndPlayState.IsRunning()));
-            GameObject outline = GameObject.Find("IntroManager/OutlinePanelBorder");
-            EngineLoop.Advance(6f);
+            GameObject outline = Part<Image>(Intro, "OutlinePanelBorder").gameObject;
+            EngineLoop.Advance(10f);
             Assert.False(outline.activeSelf);
+            Assert.False(Intro.LogosPanel.gameObject.activeSelf);
+            Assert.Equal(0f, Intro.UseEarphoneCanvas.alpha);
             RectTransform safe = UnityEngine.Object.FindObjectOfType<SafeAreaHelper>().SafeAreaRect;
             Assert.Equal(new Vector2(0, 0.05f), safe.anchorMin);
             Assert.Equal(new Vector2(1, 0.95f), safe.anchorMax);

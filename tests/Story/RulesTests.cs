@@ -15,6 +15,7 @@ namespace FootballDrama.Tests.Story
         public void EachClubMeetsEveryOtherHomeAndAwayAndCalchesterPlaysEveryWeek()
         {
             FVManager FVI = Story.Boot();
+            Assert.Contains(FVI.News, NPC.AllNPCs); // every NPC asset is set up at boot, the radio too
             var fixtures = FVI.AllFixtures;
             Assert.All(fixtures, week => Assert.Single(week, match => match.Contains(Story.Calchester)));
             foreach (Club home in FVI.LeagueTeams)
@@ -82,6 +83,8 @@ namespace FootballDrama.Tests.Story
             Assert.Equal(MATCH_MEET_THE_PRESIDENT_BAD, FVI.Boris.NextPresidentMeeting());
             FVI.Boris.Expectations = President.ChampionshipExpectations.CHAMPIONS;
             Assert.Equal(MATCH_MEET_THE_PRESIDENT_FIRED, FVI.Boris.NextPresidentMeeting());
+            FVI.Boris.RelationshipWithCoach = OL.TT.RelativeFinNum.Two; // a good relationship puts the sack off
+            Assert.Equal(MATCH_MEET_THE_PRESIDENT_BAD, FVI.Boris.NextPresidentMeeting());
 
             Story.Play(FVI, 1, 0, 2); // a first week's loss is never a sack
             Assert.Equal(MATCH_MEET_THE_PRESIDENT_BAD, FVI.Boris.NextPresidentMeeting());

@@ -84,7 +84,7 @@ namespace FootballDrama.Tests.Story
 
             PressConferenceManager.I.GoToPresident();
             Assert.Equal("Dialogues", SceneManager.GetActiveScene().name);
-            Assert.Equal(FVI.Boris.NextPresidentMeeting(), FVI.CurrentStoryStep.Step);
+            Assert.Equal(MATCH_MEET_THE_PRESIDENT_GOOD, FVI.CurrentStoryStep.Step); // a win after 4 draws: at worst 5th at week 5
         }
 
         [Theory]

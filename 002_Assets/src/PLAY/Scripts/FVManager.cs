@@ -439,7 +439,7 @@ namespace FootballDrama
        
         private void OnApplicationQuit()
         {
-            if (CurrentStoryStep != null) LocalAndCloudSaveLoad.I.SaveState();
+            if (CurrentStoryStep != null && !CurrentStoryStep.IsGameOver) LocalAndCloudSaveLoad.I.SaveState();
             Debug.Log("Application ending after " + Time.time + " seconds");
         }
     }

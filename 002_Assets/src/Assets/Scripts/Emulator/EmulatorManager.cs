@@ -123,7 +123,7 @@ namespace FootballDrama {
 			if(AutoCloseOnExpiry) {
 				DOVirtual.DelayedCall(ExpiryTime,()=>{
 					FutureActionClose(false);
-				});
+				}).SetId("EMULATOR");
 			} else if(Mathf.Approximately(ExpiryTime,0)) { // forced exception
 				DOVirtual.DelayedCall(12f,()=>{
 					if(ActionPhase==ActionPhaseConst.RUNNING) {
@@ -131,7 +131,7 @@ namespace FootballDrama {
 						if(EmulatorManagerForWorld.I != null) EmulatorManagerForWorld.I.OnEmulatorCompleted(EmulatorResult.NONE);
 						FutureActionClose(false); // put two times, this one for GOALKEEPER CAUGHT exception
 					}
-				});
+				}).SetId("EMULATOR");
 			}
 		}
 
