@@ -10,7 +10,7 @@ namespace FootballDrama.Example
     public static partial class Scenes
     {
         /// <summary>
-        /// The settings that point elsewhere or hold no field: "onClick=Component.Method [argument...]" (a button's listener), "Field=@Path" (set once every object of the table exists: the field's type on
+        /// The settings that point elsewhere or hold no field: "onClick=Component.Method [argument...]" (a button's listener; "onValueChanged=" likewise for a slider), "Field=@Path" (set once every object of the table exists: the field's type on
         /// that object, or the object; "@A,@B" for a list or an array), "Field=prefab:Path" (a Resources prefab), "Field=json:[...]" (a value in JSON, e.g. an array of [Serializable] items) and "Property=value".
         /// FALSE if the setting is a plain "Field=value"
         /// </summary>
@@ -20,6 +20,16 @@ namespace FootballDrama.Example
             {
                 UnityEngine.UI.Button button = components.OfType<UnityEngine.UI.Button>().First();
                 references.Add(() => button.onClick.AddListener(Listener(made, nameAndValue[1].Split(' '))));
+                return true;
+            }
+            if (nameAndValue[0] == "onValueChanged")
+            {
+                UnityEngine.UI.Slider slider = components.OfType<UnityEngine.UI.Slider>().First();
+                references.Add(() =>
+                {
+                    UnityEngine.Events.UnityAction listener = Listener(made, nameAndValue[1].Split(' '));
+                    slider.onValueChanged.AddListener(value => listener());
+                });
                 return true;
             }
             Component owner = components.FirstOrDefault(c => Field(c.GetType(), nameAndValue[0]) != null);

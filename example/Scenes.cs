@@ -40,17 +40,17 @@ namespace FootballDrama.Example
         }
 
         /// <summary>What every scene holds: the game manager (it stays from the first scene on, later copies remove themselves), input, the scene's settings and menus</summary>
-        static Thing[] Common(string sidePanels)
+        static Thing[] Common(string sidePanels, string closeSettings = "SettingsManager.CloseSettings", bool reopenTutorial = false)
         {
             return new[]
             {
                 O("FVManager", T(typeof(FVManager), typeof(FVTimeManager), typeof(AchievementManager), typeof(PlatformHapticManager)), "NoDownloadData=true"),
                 O("EventSystem", T(typeof(EventSystem))),
-                O("Scene", T(typeof(FVSceneManager), typeof(EasyResizer))),
+                O("Scene", T(typeof(FVSceneManager), typeof(EasyResizer)), "ToBeResized=@Canvas"),
                 O("Canvas", T(typeof(Canvas), typeof(SafeAreaHelper))),
                 O("SettingsManager", T(typeof(SettingsManager))),
                 O("OuterCanvasesManager", T(typeof(OuterCanvasesManager)), "Type=" + sidePanels),
-            };
+            }.Concat(SettingsParts(closeSettings, reopenTutorial)).Concat(SideCanvasParts()).ToArray();
         }
 
         static readonly Thing[] DialogueScene = Common("FROM_CHAMPIONSHIP").Concat(DialogueParts()).ToArray();
@@ -58,15 +58,9 @@ namespace FootballDrama.Example
         /// <summary>Scene name -> its objects</summary>
         public static readonly Dictionary<string, Thing[]> Table = new Dictionary<string, Thing[]>
         {
-            ["Intro"] = Common("NO_GAME").Concat(new[]
+            ["Intro"] = Common("NO_GAME", "IntroManager.CloseSettings").Concat(IntroParts()).Concat(new[]
             {
                 O("DeAudioManager", T(typeof(DeAudioManager))),
-                O("IntroManager", T(typeof(IntroManager))),
-                O("IntroManager/NewGameButton", T(typeof(Button))),
-                O("IntroManager/NewGameButton/NewGameText", T(typeof(TextMeshProUGUI))),
-                O("IntroManager/ContinueButton", T(typeof(Button))),
-                O("IntroManager/ContinueButton/ContinueText", T(typeof(TextMeshProUGUI))),
-                O("StoryStateManager", T(typeof(StoryStateManager))),
                 O("StoryTestManager", T(typeof(StoryTestManager))),
                 O("StoryTestManager/DebugPanel", T()),
                 O("StoryTestManager/DebugPanel/ButtonsRowRoot", T()),
@@ -76,7 +70,7 @@ namespace FootballDrama.Example
             }).ToArray(),
             ["Dialogues"] = DialogueScene,
             ["Theme"] = DialogueScene,
-            ["MatchReport"] = Common("FROM_CURRENT_MATCH").Concat(new[]
+            ["MatchReport"] = Common("FROM_CURRENT_MATCH", reopenTutorial: true).Concat(new[]
             {
                 O("PitchManager", T(typeof(PitchManager), typeof(BallAnimationManager), typeof(WeatherManager)), ZoneConfigs()),
             }).Concat(PitchParts()).Concat(EmulatorWorld()).Concat(MatchParts()).ToArray(),

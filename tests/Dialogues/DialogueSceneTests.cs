@@ -96,8 +96,8 @@ namespace FootballDrama.Tests.Dialogues
             Play.Next();
             SpecialLayoutManager special = SpecialLayoutManager.I;
             Button[] buttons = Play.Field<Button[]>(special, "ChoiceNode");
-            Play.Until(() => buttons[1].GetComponent<CanvasGroup>().alpha == 1);
-            Assert.Equal("A little help from me, a little help from you, and Calchester Assembled wins. Deal?", Play.Text(special, "ChoiceQuestionTextRight"));
+            Play.Until(() => buttons[1].GetComponent<CanvasGroup>().alpha == 1
+                && Play.Text(special, "ChoiceQuestionTextRight") == "A little help from me, a little help from you, and Calchester Assembled wins. Deal?");
             Assert.Equal("I'm listening.", Play.Text(buttons[1], "Text"));
 
             Play.Click(buttons[1].gameObject);

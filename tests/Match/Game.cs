@@ -73,9 +73,10 @@ namespace FootballDrama.Tests.MatchReport
             Until(() => MatchStatsManager.I.OK.alpha >= 1f);
         }
 
+        /// <summary>A tap on the button at that path, once the screen takes taps again (a button may block them for a second)</summary>
         public static void Tap(string path)
         {
-            Assert.True(EventSystem.Click(GameObject.Find(path)), path + " took no tap");
+            Until(() => EventSystem.Click(GameObject.Find(path)), 3f);
         }
 
         public static bool Shown(string path)

@@ -56,6 +56,7 @@ namespace FootballDrama.Tests.MatchReport
             MemorableMatchesManager.SetupDialogue();
             Assert.Equal(RS.CurrentMatch.Result(), OutVar.SpecialIncomingStringValueFive);
 
+            System.Console.WriteLine("DBG " + GameObject.Find("OK").transform.parent.name + GameObject.Find("OK").GetComponent<UnityEngine.UI.Button>()?.interactable + "/" + GameObject.Find("OK").GetComponent<UnityEngine.UI.Button>().enabled + "/" + GameObject.Find("OK").GetComponent<UnityEngine.UI.Button>().isActiveAndEnabled + "/" + GameObject.Find("OK").activeInHierarchy + UnityEngine.EventSystems.EventSystem.Click(GameObject.Find("OK")) + " es=" + UnityEngine.EventSystems.EventSystem.current + " all=" + string.Join(",", Object.FindObjectsOfType<UnityEngine.EventSystems.EventSystem>().Select(e => e.enabled)) + " ts=" + Time.timeScale + " dts=" + DG.Tweening.DOTween.timeScale);
             Tap("OK");
             Until(() => SceneManager.GetActiveScene().name == "Intro");
             Assert.False(FVI.SingleMatch);

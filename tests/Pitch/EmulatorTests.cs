@@ -56,7 +56,7 @@ namespace FootballDrama.Tests.Pitch
             MatchEvent goal = EM.MatchEventForCallback;
             Assert.True(Pitch.Until(() => Stated(goal, "GOAL_TEAM", RS)));
             Assert.True(Pitch.Until(() => !EM.EmulatorWorld.gameObject.activeSelf));
-            EngineLoop.Advance(20);
+            Assert.True(Pitch.Until(Pitch.Ready, 60));
 
             AttackWith(RS, InitiativeHandler.InitiativeOutcome.NO_GOAL);
             Assert.True(Pitch.Until(() => EM.ActionPhase == ActionPhaseConst.RUNNING && EM.LatestResult == EmulatorResult.NONE));
@@ -67,9 +67,14 @@ namespace FootballDrama.Tests.Pitch
                 : new[] { EmulatorResult.NO_GOAL_GOALKEEPER_BOUNCED, EmulatorResult.NO_GOAL_BOUNCED_CROSSBAR, EmulatorResult.NO_GOAL_BOUNCED_POST };
             Assert.True(Pitch.Until(() => EM.LatestResult != EmulatorResult.NONE));
             Assert.Contains(EM.LatestResult, kinds);
+            string[] queued = RS.CreateATeamsActionIfNeeded().MatchEvents.Select(e => e.Type.Name).ToArray();
+            Assert.Contains(EM.DefenceLosePossession == DefenceLosePossessionType.BOUNCED_TO_ATTACK ? "BOUNCED_OUT_TO_ATTACK"
+                : EM.AttackLosePossession == AttackLosePossessionType.BOUNCED_TO_DEFENCE ? "BOUNCED_OUT_TO_DEFENCE" : "GOALKEEPER_KICK", queued);
+            Assert.Equal(queued.Contains("BOUNCED_OUT_TO_ATTACK") || queued.Contains("GOALKEEPER_KICK_LOST_BALL"), RS.CalcHasPossession);
             Assert.True(Pitch.Until(() => Stated(miss, EM.LatestResult.ToString(), RS)));
             Assert.Equal(goals + 1, RS.CurrentMatch.HomeScore + RS.CurrentMatch.VisitorsScore);
             Assert.True(Pitch.Until(() => !EM.EmulatorWorld.gameObject.activeSelf));
+            Assert.True(Pitch.Until(Pitch.Ready, 60));
         }
 
         [Fact]

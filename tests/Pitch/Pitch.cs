@@ -20,7 +20,7 @@ namespace FootballDrama.Tests.Pitch
             Assert.True(Engine.RunUntil(() => FVManager.I() != null && FVManager.I().FrameworkAndPlayState.IsRunning()));
         }
 
-        /// <summary>Single match from the Intro: info closed, played; the teams have entered the field</summary>
+        /// <summary>Single match from the Intro: info closed, played; the teams have entered the field and the player is to act</summary>
         public static TheMatchRunningState Match()
         {
             Boot();
@@ -29,9 +29,15 @@ namespace FootballDrama.Tests.Pitch
             MatchUIManager.I.CloseInfo();
             EngineLoop.Advance(3);
             SingleMatchIntro.I.Play();
-            EngineLoop.Advance(25);
+            Assert.True(Until(Ready, 60));
             Assert.True(TheMatch.I.FirstHalfState.IsRunning());
             return TheMatch.I.RS;
+        }
+
+        /// <summary>The match waits for the player: the action buttons are back</summary>
+        public static bool Ready()
+        {
+            return MatchUIButtonsManager.I.Control.interactable;
         }
 
         public static EmulatorManagerWithTester Tester()
