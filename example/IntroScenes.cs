@@ -45,13 +45,16 @@ namespace FootballDrama.Example
                 O("StoryStateManager", T(typeof(StoryStateManager))),
                 O("StoryStateManager/Root", T(typeof(CanvasGroup)), "alpha=0", "inactive"),
                 O("StoryStateManager/Container", T(), "inactive"),
+                O("StoryStateManager/Container/TitleText", text),
+                O("StoryStateManager/Container/StateText", text),
                 O("StoryStateManager/Container/ContinueButton", button, "onClick=StoryStateManager.CloseStoryState"),
+                O("StoryStateManager/Container/ContinueButton/ContinueText", text),
             };
         }
 
         /// <summary>
         /// The settings every scene holds, closed at the start: its button, the panel (languages, resolutions, volume, about, restart, quit) and the
-        /// about panel. The Intro closes them through IntroManager (which translates its labels again); the match offers the tutorial again.
+        /// about panel. The Intro closes them through IntroManager (which translates its labels again); only the match offers the tutorial again.
         /// </summary>
         static IEnumerable<Thing> SettingsParts(string closeSettings, bool reopenTutorial)
         {
@@ -96,11 +99,8 @@ namespace FootballDrama.Example
                 O("SettingsManager/InfoPanel/InfoScrollbar", T(typeof(Scrollbar))),
                 O("SettingsManager/InfoPanel/CloseInfoButton", button, "onClick=SettingsManager.CloseInfo"),
             };
-            if (reopenTutorial)
-            {
-                parts.Add(O(panel + "/RestoreTutorialButton", button, "onClick=SettingsManager.ReopenTutorial"));
-                parts.Add(O(panel + "/RestoreTutorialButton/RestoreTutorial", text));
-            }
+            parts.Add(O(panel + "/RestoreTutorialButton", button, reopenTutorial ? "onClick=SettingsManager.ReopenTutorial" : "inactive"));
+            parts.Add(O(panel + "/RestoreTutorialButton/RestoreTutorial", text));
             return parts;
         }
 

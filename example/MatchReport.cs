@@ -145,6 +145,7 @@ namespace FootballDrama.Example
                 O("TeamInfoManager/TeamInfoPanel/Info", text),
 
                 O("TutorialController", T(typeof(TutorialController)), "Panels=" + All("TutorialController/Root/Panel", 3)),
+                O("TutorialController/LargeCovering", T(typeof(CanvasGroup), typeof(Button), typeof(Image)), "onClick=TutorialController.NextOrClose"),
                 O("TutorialController/Root", group),
                 O("TutorialController/Root/Title", text),
                 O("TutorialController/Root/Button", T(typeof(CanvasGroup), typeof(UIButtonDefault), typeof(Image)), "onClick=TutorialController.NextOrClose"),

@@ -17,7 +17,7 @@ namespace FootballDrama.Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts [path prefix] | where <ObjectName>... | scene <name> | quit";
+        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts [path prefix] | where <ObjectName>... | scene <name> | key <name> [up] (Escape pressed once, others held until up) | slide <SliderObjectName> <value> | quit";
 
         public static void Main()
         {
@@ -76,6 +76,19 @@ namespace FootballDrama.Example
                     break;
                 case "scene":
                     SceneManager.LoadScene(words[1]);
+                    break;
+                case "key":
+                    if (Enum.TryParse(words[1], out KeyCode key))
+                    {
+                        Input.Press(key);
+                    }
+                    else
+                    {
+                        Input.Hold(words[1], words.Length < 3 || words[2] != "up");
+                    }
+                    break;
+                case "slide":
+                    GameObject.Find(words[1]).GetComponent<Slider>().value = float.Parse(words[2], CultureInfo.InvariantCulture);
                     break;
                 case "where":
                     foreach (string name in words.Skip(1))

@@ -73,10 +73,15 @@ namespace FootballDrama.Tests.MatchReport
             Until(() => MatchStatsManager.I.OK.alpha >= 1f);
         }
 
-        /// <summary>A tap on the button at that path, once the screen takes taps again (a button may block them for a second)</summary>
+        /// <summary>A tap on the button at that path, once the screen takes taps again (a button may block them for a second);
+        /// a tap that changes the scene takes the button away with it</summary>
         public static void Tap(string path)
         {
-            Until(() => EventSystem.Click(GameObject.Find(path)), 3f);
+            Until(() =>
+            {
+                GameObject button = GameObject.Find(path);
+                return EventSystem.Click(button) || (object)button != null && button == null;
+            }, 3f);
         }
 
         public static bool Shown(string path)

@@ -56,7 +56,6 @@ namespace FootballDrama.Tests.MatchReport
             MemorableMatchesManager.SetupDialogue();
             Assert.Equal(RS.CurrentMatch.Result(), OutVar.SpecialIncomingStringValueFive);
 
-            System.Console.WriteLine("DBG " + GameObject.Find("OK").transform.parent.name + GameObject.Find("OK").GetComponent<UnityEngine.UI.Button>()?.interactable + "/" + GameObject.Find("OK").GetComponent<UnityEngine.UI.Button>().enabled + "/" + GameObject.Find("OK").GetComponent<UnityEngine.UI.Button>().isActiveAndEnabled + "/" + GameObject.Find("OK").activeInHierarchy + UnityEngine.EventSystems.EventSystem.Click(GameObject.Find("OK")) + " es=" + UnityEngine.EventSystems.EventSystem.current + " all=" + string.Join(",", Object.FindObjectsOfType<UnityEngine.EventSystems.EventSystem>().Select(e => e.enabled)) + " ts=" + Time.timeScale + " dts=" + DG.Tweening.DOTween.timeScale);
             Tap("OK");
             Until(() => SceneManager.GetActiveScene().name == "Intro");
             Assert.False(FVI.SingleMatch);
@@ -128,7 +127,7 @@ namespace FootballDrama.Tests.MatchReport
                 Until(() => { EventSystemClick("Button"); return Text("TutorialController/Root/Panel " + panel + "/Text") == I18n.T("TUT_PANEL_" + panel); });
             }
             Assert.Equal(I18n.T(RS.IsCalcHome ? "TUT_HOME" : "TUT_AWAY"), Text("TutorialController/Root/Panel 1/HomeText"));
-            Until(() => { EventSystemClick("Button"); return FVState.ShowTutorials == FVState.TutorialState.SHOWN_NOW; });
+            Until(() => { EventSystemClick("LargeCovering"); return FVState.ShowTutorials == FVState.TutorialState.SHOWN_NOW; });
             Until(() => Text("PitchManager/HomePowerBadge/HomePowerScore") != "");
             Assert.Equal((RS.IsCalcHome ? RS.CalcLocalMatchState : RS.OppLocalMatchState).TotalScore().ToString(), Text("PitchManager/HomePowerBadge/HomePowerScore"));
             Until(Ready);
