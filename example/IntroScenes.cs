@@ -47,8 +47,8 @@ namespace FootballDrama.Example
                 O("StoryStateManager/Container", T(), "inactive"),
                 O("StoryStateManager/Container/TitleText", text),
                 O("StoryStateManager/Container/StateText", text),
-                O("StoryStateManager/Container/ContinueButton", button, "onClick=StoryStateManager.CloseStoryState"),
-                O("StoryStateManager/Container/ContinueButton/ContinueText", text),
+                O("StoryStateManager/Container/StoryStateContinue", button, "onClick=StoryStateManager.CloseStoryState"),
+                O("StoryStateManager/Container/StoryStateContinue/ContinueText", text),
             };
         }
 

@@ -157,7 +157,7 @@ namespace FootballDrama.Example
 
                 O("MatchActionDetailManager", T(typeof(MatchActionDetailManager))),
                 O("MatchActionDetailManager/MatchActionDetailButton", T(typeof(CanvasGroup), typeof(Button), typeof(Image)), "inactive", "onClick=MatchActionDetailManager.OpenOrClose"),
-                O("MatchActionDetailManager/MatchActionDetailPanel", group, hidden, "inactive"),
+                O("MatchActionDetailManager/MatchActionDetailPanel", T(typeof(CanvasGroup), typeof(Button), typeof(Image)), hidden, "inactive", "onClick=MatchActionDetailManager.OpenOrClose"),
                 O("MatchActionDetailManager/MatchActionDetailPanel/ReasonWhyTitle", text),
                 O("MatchActionDetailManager/MatchActionDetailPanel/ReasonWhy", text),
                 O("MatchActionDetailManager/MatchActionDetailPanel/CloseButton", T(typeof(RectTransform), typeof(Button), typeof(Image)), "onClick=MatchActionDetailManager.OpenOrClose"),
@@ -266,7 +266,7 @@ namespace FootballDrama.Example
                 O("MatchMessageWriter", T(typeof(MatchMessageWriter), typeof(VoidTapCollector)), "SpeedUpFactor=3"),
                 O("MatchMessageWriter/VoidTapImage", button, "onClick=VoidTapCollector.VoidTap"),
                 O("MatchMessageWriter/MatchMessageCanvas", T(typeof(Canvas)), "inactive"),
-                O("MatchMessageWriter/MatchMessageCanvas/MatchMessagePanel", group),
+                O("MatchMessageWriter/MatchMessageCanvas/MatchMessagePanel", group, "inactive"),
                 O("MatchMessageWriter/MatchMessageCanvas/MatchMessagePanel/MatchMessageCard", group),
                 O("MatchMessageWriter/MatchMessageCanvas/MatchMessagePanel/MatchMessageCard/MessageImageTitle", text),
                 O("MatchMessageWriter/MatchMessageCanvas/MatchMessagePanel/MatchMessageCard/CardSuccessOrFailureStamp", group),

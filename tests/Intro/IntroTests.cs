@@ -338,6 +338,7 @@ namespace FootballDrama.Tests.Intro
             Assert.Equal(0.7f, Part<CanvasGroup>(OuterCanvasesManager.I, "Root").alpha, 2);
             Assert.Contains(I18n.T("CALCHESTER_LEFT_INTRO"), Text(OuterCanvasesManager.I, "HomeText"));
             Assert.Contains("?", Text(OuterCanvasesManager.I, "KarmaText"));
+            Assert.Equal(FVManager.I().UISettings.DesktopReduceBy, GameObject.Find("Canvas").transform.localScale.x);
             Assert.Equal(40, Application.targetFrameRate);
         }
 
@@ -378,6 +379,7 @@ namespace FootballDrama.Tests.Intro
             Assert.Equal(new Vector2(0, 0.05f), safe.anchorMin);
             Assert.Equal(new Vector2(1, 0.95f), safe.anchorMax);
             Assert.False(OuterCanvasesManager.SideCanvasesEnabled);
+            Assert.Equal(1f, GameObject.Find("Canvas").transform.localScale.x);
 
             Screen.Configure(1536, 2048);
             GameObject tabletOutline = new GameObject("Outline");

@@ -28,9 +28,13 @@ namespace FootballDrama.Tests.MatchReport
         }
 
         /// <summary>Intro → Single match → the info panel closed → the cards shown → Play: the first half runs, the buttons wait for the player</summary>
-        public static FVManager SingleMatch(FVState.TutorialState tutorial = FVState.TutorialState.SHOWN_BEFORE)
+        public static FVManager SingleMatch(FVState.TutorialState tutorial = FVState.TutorialState.SHOWN_BEFORE, string extraCard = null)
         {
             FVManager FVI = Boot(tutorial);
+            if (extraCard != null)
+            {
+                FVI.Rocco.AddCardToInventory(CardType.CardTypes[extraCard]);
+            }
             UnityEngine.Object.FindObjectOfType<IntroManager>().DoSingleMatch();
             Until(() => SceneManager.GetActiveScene().name == "MatchReport" && TheMatch.I != null && TheMatch.I.InfoMatch.IsRunning());
             Tap("InfoOK");
@@ -82,6 +86,16 @@ namespace FootballDrama.Tests.MatchReport
                 GameObject button = GameObject.Find(path);
                 return EventSystem.Click(button) || (object)button != null && button == null;
             }, 3f);
+        }
+
+        /// <summary>A tap if the button is there (what a player tapping again and again does)</summary>
+        public static void Poke(string path)
+        {
+            GameObject button = GameObject.Find(path);
+            if (button != null)
+            {
+                EventSystem.Click(button);
+            }
         }
 
         public static bool Shown(string path)

@@ -42,7 +42,7 @@ namespace FootballDrama.Tests.MatchReport
 
             Tap("OK");
             Until(() => Text("CardHintManager/HintContainer/Question/QuestionText") != "" && Shown("HintContainer"));
-            Until(() => { EventSystemClick("HintContainer"); return TheMatch.I.SecondHalfState.IsRunning(); }, 300);
+            Until(() => { Poke("HintContainer"); return TheMatch.I.SecondHalfState.IsRunning(); }, 300);
             Assert.NotEqual("", Text("CardHintManager/HintContainer/Answer/AnswerText"));
             Until(Ready);
             Assert.Equal(TheMatchRunningState.Period.SECOND_HALF, RS.CurrentPeriod);
@@ -80,7 +80,7 @@ namespace FootballDrama.Tests.MatchReport
             Assert.Equal(Mathf.Min(3, tactics + (int)trained.TacticalSkillDelta), (int)RS.CalcLocalMatchState.TacticalSkill);
             Assert.Equal(Mathf.Min(3, passing + (int)trained.PassingSkillDelta), (int)RS.CalcLocalMatchState.PassingSkill);
             Until(() => Shown("TrainingOK"));
-            Until(() => { EventSystemClick("TrainingOK"); return Shown("CloserButton"); });
+            Until(() => { Poke("TrainingOK"); return Shown("CloserButton"); });
             Tap("CloserButton");
             Until(() => Shown("PickerOK"));
             string picked = GameObject.Find("Description").transform.parent.name;
@@ -101,7 +101,7 @@ namespace FootballDrama.Tests.MatchReport
             PlayHalf();
             Assert.Equal(wallet, FVI.Rocco.WalletFromNotLosses);
             Tap("OK");
-            Until(() => { EventSystemClick("HintContainer"); return Ready(); }, 300);
+            Until(() => { Poke("HintContainer"); return Ready(); }, 300);
             RS.AddPlayMinutes(60, 0);
             RS.CurrentPitchState.SetCurrentPosition(PitchState.FieldZone.MIDFIELD_MIDFIELD);
             PlayHalf();
@@ -112,7 +112,7 @@ namespace FootballDrama.Tests.MatchReport
             Until(() => Shown("WonCardOK") && Text("WonCardManager/WonCardRoot/Card/WonCardTitle") != "");
             Assert.Equal(cards + 1, FVI.Rocco.CardInventory.Values.Sum());
             Assert.Equal(I18n.T("VICTORY_WON_CARD"), Text("WonCardManager/WonCardRoot/Motivation"));
-            Until(() => { EventSystemClick("WonCardOK"); return SceneManager.GetActiveScene().name != "MatchReport"; });
+            Until(() => { Poke("WonCardOK"); return SceneManager.GetActiveScene().name != "MatchReport"; });
             Assert.NotEqual(StoryStepConfig.StepName.MATCH, FVI.CurrentStoryStep.Step);
             Assert.Equal(FVI.CurrentStoryStep.Scene.ToString(), SceneManager.GetActiveScene().name);
         }
@@ -124,23 +124,14 @@ namespace FootballDrama.Tests.MatchReport
             Until(() => Shown("TutorialController/Root"));
             for (int panel = 1; panel <= 3; panel++)
             {
-                Until(() => { EventSystemClick("Button"); return Text("TutorialController/Root/Panel " + panel + "/Text") == I18n.T("TUT_PANEL_" + panel); });
+                Until(() => { Poke("Button"); return Text("TutorialController/Root/Panel " + panel + "/Text") == I18n.T("TUT_PANEL_" + panel); });
             }
             Assert.Equal(I18n.T(RS.IsCalcHome ? "TUT_HOME" : "TUT_AWAY"), Text("TutorialController/Root/Panel 1/HomeText"));
-            Until(() => { EventSystemClick("LargeCovering"); return FVState.ShowTutorials == FVState.TutorialState.SHOWN_NOW; });
+            Until(() => { Poke("LargeCovering"); return FVState.ShowTutorials == FVState.TutorialState.SHOWN_NOW; });
             Until(() => Text("PitchManager/HomePowerBadge/HomePowerScore") != "");
             Assert.Equal((RS.IsCalcHome ? RS.CalcLocalMatchState : RS.OppLocalMatchState).TotalScore().ToString(), Text("PitchManager/HomePowerBadge/HomePowerScore"));
             Until(Ready);
             Assert.True(RS.ShownPowerBalance);
-        }
-
-        static void EventSystemClick(string path)
-        {
-            GameObject found = GameObject.Find(path);
-            if (found != null)
-            {
-                UnityEngine.EventSystems.EventSystem.Click(found);
-            }
         }
     }
 }

@@ -16,8 +16,13 @@ namespace FootballDrama.Tests.Pitch
 
         public void Dispose()
         {
+            string persistent = Environment.GetEnvironmentVariable("FD_PERSISTENT");
             EngineLoop.Reset();
             Environment.SetEnvironmentVariable("FD_PERSISTENT", previousPersistent);
+            if (persistent != previousPersistent && System.IO.Directory.Exists(persistent))
+            {
+                System.IO.Directory.Delete(persistent, true);
+            }
         }
 
         /// <summary>Calchester in possession in the opponents' box: the next action is an attack with the outcome forced</summary>
