@@ -9,11 +9,11 @@ namespace DG.Tweening
 
     public class Tween
     {
-        public object id;
-        public object target;
         public TweenCallback onComplete;
-        public TweenCallback onUpdate;
-        public TweenCallback onStepComplete;
+        internal object id;
+        internal object target;
+        internal TweenCallback onUpdate;
+        internal TweenCallback onStepComplete;
 
         internal float duration;
         internal float delay;

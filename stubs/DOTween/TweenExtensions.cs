@@ -8,11 +8,6 @@ namespace DG.Tweening
             if (t != null) t.Kill(complete);
         }
 
-        public static void Complete(this Tween t)
-        {
-            if (t != null) t.Complete();
-        }
-
         public static void Complete(this Tween t, bool withCallbacks)
         {
             if (t != null) t.Complete();

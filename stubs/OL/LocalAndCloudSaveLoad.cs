@@ -25,11 +25,6 @@ namespace OL
             return PlayerPrefs.GetFloat(key);
         }
 
-        public int GetInt(string key)
-        {
-            return PlayerPrefs.GetInt(key);
-        }
-
         public string GetString(string key)
         {
             return PlayerPrefs.GetString(key);
@@ -38,12 +33,6 @@ namespace OL
         public void SaveFloat(string key, float value)
         {
             PlayerPrefs.SetFloat(key, value);
-            PlayerPrefs.Save();
-        }
-
-        public void SaveInt(string key, int value)
-        {
-            PlayerPrefs.SetInt(key, value);
             PlayerPrefs.Save();
         }
 

@@ -1,21 +1,15 @@
-// Stand-in for UnityEngine.AudioSource and UnityEngine.Audio (Unity engine): play state on the simulated clock, mixer parameters and snapshots; no sound is heard.
+// Stand-in for UnityEngine.AudioSource and UnityEngine.Audio (Unity engine): one-shot sources on the simulated clock, mixer parameters and snapshots; no sound is heard.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Plays silently: isPlaying until the clip's length has passed (or until Stop when looping).</summary>
+    /// <summary>A source holding its clip and volume; silent.</summary>
     public class AudioSource : Behaviour
     {
-        float _startedAt = -1f;
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop;
+        public float volume = 1f;
 
-        public bool isPlaying { get { return _startedAt >= 0f && clip != null && (loop || Time.time - _startedAt < clip.length / System.Math.Max(pitch, 0.01f)); } }
-        public void Play() { _startedAt = Time.time; }
-        public void Stop() { _startedAt = -1f; }
-
-        /// <summary>A temporary "One shot audio" object that plays the clip and is destroyed when it ends.</summary>
+        /// <summary>A temporary "One shot audio" object that holds the clip and is destroyed when the clip has played.</summary>
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
         {
             GameObject go = new GameObject("One shot audio");
@@ -23,7 +17,6 @@ namespace UnityEngine
             AudioSource source = go.AddComponent<AudioSource>();
             source.clip = clip;
             source.volume = volume;
-            source.Play();
             Object.Destroy(go, clip != null ? clip.length : 0f);
         }
     }
@@ -37,9 +30,8 @@ namespace UnityEngine.Audio
         readonly Dictionary<string, AudioMixerSnapshot> _snapshots = new Dictionary<string, AudioMixerSnapshot>();
         public AudioMixerSnapshot currentSnapshot { get; internal set; }
 
-        public bool SetFloat(string name, float value) { _values[name] = value; return true; }
-        /// <summary>False when the parameter has no value set.</summary>
-        public bool GetFloat(string name, out float value) { return _values.TryGetValue(name, out value); }
+        public void SetFloat(string name, float value) { _values[name] = value; }
+        /// <summary>False when the parameter had no value set.</summary>
         public bool ClearFloat(string name) { return _values.Remove(name); }
         /// <summary>The snapshot of that name, made at its first request.</summary>
         public AudioMixerSnapshot FindSnapshot(string name)

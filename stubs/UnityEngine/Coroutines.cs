@@ -1,4 +1,4 @@
-// Stand-in for Unity coroutines (Unity engine): Coroutine, YieldInstruction, WaitForSeconds, WaitForSecondsRealtime, AsyncOperation.
+// Stand-in for Unity coroutines (Unity engine): Coroutine, YieldInstruction, WaitForSeconds, AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,13 +12,6 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    /// <summary>Waits unscaled time.</summary>
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -92,10 +85,6 @@ namespace UnityEngine
                 case WaitForSeconds w:
                     float until = Time.time + w.seconds;
                     _waiting = () => Time.frameCount <= frame || Time.time < until;
-                    return true;
-                case WaitForSecondsRealtime r:
-                    float realUntil = Time.realtimeSinceStartup + r.seconds;
-                    _waiting = () => Time.frameCount <= frame || Time.realtimeSinceStartup < realUntil;
                     return true;
                 case Coroutine nested:
                     if (nested.done) return false;

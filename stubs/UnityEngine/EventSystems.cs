@@ -9,30 +9,20 @@ namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-        public virtual bool IsActive() { return isActiveAndEnabled; }
-    }
+    public abstract class UIBehaviour : MonoBehaviour { }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
-        internal EventSystem currentInputModule;
-    }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public int depth;
     }
 
     public static class ExecuteEvents
@@ -40,8 +30,6 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
 
         /// <summary>Sends the event to the target's enabled handlers; true when there was one.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -67,8 +55,7 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move,
-        InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
+        PointerClick
     }
 
     public class EventSystem : UIBehaviour
@@ -82,15 +69,13 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>Host entry point, what the input module does for a tap on the target: nothing when event systems exist and none is enabled,
-        /// or when the target is inactive; else pointer down, up and click go to the first handler of each up the hierarchy.
+        /// or when the target is inactive; else the click goes to the first handler up the hierarchy.
         /// True when a click handler got it.</summary>
         public static bool Click(GameObject target)
         {
             if (target == null || !target.activeInHierarchy) return false;
             if (current == null && FindObjectOfType<EventSystem>() != null) return false;
             PointerEventData data = new PointerEventData(current) { position = target.transform.position };
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
         }
 
@@ -101,14 +86,14 @@ namespace UnityEngine.EventSystems
             List<Graphic> hits = new List<Graphic>();
             foreach (Transform root in Transform.roots.ToArray()) Collect(root, eventData.position, hits);
             for (int i = hits.Count - 1; i >= 0; i--)
-                raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject, depth = i });
+                raycastResults.Add(new RaycastResult { gameObject = hits[i].gameObject });
         }
 
         static void Collect(Transform t, Vector2 point, List<Graphic> hits)
         {
             if (!t.gameObject.activeInHierarchy) return;
             Graphic g = t.GetComponent<Graphic>();
-            if (g != null && g.enabled && g.raycastTarget && t is RectTransform rt)
+            if (g != null && g.enabled && t is RectTransform rt)
             {
                 Rect r = rt.rect;
                 Vector3 min = rt.TransformPoint(new Vector3(r.xMin, r.yMin)), max = rt.TransformPoint(new Vector3(r.xMax, r.yMax));
@@ -119,7 +104,7 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>Runs the callbacks of its entries whose eventID matches the pointer event received.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler
     {
         [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -138,7 +123,5 @@ namespace UnityEngine.EventSystems
             foreach (Entry entry in triggers.ToArray()) if (entry.eventID == id) entry.callback?.Invoke(eventData);
         }
         public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
     }
 }

@@ -251,7 +251,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";

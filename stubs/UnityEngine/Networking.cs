@@ -13,10 +13,7 @@ namespace UnityEngine.Networking
         public string text { get { return data == null ? null : Encoding.UTF8.GetString(data); } }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
@@ -39,7 +36,7 @@ namespace UnityEngine.Networking
         /// <summary>Starts the request on a worker; the operation is done (and the fields set) when the response arrived.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
             op.doneWhen = () => _done;
             Task.Run(Send);
             return op;

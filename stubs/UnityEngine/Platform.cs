@@ -63,8 +63,9 @@ namespace UnityEngine
         }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static string unityVersion { get { return "stand-in"; } }
+        public static bool isMobilePlatform { get { return OperatingSystem.IsAndroid() || OperatingSystem.IsIOS(); } }
+        /// <summary>The engine running the game: this stand-in on its .NET runtime.</summary>
+        public static string unityVersion { get { return "stand-in " + Environment.Version; } }
         public static string version { get { return typeof(Application).Assembly.GetName().Version.ToString(); } }
         public static int targetFrameRate { get; set; } = -1;
 
@@ -95,15 +96,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
     }
 
     /// <summary>Kept in memory, written to persistentDataPath/PlayerPrefs.json on Save (and when the process ends);
@@ -151,7 +146,7 @@ namespace UnityEngine
         public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
+    public enum ScreenOrientation { Portrait, LandscapeLeft }
 
     /// <summary>Size from env FD_SCREEN ("1080x1920" by default), resolutions from FD_RESOLUTIONS ("1280x720,1920x1080"), safe area from
     /// FD_SAFE_AREA ("x,y,width,height", else the whole screen); Configure sets them for tests, EngineLoop.Reset goes back to the env's.</summary>

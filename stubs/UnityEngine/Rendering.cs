@@ -15,7 +15,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public int sortingOrder;
         /// <summary>The whole screen (a screen-space canvas).</summary>
         public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
     }
@@ -59,9 +58,6 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
         public Vector3 center { get; set; }
         public Vector3 size { get; set; }
-        public Vector3 extents { get { return size * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 
     /// <summary>Keeps the parameters and the state last played; the animations themselves do not run.</summary>

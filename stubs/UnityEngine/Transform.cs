@@ -103,7 +103,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get { return _anchorMin; } set { _anchorMin = value; } }
         public Vector2 anchorMax { get { return _anchorMax; } set { _anchorMax = value; } }
         public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
-        public Vector2 pivot { get { return _pivot; } set { _pivot = value; } }
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPosition.x, localPosition.y); }
@@ -130,11 +129,11 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        /// <summary>The screen point in the rectangle's local space (a screen-space canvas: screen and world units are the same).</summary>
+        public static void ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
             Vector3 p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
             localPoint = new Vector2(p.x, p.y);
-            return true;
         }
     }
 }

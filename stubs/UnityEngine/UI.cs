@@ -6,12 +6,12 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
 
     [Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
+        public int top;
     }
 }
 
@@ -20,7 +20,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        public bool raycastTarget = true;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
@@ -82,14 +81,14 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
-        public float minValue, maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
+        /// <summary>0 to 1 (the slider's default range).</summary>
         public float value
         {
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp01(value);
                 if (v == m_Value) return;
                 m_Value = v;
                 onValueChanged.Invoke(v);
@@ -99,17 +98,11 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
+        public enum Direction { LeftToRight, TopToBottom }
 
         [SerializeField] float m_Value;
         public Direction direction = Direction.LeftToRight;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public float value
-        {
-            get { return m_Value; }
-            set { float v = Mathf.Clamp01(value); if (v == m_Value) return; m_Value = v; onValueChanged.Invoke(v); }
-        }
+        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
         public void SetDirection(Direction direction, bool includeRectLayouts) { this.direction = direction; }
     }
 

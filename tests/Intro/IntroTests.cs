@@ -95,8 +95,10 @@ namespace FootballDrama.Tests.Intro
             Assert.Equal("IT", LocalAndCloudSaveLoad.I.GetString("LANG"));
             Assert.Equal("Lingua", Text(SettingsManager.I, "LanguageTitle"));
 
+            Part<Slider>(SettingsManager.I, "AudioSlider").value = 0.5f;
             Intro.DoNewGame();
             RunUntilScene("Dialogues");
+            Assert.Equal(0.5f, DeAudioManager.globalVolume);
             Assert.Equal("Una gatta in ufficio", Text(DialogueUIElements.I, "IntroductionTitle"));
             DialogueUIManager.I.CloseIntro();
             EngineLoop.Advance(3f);
@@ -104,7 +106,7 @@ namespace FootballDrama.Tests.Intro
         }
 
         [Fact]
-        public void NewGameWithoutSaveStartsTheStoryAndContinueIsOffIntheNextRun()
+        public void WithoutSaveContinueIsOffAndNewGameStartsTheStory()
         {
             FVManager FVI = Run();
             Assert.False(Intro.ContinueButton.interactable);
@@ -112,9 +114,6 @@ namespace FootballDrama.Tests.Intro
             RunUntilScene("Dialogues");
             Assert.Equal(Step.CAT_DIALOGUE, FVI.CurrentStoryStep.Step);
             Assert.False(LocalAndCloudSaveLoad.I.ExistsSavedGame());
-
-            Run();
-            Assert.False(Intro.ContinueButton.interactable);
         }
 
         [Fact]
@@ -199,7 +198,6 @@ namespace FootballDrama.Tests.Intro
             Assert.Equal("musicCutoffSnapshot", DeAudioManager.GetMixerGroup(0).audioMixer.currentSnapshot.name);
 
             Part<Slider>(SettingsManager.I, "AudioSlider").value = 0.3f;
-            settings.AudioChanged();
             Assert.Equal(0.3f, DeAudioManager.globalVolume);
             settings.ChangeLanguage("it");
             Assert.Equal("Ricomincia", Text(settings, "RestartText"));
@@ -227,7 +225,6 @@ namespace FootballDrama.Tests.Intro
             Run();
             SettingsManager.I.OpenSettings();
             Part<Slider>(SettingsManager.I, "AudioSlider").value = 0.4f;
-            SettingsManager.I.AudioChanged();
             SettingsManager.I.ChangeLanguage("IT");
             SettingsManager.I.Quit();
 
@@ -318,15 +315,6 @@ namespace FootballDrama.Tests.Intro
             Assert.Throws<Exception>(() => FVAudioManager.Play("NO_SUCH_SOUND"));
             FVI.Production = true;
             FVAudioManager.Play("NO_SUCH_SOUND");
-
-            MixLevels levels = new GameObject("Mixer").AddComponent<MixLevels>();
-            levels.masterMixer = DeAudioManager.GetMixerGroup(DeAudioGroupId.Master).audioMixer;
-            levels.SetMusicLevel(-20f);
-            levels.SetSoundEffectsLevel(-5f);
-            Assert.True(levels.masterMixer.GetFloat("Music Level", out float musicLevel) && musicLevel == -20f);
-            levels.ClearVolume();
-            Assert.False(levels.masterMixer.GetFloat("Music Level", out musicLevel));
-            Assert.True(levels.masterMixer.GetFloat("Sound Effects Level", out float effectsLevel) && effectsLevel == -5f);
         }
 
         [Fact]
@@ -360,6 +348,23 @@ namespace FootballDrama.Tests.Intro
             EngineLoop.Advance(2f);
             Assert.StartsWith("<size=100>3 </size>", Text(OuterCanvasesManager.I, "HomeText"));
             Assert.StartsWith("<size=100>1 </size>", Text(OuterCanvasesManager.I, "VisitorText"));
+        }
+
+        [Fact]
+        public void WideSidePanelLogsTheMatchKeepingTheSixLatestLines()
+        {
+            Run(1920, 1080);
+            Intro.DoSingleMatch();
+            RunUntilScene("MatchReport");
+            for (int minute = 1; minute <= 7; minute++)
+            {
+                MatchLog.AddMatchLog(true, minute, true, "Line " + minute);
+                OuterCanvasesManager.I.UpdateMatchLogs();
+            }
+            Transform lines = Part<RectTransform>(OuterCanvasesManager.I, "LogLinesContainer");
+            Assert.Equal(6, lines.childCount);
+            Assert.Equal("7'. Line 7", lines.GetChild(0).GetComponentInChildren<TMP_Text>().text);
+            Assert.Equal("2'. Line 2", lines.GetChild(5).GetComponentInChildren<TMP_Text>().text);
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace FootballDrama.Tests.MatchReport
             Tap("KarmaChaosWalkButton");
             Assert.False(Shown("KarmaKaosWalkManager/KarmaChaosWalk"));
 
-            Act();
+            Act(true);
             Until(() => Shown("MatchActionDetailButton"));
             Tap("MatchActionDetailButton");
             Until(() => Text("MatchActionDetailManager/MatchActionDetailPanel/ReasonWhy") == I18n.T("WHY_LATEST_RESULT"));

@@ -8,8 +8,6 @@ namespace DG.DeAudio.LowLevel
     {
         public readonly DeAudioGroup group;
         public readonly AudioClip clip;
-        public readonly float pitch;
-        public readonly bool loop;
         /// <summary>The volume the clip was played with, which a fade in goes back to</summary>
         public readonly float targetVolume;
         public float volume;
@@ -25,8 +23,6 @@ namespace DG.DeAudio.LowLevel
             this.group = group;
             this.clip = clip;
             this.volume = targetVolume = volume;
-            this.pitch = pitch;
-            this.loop = loop;
             // A clip that doesn't loop ends after its length (placeholder clips are silent and end at once)
             if (!loop) endCall = DOVirtual.DelayedCall(clip == null ? 0 : clip.length / Mathf.Max(pitch, 0.01f), Stop, false);
         }
