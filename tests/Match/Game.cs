@@ -9,6 +9,28 @@ using Xunit;
 
 namespace FootballDrama.Tests.MatchReport
 {
+    /// <summary>Each test on a machine of its own: PlayerPrefs and the saved game in a folder removed afterwards</summary>
+    public abstract class OwnMachine : IDisposable
+    {
+        readonly string persistent = Path.Combine(Path.GetTempPath(), "FD-match-" + Guid.NewGuid().ToString("N"));
+        readonly string previous = Environment.GetEnvironmentVariable("FD_PERSISTENT");
+
+        protected OwnMachine()
+        {
+            Environment.SetEnvironmentVariable("FD_PERSISTENT", persistent);
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("FD_PERSISTENT", previous);
+            if (Directory.Exists(persistent))
+            {
+                Directory.Delete(persistent, true);
+            }
+        }
+    }
+
     /// <summary>A match in "MatchReport" as the player plays it: the game booted from "Intro", taps on the scene's buttons, time passing</summary>
     static class Game
     {
@@ -17,10 +39,9 @@ namespace FootballDrama.Tests.MatchReport
             get { return TheMatch.I.RS; }
         }
 
-        /// <summary>Each test on a machine of its own (PlayerPrefs, saved game), the tutorial already seen unless asked</summary>
+        /// <summary>The game booted from "Intro", the tutorial already seen unless asked</summary>
         public static FVManager Boot(FVState.TutorialState tutorial = FVState.TutorialState.SHOWN_BEFORE)
         {
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", Path.Combine(Path.GetTempPath(), "FD-match-" + Guid.NewGuid().ToString("N")));
             FVManager FVI = Story.Story.Boot();
             EngineLoop.Advance(2.5f);
             FVState.ShowTutorials = tutorial;

@@ -10,7 +10,7 @@ namespace FootballDrama.Tests.MatchReport
 {
     /// <summary>Whole matches in "MatchReport" as the example builds it, tapped through as the player does</summary>
     [Collection(EngineCollection.Name)]
-    public class MatchFlowTests
+    public class MatchFlowTests : OwnMachine
     {
         [Fact]
         public void ASingleMatchGoesFromTheInfoPanelThroughBothHalvesBackToTheIntro()

@@ -9,7 +9,7 @@ namespace FootballDrama.Tests.MatchReport
 {
     /// <summary>What the player opens or sees around the actions: team info, karma/chaos, "why this result", chants, weather, speed-up, messages</summary>
     [Collection(EngineCollection.Name)]
-    public class MatchPanelsTests
+    public class MatchPanelsTests : OwnMachine
     {
         /// <summary>Calchester away: the team info shows each team its own possession</summary>
         [Fact]

@@ -8,7 +8,7 @@ namespace FootballDrama.Tests.MatchReport
 {
     /// <summary>The rules one action rests on, from a single match at kick-off</summary>
     [Collection(EngineCollection.Name)]
-    public class MatchRulesTests
+    public class MatchRulesTests : OwnMachine
     {
         /// <summary>The attack at the opponents' box, so the next tap is a shot</summary>
         static void AtTheBox()
