@@ -17,7 +17,7 @@ namespace FootballDrama.Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> | wait <seconds> | texts [path prefix] | where <ObjectName>... | scene <name> | key <name> [up] (Escape pressed once, others held until up) | slide <SliderObjectName> <value> | quit";
+        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> [n] | wait <seconds> | texts [path prefix] | where <ObjectName>... | scene <name> | key <name> [up] (Escape pressed once, others held until up) | slide <SliderObjectName> <value> | quit";
 
         public static void Main()
         {
@@ -62,7 +62,8 @@ namespace FootballDrama.Example
                     Call(words[1], words.Skip(2).ToArray());
                     break;
                 case "click":
-                    GameObject button = GameObject.Find(words[1]);
+                    GameObject button = words.Length > 2 ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == words[1])
+                        .Select(t => t.gameObject).ElementAtOrDefault(int.Parse(words[2]) - 1) : GameObject.Find(words[1]);
                     if (!EventSystem.Click(button))
                     {
                         Console.WriteLine("no active button '" + words[1] + "' took the click");

@@ -80,6 +80,8 @@ namespace FootballDrama.Example
             ["FlowTester"] = Common("NO_GAME").Concat(new[]
             {
                 O("TheMatchFlowTester", T(typeof(TheMatchFlowTester))),
+                O("CardTypeTester", T(typeof(CardTypeTester))),
+                O("ChampionshipTester", T(typeof(ChampionshipTester))),
             }).ToArray(),
         };
 
@@ -219,6 +221,10 @@ namespace FootballDrama.Example
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text, true);
+            }
+            if (type == typeof(CardType))
+            {
+                return CardType.CardTypes[text];
             }
             if (type == typeof(Color))
             {
