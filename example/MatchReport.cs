@@ -30,16 +30,28 @@ namespace FootballDrama.Example
             {
                 O("TheMatch", T(typeof(TheMatch))),
                 O("MatchSceneTester", T(typeof(MatchSceneTester))),
+                O("MatchSceneTester/OpenDebug", T(typeof(Button)), "onClick=MatchSceneTester.OpenCloseDebug"),
                 O("MatchSceneTester/DebugPanel", T(typeof(RectTransform)), "inactive"),
                 O("MatchSceneTester/DebugPanel/TestText", text),
                 O("MatchSceneTester/DebugPanel/ManoeuvreOutcomeState", text),
                 O("MatchSceneTester/DebugPanel/TutorialState", text),
-                O("MatchSceneTester/DebugPanel/InitiativeDebug", group),
-                O("MatchSceneTester/DebugPanel/InitiativeDebug/AI", text),
-                O("MatchSceneTester/DebugPanel/InitiativeDebug/Factors", text),
-                O("MatchSceneTester/DebugPanel/InitiativeDebug/Attack", text),
-                O("MatchSceneTester/DebugPanel/InitiativeDebug/Defence", text),
-                O("MatchSceneTester/DebugPanel/InitiativeDebug/Results", text),
+                O("MatchSceneTester/DebugPanel/TestPitch", T(typeof(Button)), "onClick=MatchSceneTester.TestPitch"),
+                O("MatchSceneTester/DebugPanel/EndHalf", T(typeof(Button)), "onClick=MatchSceneTester.EndHalf"),
+                O("MatchSceneTester/DebugPanel/EndGame", T(typeof(Button)), "onClick=MatchSceneTester.EndGame"),
+                O("MatchSceneTester/DebugPanel/SetTutorial", T(typeof(Button)), "onClick=MatchSceneTester.SetTutorial"),
+                O("MatchSceneTester/DebugPanel/SetAdvanceSuccess", T(typeof(Button)), "onClick=MatchSceneTester.SetAdvanceSuccess"),
+                O("MatchSceneTester/DebugPanel/LoadIntro", T(typeof(Button)), "onClick=MatchSceneTester.Load Intro"),
+                O("MatchSceneTester/DebugPanel/InitiativeDebugButton", T(typeof(Button)), "onClick=MatchSceneTester.OpenCloseInitiativeDebug"),
+                O("MatchSceneTester/InitiativeDebug", group, "inactive"),
+                O("MatchSceneTester/InitiativeDebug/AI", text),
+                O("MatchSceneTester/InitiativeDebug/Factors", text),
+                O("MatchSceneTester/InitiativeDebug/Attack", text),
+                O("MatchSceneTester/InitiativeDebug/Defence", text),
+                O("MatchSceneTester/InitiativeDebug/Results", text),
+                O("PlayedCardFeedback", T(typeof(PlayedCardFeedback))),
+                O("PlayedCardFeedback/FeedbackPanel", group, hidden),
+                O("PlayedCardFeedback/FeedbackPanel/FeedbackIntro", group, "inactive"),
+                O("PlayedCardFeedback/FeedbackPanel/FeedbackEffectsRoot", T(typeof(RectTransform))),
 
                 O("MatchUIManager", T(typeof(MatchUIManager), typeof(MatchUIButtonsManager)), "CalcCards=" + All("MatchUIManager/MatchPanel/CoachCard", 5),
                     "ButtonAvailableBackground=#FFFFFF", "ButtonPressed=#B0B0B0", "ButtonAvailableText=#1E2A38", "ButtonPressedText=#FFFFFF", "ButtonRiskNotAvailable=#E05040", "DeckPanel=@MatchDeckBuilder/DeckPanel"),
@@ -343,7 +355,16 @@ namespace FootballDrama.Example
             .Concat(Many("MatchDeckBuilder/DeckPanel/PickedRows/Picked", 5, T(typeof(RectTransform)), none, O("Line", group, "tag=CardLayoutLine"),
                 O("Line/PickedDescription", text), O("Line/Thumb", image, "tag=CardLayoutLineImage")))
             .Concat(Many("WonCardManager/WonCardRoot/Card/Explain/Symbol", 6, group, none, O("Icon", image, "tag=" + TT.SecondImage)))
-            .Concat(Many("CardImageZoomer/Symbol", 6, group, none, O("Icon", image, "tag=" + TT.SecondImage)));
+            .Concat(Many("CardImageZoomer/Symbol", 6, group, none, O("Icon", image, "tag=" + TT.SecondImage)))
+            .Concat(new[]
+            {
+                "DominanceBonusIfSucceeds", "PassingSkillDelta", "AthleticConditionDelta", "KarmaLevelDelta", "ChaosLevelDelta", "TechnicalSkillDelta",
+                "TacticalSkillDelta", "StaminaDelta", "AerialDelta", "AttackDelta", "MidfieldDelta", "DefenseDelta", "GoalkeepingDelta",
+                "FreeKickPenaltyDelta", "TeamHarmonyDelta", "RobustnessLikelihoodDelta",
+            }.Select(row => "PlayedCardFeedback/FeedbackPanel/FeedbackEffectsRoot/" + row).SelectMany(row => new[]
+            {
+                O(row, group, hidden), O(row + "/Label", text, "tag=CardFeedback/Label"), O(row + "/Value", text, "tag=CardFeedback/Value"),
+            }));
         }
 
         /// <summary>PitchManager.FieldZoneConfig: the nine zones MatchParts puts under PitchManager/Zones</summary>

@@ -53,7 +53,24 @@ namespace FootballDrama.Example
             }.Concat(SettingsParts(closeSettings, reopenTutorial)).Concat(SideCanvasParts()).ToArray();
         }
 
-        static readonly Thing[] DialogueScene = Common("FROM_CHAMPIONSHIP").Concat(DialogueParts()).ToArray();
+        static readonly Thing[] DialogueScene = Common("FROM_CHAMPIONSHIP").Concat(DialogueParts()).Concat(StoryTestParts()).ToArray();
+
+        /// <summary>The story debug panel (shown when not in production): its buttons are made from the templates at Start (the panel open then); the plot-state panel starts closed</summary>
+        static Thing[] StoryTestParts()
+        {
+            return new[]
+            {
+                O("StoryTestManager", T(typeof(StoryTestManager))),
+                O("StoryTestManager/DebugPanel", T()),
+                O("StoryTestManager/DebugPanel/ButtonsRowRoot", T()),
+                O("StoryTestManager/ButtonsRowPrefab", T(), "inactive"),
+                O("StoryTestManager/ButtonsPrefab", T(typeof(Button)), "inactive"),
+                O("StoryTestManager/ButtonsPrefab/Text", T(typeof(TextMeshProUGUI))),
+                O("StoryTestManager/PlotPanel", T(typeof(CanvasGroup)), "alpha=0", "inactive"),
+                O("StoryTestManager/PlotPanel/CurrentPlotNode", T(typeof(TextMeshProUGUI))),
+                O("StoryTestManager/PlotPanel/CurrentCharacters", T(typeof(TextMeshProUGUI))),
+            };
+        }
 
         /// <summary>Scene name -> its objects</summary>
         public static readonly Dictionary<string, Thing[]> Table = new Dictionary<string, Thing[]>
@@ -61,13 +78,7 @@ namespace FootballDrama.Example
             ["Intro"] = Common("NO_GAME", "IntroManager.CloseSettings").Concat(IntroParts()).Concat(new[]
             {
                 O("DeAudioManager", T(typeof(DeAudioManager))),
-                O("StoryTestManager", T(typeof(StoryTestManager))),
-                O("StoryTestManager/DebugPanel", T()),
-                O("StoryTestManager/DebugPanel/ButtonsRowRoot", T()),
-                O("StoryTestManager/ButtonsRowPrefab", T(), "inactive"),
-                O("StoryTestManager/ButtonsPrefab", T(typeof(Button)), "inactive"),
-                O("StoryTestManager/ButtonsPrefab/Text", T(typeof(TextMeshProUGUI))),
-            }).ToArray(),
+            }).Concat(StoryTestParts()).ToArray(),
             ["Dialogues"] = DialogueScene,
             ["Theme"] = DialogueScene,
             ["MatchReport"] = Common("FROM_CURRENT_MATCH", reopenTutorial: true).Concat(new[]

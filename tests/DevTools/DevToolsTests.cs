@@ -1,10 +1,11 @@
 using FootballDrama.Example;
+using OL;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using static FootballDrama.StoryStepConfig.StepName;
+using static FootballDrama.Tests.MatchReport.Game;
 
 namespace FootballDrama.Tests.DevTools
 {
@@ -34,6 +35,24 @@ namespace FootballDrama.Tests.DevTools
             Assert.Equal(PASOLINI, FVI.CurrentStoryStep.Step);
             Assert.Equal(NONE, FVI.ForceNextStep);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Dialogues"));
+        }
+
+        [Fact]
+        public void EndingTheHalfFromTheMatchTesterReachesHalfTimeAtTheNextActions()
+        {
+            SingleMatch();
+            float minute = RS.PlayMinute();
+            Tap("OpenDebug");
+            Tap("EndHalf");
+            Assert.Equal(minute + 40, RS.PlayMinute());
+            Assert.False(Shown("MatchSceneTester/DebugPanel"));
+            for (int i = 0; i < 8 && !MatchStatsManager.I.MatchEndPanel.gameObject.activeInHierarchy; i++)
+            {
+                Act();
+            }
+            Until(() => MatchStatsManager.I.OK.alpha >= 1f);
+            Assert.True(TheMatch.I.FirstHalfState.IsEnded());
+            Assert.Equal(I18n.T("FIRST_HALF_ENDED"), Text("MatchStatsManager/MatchEndPanel/Title"));
         }
 
         [Fact]
