@@ -76,7 +76,7 @@ namespace UnityEngine.EventSystems
             if (target == null || !target.activeInHierarchy) return false;
             if (current == null && FindObjectOfType<EventSystem>() != null) return false;
             PointerEventData data = new PointerEventData(current) { position = target.transform.position };
-            return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null;
+            return (object)ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null; // the handler may have loaded a scene and so destroyed it
         }
 
         /// <summary>The raycast-target graphics of active objects whose rectangle holds the point, topmost (drawn last) first.</summary>
