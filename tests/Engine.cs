@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using DG.Outspoken;
@@ -50,6 +51,28 @@ namespace FootballDrama.Tests
                 Thread.Sleep(5);
             }
             return done();
+        }
+    }
+
+    /// <summary>Each test on a machine of its own: PlayerPrefs and the saved game in a folder removed afterwards</summary>
+    public abstract class OwnMachine : IDisposable
+    {
+        readonly string persistent = Path.Combine(Path.GetTempPath(), "FD-test-" + Guid.NewGuid().ToString("N"));
+        readonly string previous = Environment.GetEnvironmentVariable("FD_PERSISTENT");
+
+        protected OwnMachine()
+        {
+            Environment.SetEnvironmentVariable("FD_PERSISTENT", persistent);
+        }
+
+        public virtual void Dispose()
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("FD_PERSISTENT", previous);
+            if (Directory.Exists(persistent))
+            {
+                Directory.Delete(persistent, true);
+            }
         }
     }
 }

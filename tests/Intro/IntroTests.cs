@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using DG.DeAudio;
@@ -18,22 +17,12 @@ namespace FootballDrama.Tests.Intro
     /// <summary>The Intro, saving and continuing, the settings, audio and screen fitting, from the "Intro" scene as the example builds it.
     /// Each test plays on its own machine: PlayerPrefs (saved game, language, volume) in a folder of its own</summary>
     [Collection(EngineCollection.Name)]
-    public class IntroTests : IDisposable
+    public class IntroTests : OwnMachine
     {
-        readonly string persistent = Path.Combine(Path.GetTempPath(), "FD-intro-" + Guid.NewGuid().ToString("N"));
-        readonly string previousPersistent = Environment.GetEnvironmentVariable("FD_PERSISTENT");
-
-        public IntroTests()
+        public override void Dispose()
         {
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", persistent);
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", previousPersistent);
+            base.Dispose();
             Environment.SetEnvironmentVariable("FD_RESOLUTIONS", null);
-            Directory.Delete(persistent, true);
             I18n.CurrentLanguage = "EN";
             FVState.ChoseLanguage = false;
             DOTween.timeScale = 1;

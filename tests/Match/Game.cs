@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using OL;
 using TMPro;
 using UnityEngine;
@@ -9,28 +8,6 @@ using Xunit;
 
 namespace FootballDrama.Tests.MatchReport
 {
-    /// <summary>Each test on a machine of its own: PlayerPrefs and the saved game in a folder removed afterwards</summary>
-    public abstract class OwnMachine : IDisposable
-    {
-        readonly string persistent = Path.Combine(Path.GetTempPath(), "FD-match-" + Guid.NewGuid().ToString("N"));
-        readonly string previous = Environment.GetEnvironmentVariable("FD_PERSISTENT");
-
-        protected OwnMachine()
-        {
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", persistent);
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", previous);
-            if (Directory.Exists(persistent))
-            {
-                Directory.Delete(persistent, true);
-            }
-        }
-    }
-
     /// <summary>A match in "MatchReport" as the player plays it: the game booted from "Intro", taps on the scene's buttons, time passing</summary>
     static class Game
     {

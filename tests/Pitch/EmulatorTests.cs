@@ -10,21 +10,8 @@ namespace FootballDrama.Tests.Pitch
 {
     /// <summary>The pitch emulator: match actions played on the mini-pitch, the group picked for an attack, the pitch overview, the tester</summary>
     [Collection(EngineCollection.Name)]
-    public class EmulatorTests : IDisposable
+    public class EmulatorTests : OwnMachine
     {
-        readonly string previousPersistent = Environment.GetEnvironmentVariable("FD_PERSISTENT");
-
-        public void Dispose()
-        {
-            string persistent = Environment.GetEnvironmentVariable("FD_PERSISTENT");
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", previousPersistent);
-            if (persistent != previousPersistent && System.IO.Directory.Exists(persistent))
-            {
-                System.IO.Directory.Delete(persistent, true);
-            }
-        }
-
         /// <summary>Calchester in possession in the opponents' box: the next action is an attack with the outcome forced</summary>
         static void AttackWith(TheMatchRunningState RS, InitiativeHandler.InitiativeOutcome outcome)
         {

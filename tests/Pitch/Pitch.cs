@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using FootballDrama.Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,13 +6,12 @@ using Xunit;
 
 namespace FootballDrama.Tests.Pitch
 {
-    /// <summary>The game booted as the example builds it, on a machine of its own (PlayerPrefs in a temp folder): a single match up to the
+    /// <summary>The game booted as the example builds it (each test on a machine of its own, see OwnMachine): a single match up to the
     /// player's first action, or the emulator tester's scene</summary>
     static class Pitch
     {
         static void Boot()
         {
-            Environment.SetEnvironmentVariable("FD_PERSISTENT", Path.Combine(Path.GetTempPath(), "FD-pitch-" + Guid.NewGuid().ToString("N")));
             Engine.Reset();
             Scenes.Register();
             SceneManager.LoadScene("Intro");
