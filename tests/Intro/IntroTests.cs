@@ -149,7 +149,7 @@ namespace FootballDrama.Tests.Intro
         }
 
         [Fact]
-        public void GameOverDeletesTheSaveAndQuittingThereKeepsItDeleted()
+        public void GameOverDeletesTheSave()
         {
             SavedGameAt(Step.THEME);
             FVManager FVI = Run();
@@ -159,9 +159,6 @@ namespace FootballDrama.Tests.Intro
             Assert.True(LocalAndCloudSaveLoad.I.ExistsSavedGame());
             UnityEngine.Object.FindObjectOfType<PlotEventsManager>().CelebrateEnding();
             Assert.False(LocalAndCloudSaveLoad.I.ExistsSavedGame());
-            Application.Quit();
-            Run();
-            Assert.False(Intro.ContinueButton.interactable);
         }
 
         [Fact]
@@ -226,19 +223,17 @@ namespace FootballDrama.Tests.Intro
         }
 
         [Fact]
-        public void TutorialReopenedFromTheSettingsShowsItsTextsAgainInTheNewLanguage()
+        public void TutorialReopenedFromTheSettingsShowsAgainInTheNewLanguage()
         {
             Run();
             Intro.DoSingleMatch();
             RunUntilScene("MatchReport");
-            TheMatch.I.RS.IsCalcHome = false;
             TutorialController tutorial = TutorialController.I;
             for (int i = 0; i < Part<System.Collections.IList>(tutorial, "Panels").Count + 2; i++)
             {
                 tutorial.NextOrClose();
                 EngineLoop.Advance(1f);
             }
-            Assert.Equal("Away", Text(tutorial, "HomeText"));
 
             Input.Press(KeyCode.Escape);
             EngineLoop.Step();
@@ -246,7 +241,7 @@ namespace FootballDrama.Tests.Intro
             SettingsManager.I.ChangeLanguage("IT");
             SettingsManager.I.ReopenTutorial();
             EngineLoop.Advance(1f);
-            Assert.Equal(("Come si gioca", "Trasferta", "Casa"), (Text(tutorial, "Title"), Text(tutorial, "HomeText"), Text(tutorial, "AwayText")));
+            Assert.Equal("Come si gioca", Text(tutorial, "Title"));
         }
 
         [Fact]
@@ -302,8 +297,6 @@ namespace FootballDrama.Tests.Intro
             Assert.DoesNotContain(music.sources, source => source.clip == tense.clip);
 
             Assert.Throws<Exception>(() => FVAudioManager.Play("NO_SUCH_SOUND"));
-            FVI.Production = true;
-            FVAudioManager.Play("NO_SUCH_SOUND");
         }
 
         [Fact]

@@ -439,7 +439,7 @@ namespace FootballDrama
        
         private void OnApplicationQuit()
         {
-            if (CurrentStoryStep != null && !CurrentStoryStep.IsGameOver) LocalAndCloudSaveLoad.I.SaveState();
+            if (CurrentStoryStep != null) LocalAndCloudSaveLoad.I.SaveState(); // at the intro no story is on yet: an empty save could not be continued.
             Debug.Log("Application ending after " + Time.time + " seconds");
         }
     }

@@ -32,7 +32,6 @@ namespace FootballDrama
         [SerializeField] private List<ConfiguredPanel> Panels;
         private int atPanel;
         private GlobalUISettings UI;
-        private readonly Dictionary<TextMeshProUGUI, string> keysOfTexts = new Dictionary<TextMeshProUGUI, string>();
 
         [SerializeField, DeEmptyAlert()] private TextMeshProUGUI HomeText;
         [SerializeField, DeEmptyAlert()] private TextMeshProUGUI AwayText;
@@ -131,7 +130,7 @@ namespace FootballDrama
                 Button.GetComponent<UIButtonDefault>().enabled = false;
                 foreach (TextMeshProUGUI actualText in Panels[atPanel].TextsToTranslate)
                 {
-                    actualText.text = OL.I18n.T(keysOfTexts.TryGetValue(actualText, out string key) ? key : keysOfTexts[actualText] = actualText.text);
+                    actualText.text = OL.I18n.T(actualText.text);
                 }
 
                 if (atPanel > 0)

@@ -85,7 +85,7 @@ namespace FootballDrama {
 
             }
 
-            return null;
+            throw new System.Exception("no AudioEntry for " + name);
         }
 
 

@@ -405,14 +405,14 @@ public class FileManager
             yield return OutspokenUtils.WebRequest.WaitForLoad(dialogueSAPath, loadResult);
             if (loadResult.error) {
                 Outlogger.IntLogError(nameof(FileManager), $"Error while loading dialogue file \"{dialogueSAPath}\"");
-                DialoguesBeingLoaded.Remove(dialogueGuid); yield break; // Error
+                yield break; // Error
             }
             loadedDialogue = JsonUtility.FromJson<Dialogue>(loadResult.text.Trim());
             result.CopyValuesFromTempAndSetupNodes(loadedDialogue, projectRefs);            
         } else {
             if (!File.Exists(dialogueSAPath)) {
                 Outlogger.IntLogError(nameof(FileManager), $"Dialogue file doesn't exist: \"{dialogueSAPath}\"");
-                DialoguesBeingLoaded.Remove(dialogueGuid); yield break; // Error
+                yield break; // Error
             }
 
             if (OutspokenData.I.options.simulateLoadingTimes) {
