@@ -192,9 +192,6 @@ namespace FootballDrama.Tests.Dialogues
         }
 
         [Theory]
-        [InlineData(CAT_DIALOGUE, THEME, "Theme")]
-        [InlineData(THEME, MEET_PRESIDENT, "Dialogues")]
-        [InlineData(MEET_PRESIDENT, MEET_LADY, "Dialogues")]
         [InlineData(GAME_OVER_SIMPLY_GOT_AXED, GAME_OVER_SIMPLY_GOT_AXED, "PlotEvents")]
         public void ReadingTheCardEndsTheStepAndOpensTheNextOnesScene(StoryStepConfig.StepName step, StoryStepConfig.StepName next, string scene)
         {

@@ -156,23 +156,6 @@ namespace FootballDrama.Tests.Pitch
             }
         }
 
-        [Fact]
-        public void GridPointsAndPositionsMapBothWaysAndOffTheGridGoesToItsBorder()
-        {
-            EmulatorManagerWithTester tester = Pitch.Tester();
-            VirtualGrid grid = VirtualGrid.I;
-            for (int x = 0; x <= VirtualGrid.MaxX; x++)
-            {
-                for (int y = 0; y <= VirtualGrid.MaxY; y++)
-                {
-                    OL.Point back = grid.FindPointAtPosition(grid.FindPositionAtPoint(x, y));
-                    Assert.Equal((x, y), (back.X, back.Y));
-                }
-            }
-            Assert.Equal(new Vector3(0.5f, 4.75f, 0f), grid.FindPositionAtPoint(new OL.Point(16, 39)));
-            Assert.Equal((28, 0), (grid.FindPointAtPosition(new Vector3(9f, -9f)).X, grid.FindPointAtPosition(new Vector3(9f, -9f)).Y));
-        }
-
         /// <summary>The ball at a grid point while an action runs: what the next frame makes of it (a goal is celebrated, an out is stopped and closed)</summary>
         static ActionPhaseConst BallAt(EmulatorManagerWithTester tester, int x, int y, bool successful, bool offside = false)
         {

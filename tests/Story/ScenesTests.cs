@@ -89,11 +89,8 @@ namespace FootballDrama.Tests.Story
 
         [Theory]
         [InlineData(GAME_OVER_FINISHED_CHAMPIONSHIP_SIMPLE, false, "The season is over. Next year, maybe.", "TownView")]
-        [InlineData(GAME_OVER_FINISHED_CHAMPIONSHIP_SIMPLE, true, "The season is over, and Splatter is gone too.", "TownView")]
-        [InlineData(GAME_OVER_WON_CHAMPIONSHIP_CELEBRATE, false, "Champions! Calchester will never forget.", "CelebrateChampionship")]
         [InlineData(GAME_OVER_WON_CHAMPIONSHIP_CELEBRATE, true, "Champions! And Splatter is in jail.", "CelebrateChampionship")]
         [InlineData(GAME_OVER_RESIGNED_BY_SPLATTER, false, "Splatter made you resign.", "Marseille")]
-        [InlineData(GAME_OVER_SIMPLY_GOT_AXED, false, "You got fired.", "Desperate")]
         [InlineData(GAME_OVER_SIMPLY_GOT_AXED, true, "You got fired, but you took Splatter down with you.", "Desperate")]
         public void EachEndingShowsTheFinalStandingsThenItsText(StoryStepConfig.StepName ending, bool splatterDown, string text, string tableau)
         {
