@@ -2,10 +2,10 @@ using UnityEngine;
 
 namespace FootballDrama
 {
-    /// <summary>
-    /// Base of the component that each scene holds for its own settings.
-    /// </summary>
-    public abstract class TheScene : MonoBehaviour
-    {
-    }
+	/// <summary>
+	/// Base of the component that each scene holds for its own settings.
+	/// </summary>
+	public abstract class TheScene : MonoBehaviour
+	{
+	}
 }

@@ -1,21 +1,21 @@
 namespace FootballDrama
 {
-    /// <summary>
-    /// Legio, the head of Calchester's supporters.
-    /// </summary>
-    public class HeadSupporter : NPC
+  /// <summary>
+  /// Legio, the head of Calchester's supporters.
+  /// </summary>
+  public class HeadSupporter : NPC
+  {
+    public override void Setup()
     {
-        public override void Setup()
-        {
-            BasicSetup();
-        }
-
-        public override void DialogueSetupCall()
-        {
-        }
-
-        public override void DialogueEndedCall()
-        {
-        }
+      BasicSetup();
     }
+
+    public override void DialogueSetupCall()
+    {
+    }
+
+    public override void DialogueEndedCall()
+    {
+    }
+  }
 }

@@ -1,21 +1,21 @@
 namespace FootballDrama
 {
-    /// <summary>
-    /// The book of changes Rocco consults.
-    /// </summary>
-    public class IChing : NPC
+  /// <summary>
+  /// The book of changes Rocco consults.
+  /// </summary>
+  public class IChing : NPC
+  {
+    public override void Setup()
     {
-        public override void Setup()
-        {
-            BasicSetup();
-        }
-
-        public override void DialogueSetupCall()
-        {
-        }
-
-        public override void DialogueEndedCall()
-        {
-        }
+      BasicSetup();
     }
+
+    public override void DialogueSetupCall()
+    {
+    }
+
+    public override void DialogueEndedCall()
+    {
+    }
+  }
 }

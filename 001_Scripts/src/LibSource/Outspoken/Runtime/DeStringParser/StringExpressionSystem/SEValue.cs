@@ -37,35 +37,35 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
         public override bool GetBool()
         {
             switch (valueType) {
-            case SEValueType.Bool: return _boolVal;
-            case SEValueType.String:
-                bool b;
-                return bool.TryParse(_stringVal, out b) && b;
-            default: return (int)_floatVal == 1;
+                case SEValueType.Bool: return _boolVal;
+                case SEValueType.String:
+                    bool b;
+                    return bool.TryParse(_stringVal, out b) && b;
+                default: return (int)_floatVal == 1;
             }
         }
 
         public override int GetInt()
         {
             switch (valueType) {
-            case SEValueType.Bool: return _boolVal ? 1 : 0;
-            case SEValueType.String:
-                int n;
-                int.TryParse(_stringVal, NumberStyles.Integer, CultureInfo.InvariantCulture, out n);
-                return n;
-            default: return (int)_floatVal;
+                case SEValueType.Bool: return _boolVal ? 1 : 0;
+                case SEValueType.String:
+                    int n;
+                    int.TryParse(_stringVal, NumberStyles.Integer, CultureInfo.InvariantCulture, out n);
+                    return n;
+                default: return (int)_floatVal;
             }
         }
 
         public override float GetFloat()
         {
             switch (valueType) {
-            case SEValueType.Bool: return _boolVal ? 1 : 0;
-            case SEValueType.String:
-                float n;
-                float.TryParse(_stringVal, NumberStyles.Float, CultureInfo.InvariantCulture, out n);
-                return n;
-            default: return _floatVal;
+                case SEValueType.Bool: return _boolVal ? 1 : 0;
+                case SEValueType.String:
+                    float n;
+                    float.TryParse(_stringVal, NumberStyles.Float, CultureInfo.InvariantCulture, out n);
+                    return n;
+                default: return _floatVal;
             }
         }
 

@@ -51,25 +51,25 @@ namespace DG.Outspoken.Core.DeStringParser.StringBlockSystem
                     continue;
                 }
                 switch (c) {
-                case '{':
-                    isOpenStatement = true;
-                    break;
-                case '[':
-                    ++subBlocksLevel;
-                    break;
-                case ']':
-                    --subBlocksLevel;
-                    break;
-                case ':':
-                    if (subBlocksLevel > 0 || conditionEndIndex != -1 || texts.Count > 0) break;
-                    conditionEndIndex = i;
-                    textStartIndex = i + 1;
-                    break;
-                case '|':
-                    if (subBlocksLevel > 0) break;
-                    texts.Add(str.Substring(textStartIndex, i - textStartIndex));
-                    textStartIndex = i + 1;
-                    break;
+                    case '{':
+                        isOpenStatement = true;
+                        break;
+                    case '[':
+                        ++subBlocksLevel;
+                        break;
+                    case ']':
+                        --subBlocksLevel;
+                        break;
+                    case ':':
+                        if (subBlocksLevel > 0 || conditionEndIndex != -1 || texts.Count > 0) break;
+                        conditionEndIndex = i;
+                        textStartIndex = i + 1;
+                        break;
+                    case '|':
+                        if (subBlocksLevel > 0) break;
+                        texts.Add(str.Substring(textStartIndex, i - textStartIndex));
+                        textStartIndex = i + 1;
+                        break;
                 }
             }
             texts.Add(str.Substring(textStartIndex, endIndex - textStartIndex));
@@ -97,16 +97,16 @@ namespace DG.Outspoken.Core.DeStringParser.StringBlockSystem
             SEExpressionEvalResult result = ((SEExpression)_condition.members[0]).Eval();
             int index;
             switch (result.success ? result.outputType : SEExpressionOutput.Unset) {
-            case SEExpressionOutput.Bool:
-                index = result.boolVal ? 0 : 1;
-                break;
-            case SEExpressionOutput.Int:
-            case SEExpressionOutput.Float:
-                index = Math.Min(Math.Max(result.intVal, 0), _texts.Count - 1);
-                break;
-            default:
-                Outlogger.IntLogWarning("SBBlock.Evaluate", string.Format("Block condition is neither a bool nor a number: {0}", _original));
-                return "";
+                case SEExpressionOutput.Bool:
+                    index = result.boolVal ? 0 : 1;
+                    break;
+                case SEExpressionOutput.Int:
+                case SEExpressionOutput.Float:
+                    index = Math.Min(Math.Max(result.intVal, 0), _texts.Count - 1);
+                    break;
+                default:
+                    Outlogger.IntLogWarning("SBBlock.Evaluate", string.Format("Block condition is neither a bool nor a number: {0}", _original));
+                    return "";
             }
             if (index >= _texts.Count) return "";
             return _texts[index].Evaluate(parseMode, SPParser.GetFreeStrb(), currNodeData).output;
