@@ -130,9 +130,9 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                     do ++index; while (index <= endIndex && (char.IsLetterOrDigit(str[index]) || str[index] == '_'));
                     string id = str.Substring(start, index - start);
                     switch (id.ToLowerInvariant()) {
-                    case "true": members.Add(new SEValue(statement, start, index - 1, true)); break;
-                    case "false": members.Add(new SEValue(statement, start, index - 1, false)); break;
-                    default: members.Add(new SEVariable(statement, start, index - 1, id)); break;
+                        case "true": members.Add(new SEValue(statement, start, index - 1, true)); break;
+                        case "false": members.Add(new SEValue(statement, start, index - 1, false)); break;
+                        default: members.Add(new SEVariable(statement, start, index - 1, id)); break;
                     }
                 } else if (_OperatorChars.IndexOf(c) != -1) {
                     int len = index < endIndex && System.Array.IndexOf(_TwoCharsOperators, str.Substring(index, 2)) != -1 ? 2 : 1;
@@ -173,11 +173,11 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
         static SEExpressionOutput ToExpressionOutput(DialogueVarType varType)
         {
             switch (varType) {
-            case DialogueVarType.Bool: return SEExpressionOutput.Bool;
-            case DialogueVarType.Int: return SEExpressionOutput.Int;
-            case DialogueVarType.Float: return SEExpressionOutput.Float;
-            case DialogueVarType.String: return SEExpressionOutput.String;
-            default: return SEExpressionOutput.Unset;
+                case DialogueVarType.Bool: return SEExpressionOutput.Bool;
+                case DialogueVarType.Int: return SEExpressionOutput.Int;
+                case DialogueVarType.Float: return SEExpressionOutput.Float;
+                case DialogueVarType.String: return SEExpressionOutput.String;
+                default: return SEExpressionOutput.Unset;
             }
         }
 
