@@ -6,14 +6,23 @@ namespace FootballDrama.Tests.Outspoken
     [Collection(EngineCollection.Name)]
     public class ErrorTests
     {
-        [Fact]
-        public void MalformedExpression_IsLeftOutOfText_AndFailsItsCondition()
+        [Theory]
+        [InlineData("Karma +")]
+        [InlineData("Karma > > 0")]
+        [InlineData("> 3")]
+        [InlineData("&& Karma")]
+        [InlineData("== 3")]
+        [InlineData("Karma >")]
+        [InlineData("Karma &&")]
+        [InlineData("Karma ==")]
+        [InlineData("Karma > 0 &&")]
+        public void MalformedExpression_IsLeftOutOfText_AndFailsItsCondition(string expression)
         {
             Project.Load();
             Dialogue dialogue = Project.LoadCat();
             DialogueNode hello = dialogue.GetNodeByGuid("cat-hello");
-            hello.texts[0] = "Meow{Karma + } coach.";
-            dialogue.GetNodeByGuid("karma-check").texts[0] = "Karma > > 0";
+            hello.texts[0] = "Meow{" + expression + " } coach.";
+            dialogue.GetNodeByGuid("karma-check").texts[0] = expression;
             OutVar.Karma = 5;
 
             Assert.Equal("Meow coach.", Project.Text(dialogue.Start()));

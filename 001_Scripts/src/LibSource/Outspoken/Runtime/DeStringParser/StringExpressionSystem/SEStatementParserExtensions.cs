@@ -105,7 +105,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                     members.Add(group);
                     ++index;
                 } else if (c == ')') {
-                    return isInParenthesis;
+                    break;
                 } else if (c == '"') {
                     // String
                     do ++index; while (index <= endIndex && (str[index] != '"' || str[index - 1] == '\\'));
@@ -137,15 +137,18 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                 } else if (_OperatorChars.IndexOf(c) != -1) {
                     int len = index < endIndex && System.Array.IndexOf(_TwoCharsOperators, str.Substring(index, 2)) != -1 ? 2 : 1;
                     SEOperator oper = new SEOperator(statement, start, start + len - 1);
-                    // Assignments are allowed only as second member of the statement
+                    // Assignments are allowed only as second member of the statement, and only ! can come first or after another operator
                     if (oper.type == SEMemberType.Invalid
                         || oper.operCategory == SEOperatorCategory.Assignment && (isInParenthesis || members.Count != 1)
+                        || oper.operType != SEOperatorType.Not && (prevMember == null || prevMember is SEOperator)
                     ) return false;
                     members.Add(oper);
                     index += len;
                 } else return false;
             }
-            return !isInParenthesis;
+            // A closing parenthesis ends only a group, and no operator but an assignment (checked by Parse_FirstPass) ends the members
+            SEOperator lastOperator = members.Count > 0 ? members[members.Count - 1] as SEOperator : null;
+            return (index <= endIndex) == isInParenthesis && (lastOperator == null || lastOperator.operCategory == SEOperatorCategory.Assignment);
         }
 
         static SEExpression ToExpression(SEStatement statement, List<SEMember> members, int fromIndex)
