@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using DG.DeAudio;
+using DG.DeAudio.LowLevel;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,7 +19,7 @@ namespace FootballDrama.Example
     /// </summary>
     public static class Program
     {
-        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> [n] | wait <seconds> | texts [path prefix] | where <ObjectName>... | scene <name> | key <name> [up] (Escape pressed once, others held until up) | slide <SliderObjectName> <value> | quit";
+        const string Help = "commands: call <Component>.<Method> [args...] | click <ButtonObjectName> [n] | wait <seconds> | texts [path prefix] | where <ObjectName>... | audio | scene <name> | key <name> [up] (Escape pressed once, others held until up) | slide <SliderObjectName> <value> | quit";
 
         public static void Main()
         {
@@ -95,8 +97,13 @@ namespace FootballDrama.Example
                     foreach (string name in words.Skip(1))
                     {
                         GameObject found = GameObject.Find(name);
-                        Console.WriteLine(name + ": " + (found == null ? "not on screen" : found.transform.position.ToString()));
+                        RectTransform rect = found == null ? null : found.transform as RectTransform;
+                        Console.WriteLine(name + ": " + (found == null ? "not on screen" : found.transform.position.ToString())
+                            + (rect == null ? "" : " anchors " + rect.anchorMin + "-" + rect.anchorMax + " size " + rect.rect.size));
                     }
+                    break;
+                case "audio":
+                    PrintAudio();
                     break;
                 default:
                     Console.WriteLine(Help);
@@ -151,6 +158,19 @@ namespace FootballDrama.Example
                 if (((Behaviour)component).enabled && !string.IsNullOrWhiteSpace(text) && path.StartsWith(prefix) && Shown((Graphic)component))
                 {
                     Console.WriteLine(path + ": " + text.Replace("\n", "\\n"));
+                }
+            }
+        }
+
+        /// <summary>The clips DeAudio plays or holds paused, with their group and volume (the group's own in brackets), and whether they are fading</summary>
+        static void PrintAudio()
+        {
+            foreach (DeAudioGroup group in DeAudioManager.audioGroups)
+            {
+                foreach (DeAudioSource source in group.sources)
+                {
+                    Console.WriteLine(group.id + " (" + group.volume.ToString("0.00", CultureInfo.InvariantCulture) + "): " + source.clip.name + " "
+                        + source.volume.ToString("0.00", CultureInfo.InvariantCulture) + (source.isPaused ? " paused" : "") + (source.isFading ? " fading" : ""));
                 }
             }
         }

@@ -47,7 +47,8 @@ namespace FootballDrama.Example
                 O("FVManager", T(typeof(FVManager), typeof(FVTimeManager), typeof(AchievementManager), typeof(PlatformHapticManager)), "NoDownloadData=true"),
                 O("EventSystem", T(typeof(EventSystem))),
                 O("Scene", T(typeof(FVSceneManager), typeof(EasyResizer)), "ToBeResized=@Canvas"),
-                O("Canvas", T(typeof(Canvas), typeof(SafeAreaHelper))),
+                O("Canvas", T(typeof(Canvas), typeof(SafeAreaHelper)), "SafeAreaRect=@Canvas/SafeArea"),
+                O("Canvas/SafeArea", T(typeof(RectTransform)), "_sizeDelta=json:{\"x\":0,\"y\":0}"),
                 O("SettingsManager", T(typeof(SettingsManager))),
                 O("OuterCanvasesManager", T(typeof(OuterCanvasesManager)), "Type=" + sidePanels),
             }.Concat(SettingsParts(closeSettings, reopenTutorial)).Concat(SideCanvasParts()).ToArray();

@@ -121,7 +121,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 size = _sizeDelta + Vector2.Scale(_anchorMax - _anchorMin, ParentSize);
+                // A root canvas is the screen's size (Unity drives it)
+                Vector2 size = parent == null && GetComponent<Canvas>() != null ? ParentSize : _sizeDelta + Vector2.Scale(_anchorMax - _anchorMin, ParentSize);
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
             }
         }

@@ -59,7 +59,8 @@ namespace FootballDrama.Tests.Dialogues
             Play.Step(CAT_DIALOGUE);
             Play.Intro();
             Play.Next();
-            Assert.Equal(new[] { Hello, "< A talking cat... My karma is 0, my chaos is 0." }, Play.Lines());
+            TeamMatchState rocco = ClubInstance.Calc.MatchStatePersistent;
+            Assert.Equal(new[] { Hello, "< A talking cat... My karma is " + rocco.Karma + ", my chaos is " + rocco.Chaos + "." }, Play.Lines());
             Play.Next();
             Assert.Equal(new[] { "Pet the cat", "Shoo it away" }, Play.Choices());
 

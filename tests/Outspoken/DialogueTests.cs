@@ -78,9 +78,10 @@ namespace FootballDrama.Tests.Outspoken
             Dialogue dialogue = Project.LoadCat();
             OutVar.CD = "Calchester";
             OutVar.Karma = -1;
+            OutVar.CurrentKarma = 3;
 
             Assert.Equal("Meow. Welcome to Calchester, coach.", Project.Text(dialogue.Start()));
-            Assert.Equal("A talking cat... My karma is -1, my chaos is 0.", Project.Text(dialogue.Next()));
+            Assert.Equal("A talking cat... My karma is 3, my chaos is 0.", Project.Text(dialogue.Next()));
             dialogue.Next();
             Assert.Equal(-1, OutVar.Karma); // A choice's assignment waits for the choice
             DialogueNode hiss = dialogue.Next(0); // Karma 0: "Karma > 0" is false

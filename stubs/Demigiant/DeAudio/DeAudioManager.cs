@@ -55,6 +55,12 @@ namespace DG.DeAudio
             _globalVolume = 1;
         }
 
+        /// <summary>The groups asked for so far, with what plays in them</summary>
+        public static IEnumerable<DeAudioGroup> audioGroups
+        {
+            get { return groups.Values; }
+        }
+
         public static DeAudioGroup GetAudioGroup(DeAudioGroupId groupId)
         {
             if (!groups.TryGetValue(groupId, out DeAudioGroup group))

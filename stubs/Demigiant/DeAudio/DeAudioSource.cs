@@ -14,6 +14,7 @@ namespace DG.DeAudio.LowLevel
         public bool isPaused { get; private set; }
         public bool isStopped { get; private set; }
         public bool isPlaying { get { return !isStopped && !isPaused; } }
+        public bool isFading { get { return fadeTween.IsActive(); } }
 
         Tween fadeTween;
         Tween endCall;
