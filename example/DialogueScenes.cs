@@ -50,7 +50,7 @@ namespace FootballDrama.Example
                 O("DialogueUIElements/InventoryRoot", T()),
                 O("DialogueUIElements/InventoryRoot/RECORDING_CALL", image, "inactive"),
                 O("DialogueUIElements/InventoryRoot/SPLATTER_BET_RECEIPT", image, "inactive"),
-                O("DialogueUIElements/DialogueIntroduction", T(typeof(CanvasGroup)), "inactive"),
+                O("DialogueUIElements/DialogueIntroduction", T(typeof(CanvasGroup)), "alpha=0", "inactive"),
                 O("DialogueUIElements/DialogueIntroduction/FullScreenText", text),
                 O("DialogueUIElements/Morale", T(typeof(CanvasGroup)), "inactive"),
                 O("DialogueUIElements/Morale/MoraleText", text),
@@ -69,7 +69,15 @@ namespace FootballDrama.Example
                 O("SpecialLayoutManager/SpecialLayout/ZoomInLayout", T(), "inactive"),
                 O("SpecialLayoutManager/SpecialLayout/ZoomInLayout/CloseSpecial", T(typeof(Image), typeof(Button)), "onClick=SpecialLayoutManager.CloseSpecial"),
                 O("SpecialLayoutManager/SpecialLayout/ChoiceLayout", T(), "inactive"),
+                O("SpecialLayoutManager/SpecialLayout/ZoomInLayout/LayoutZoomIn", T(typeof(CanvasGroup))),
             }
+            .Concat(new[] { "OutlineSpecialPanel", "OutlineSpecialPanelDivider1", "OutlineSpecialPanelDivider2" }
+                .Concat(new[] { "ZoomBackground", "ZoomLeftActor", "ZoomLeftTail", "ZoomRightActor", "ZoomRigthTail", "ZoomTextLeft", "ZoomTextRight",
+                    "ZoomBackgroundCoverUpGradient", "ZoomBackgroundCoverUpFill", "LayoutZoomIn/ZoomInBackground", "LayoutZoomIn/ZoomInLeftActor",
+                    "LayoutZoomIn/ZoomInRightActor", "LayoutZoomIn/ZoomInText" }.Select(part => "ZoomInLayout/" + part))
+                .Concat(new[] { "ChoiceQuestionBackground", "ChoiceQuestionLeftActor", "ChoiceQuestionTextLeft", "ChoiceQuestionRightActor",
+                    "ChoiceQuestionTextRight", "ChoiceBackground", "ChoiceLeftActor", "ChoiceLeftTail", "ChoiceRightTail" }.Select(part => "ChoiceLayout/" + part))
+                .Select(part => O("SpecialLayoutManager/SpecialLayout/" + part, part.Contains("Text") ? text : image)))
             .Concat(Enumerable.Range(1, 3).SelectMany(i => new[]
             {
                 O("SpecialLayoutManager/SpecialLayout/ChoiceLayout/ChoiceNode (" + i + ")", T(typeof(CanvasGroup), typeof(Image), typeof(Button)),

@@ -85,6 +85,7 @@ namespace FootballDrama.Tests.Dialogues
 
             Play.Tap(special.CloseSpecial, () => !special.SpecialLayoutActive);
             Play.Settle();
+            Play.Until(() => special.GetComponentsInChildren<Graphic>().Length == 0);
             Assert.Equal(3, Play.Choices().Count);
         }
 
@@ -103,6 +104,7 @@ namespace FootballDrama.Tests.Dialogues
             Play.Click(buttons[1].gameObject);
             Play.Settle();
             Assert.False(special.SpecialLayoutActive);
+            Play.Until(() => special.GetComponentsInChildren<Graphic>().Length == 0);
             Assert.Equal("> I knew we would understand each other.", Play.Lines().Last());
             Assert.Equal(2, OutVar.SpecialFocusedIntValue);
         }
@@ -132,6 +134,7 @@ namespace FootballDrama.Tests.Dialogues
             Play.Intro();
             Assert.Equal("The season begins", Play.UI.IntroductionTitle.text);
             Assert.StartsWith("Radio Calchester. Ten clubs", Play.UI.FullScreenText.text);
+            Assert.True(Play.UI.FullScreenText.gameObject.activeInHierarchy);
             Assert.Equal("> The bookmakers give Calchester Assembled no chance. Will the new coach prove them wrong?", Play.Lines().Last());
             Play.Next();
             Play.Choose(1);

@@ -43,11 +43,12 @@ namespace FootballDrama.Tests.MatchReport
             int owned = FVI.Rocco.CardInventory[card.Type];
 
             Tap("Special");
-            Tap("PlayCard/CardsContainer/SpecialCardsContainer/UIManager/DECK_CARD_PRESIDENT_SPEECH/DoThis");
+            string doThis = "PlayCard/CardsContainer/SpecialCardsContainer/UIManager/DECK_CARD_PRESIDENT_SPEECH/Available/DoThis";
+            Tap(doThis);
             Assert.Equal(owned - 1, FVI.Rocco.CardInventory[card.Type]);
             Assert.Contains(card, RS.CardsPlayedInThisSession);
             Assert.Equal(card, RS.CoachPendingMoves.Single().Card);
-            Until(() => { Poke("DrawnOK"); return Ready(); });
+            Until(() => { Poke("DrawnOK"); return !Shown("CardsContainer"); });
             for (int i = 0; i < 20 && !Shown("CloserButton"); i++)
             {
                 RS.CurrentPitchState.SetCurrentPosition(PitchState.FieldZone.MIDFIELD_MIDFIELD);
@@ -63,6 +64,8 @@ namespace FootballDrama.Tests.MatchReport
             Until(Ready);
             Assert.Same(MatchUIManager.I.CardSuccessfull, MatchUIManager.I.CalcCards[RS.CalcesterGameDeck.IndexOf(card)].overrideSprite);
             Assert.DoesNotContain(card.Description(), CardHintManager.GiveHint(RS));
+            Tap("Special");
+            Assert.False(Shown(doThis));
         }
 
         [Fact]
