@@ -13,8 +13,9 @@ namespace FootballDrama.Example
         /// <summary>
         /// The week's results and the standings (ResultsAndStandingManager on the object "at"): the panels, their buttons, and the rows
         /// whose parts the code finds by tag. A standings row holds its 5 numbers (won, draw, lost, goal difference, points) in this order.
+        /// "backToResults" is the standings' back button's call: only "PostMatch" sets FocusedWeek, so "PlotEvents" names a week.
         /// </summary>
-        static IEnumerable<Thing> ResultsAndStandingsParts(string at)
+        static IEnumerable<Thing> ResultsAndStandingsParts(string at, string backToResults)
         {
             Type[] text = T(typeof(TextMeshProUGUI));
             Type[] image = T(typeof(Image));
@@ -39,7 +40,7 @@ namespace FootballDrama.Example
                 O(at + "/StandingsPanel/StandingsGoal", text),
                 O(at + "/StandingsPanel/StandingsPoints", text),
                 O(at + "/StandingsPanel/Buttons", T(typeof(CanvasGroup))),
-                O(at + "/StandingsPanel/Buttons/BackToResultsButton", T(typeof(Button)), "onClick=ResultsAndStandingManager.OpenResults"),
+                O(at + "/StandingsPanel/Buttons/BackToResultsButton", T(typeof(Button)), "onClick=ResultsAndStandingManager." + backToResults),
                 O(at + "/StandingsPanel/Buttons/BackToResultsButton/BackToResults", text),
                 O(at + "/StandingsPanel/Buttons/ToPressButton", T(typeof(Button)), "onClick=ResultsAndStandingManager.NextStep"),
                 O(at + "/StandingsPanel/Buttons/ToPressButton/ToPress", text),
@@ -84,7 +85,7 @@ namespace FootballDrama.Example
                 O(page + "PressConferenceFeedbackRightBottomRightText", text),
                 O(page + "PressConferenceFeedbackRightBottomRightImage", image),
                 O(page + "GoToPresident", T(typeof(Button)), "onClick=PressConferenceManager.GoToPresident"),
-            }.Concat(ResultsAndStandingsParts(at));
+            }.Concat(ResultsAndStandingsParts(at, "OpenResults"));
         }
 
         /// <summary>
@@ -143,7 +144,7 @@ namespace FootballDrama.Example
                 O(at + "/Templates/BalloonPrefab", sprite),
                 O(at + "/Templates/BalloonPrefab/Lyrics", T(typeof(TextMeshPro))),
                 O(at + "/Templates/BalloonPrefab/Pin", sprite, "tag=" + TT.SecondImage),
-            }.Concat(ResultsAndStandingsParts(at));
+            }.Concat(ResultsAndStandingsParts(at, "OpenResultsAtWeek 18"));
         }
     }
 }

@@ -110,15 +110,19 @@ namespace FootballDrama.Tests.MatchReport
             SingleMatch();
             Assert.Equal(I18n.T(RS.CalcHasPossession ? "BUTTON_CONTROL" : "BUTTON_MARK"), Text("MatchUIManager/MatchPanel/ControlGroup/Control/ControlText"));
             Assert.Equal(I18n.T(RS.CalcHasPossession ? "BUTTON_RISK" : "BUTTON_TACKLE"), Text("MatchUIManager/MatchPanel/RiskGroup/Risk/RiskText"));
-            Strain(RS.CalcConfig, -0.6f);
-            float minutes = RS.PlayMinuteSummed();
+            for (int i = 0; i < 12 && !RS.RiskIsBlocked(); i++)
+            {
+                Act(true);
+            }
+            float malus = RS.CalcConfig.AverageMalus(), minutes = RS.PlayMinuteSummed();
             Tap("Risk");
             EngineLoop.Advance(3f);
             Assert.Equal(minutes, RS.PlayMinuteSummed());
             Assert.Same(MatchUIButtonsManager.I.StrainImage, MatchUIButtonsManager.I.Risk.GetComponent<UnityEngine.UI.Image>().overrideSprite);
+            RS.CurrentPitchState.SetCurrentPosition(PitchState.FieldZone.MIDFIELD_MIDFIELD);
             Act();
             Assert.True(RS.PlayMinuteSummed() > minutes);
-            Assert.True(RS.CalcConfig.AverageMalus() > -0.6f);
+            Assert.True(RS.CalcConfig.AverageMalus() > malus);
             Assert.InRange(RS.CalcConfig.Pressure.CurrentLevelPerc, 0f, 1f);
         }
 

@@ -115,8 +115,13 @@ namespace FootballDrama.Tests.Story
             FVManager FVI = Story.Boot();
             Story.Play(FVI, 18, 1, 0);
             FVI.Rocco.BringDownSplatter = CoachBase.BringDownSplatterResult.BRING_DOWN_SPLATTER_SUCCESS;
+            LocalAndCloudSaveLoad.I.SaveState(); // the story saved at the steps before
             End(FVI, GAME_OVER_WON_CHAMPIONSHIP_CELEBRATE, "PlotEvents");
-            ResultsAndStandingManager.I.NextStep();
+            MatchReport.Game.Tap("PlotEventsManager/StandingsPanel/Buttons/BackToResultsButton");
+            Assert.Equal("Week 18 of 18", Story.Text("PlotEventsManager/ResultsPanel/ResultsCurrentWeek"));
+            MatchReport.Game.Tap("PlotEventsManager/ResultsPanel/ToStandingsButton");
+            MatchReport.Game.Tap("PlotEventsManager/StandingsPanel/Buttons/ToPressButton");
+            Assert.False(LocalAndCloudSaveLoad.I.ExistsSavedGame());
             PlotEventsManager.I.PlaySong();
             EngineLoop.Advance(5f);
             Assert.Equal("They had nothing", Story.Text("PlotEventsManager/SongContainer/BalloonContainer/BalloonPrefab(Clone)/Lyrics"));
