@@ -33,12 +33,14 @@ namespace UnityEngine.Networking
         public bool isHttpError { get { return result == Result.ProtocolError; } }
         public bool isNetworkError { get { return result == Result.ConnectionError; } }
 
-        /// <summary>Starts the request on a worker; the operation is done (and the fields set) when the response arrived.</summary>
+        /// <summary>Runs the request on a worker and waits for its answer, so the fields are set at once and the operation is done
+        /// in the frame after it was sent: in Unity a request is answered within a frame or two, and the host's frames run faster.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
-            op.doneWhen = () => _done;
-            Task.Run(Send);
+            int frame = Time.frameCount;
+            op.doneWhen = () => _done && Time.frameCount > frame;
+            Task.Run(Send).Wait();
             return op;
         }
 

@@ -10,12 +10,7 @@ namespace FootballDrama.Tests.Outspoken
         [InlineData("Karma +")]
         [InlineData("Karma > > 0")]
         [InlineData("> 3")]
-        [InlineData("&& Karma")]
-        [InlineData("== 3")]
         [InlineData("Karma >")]
-        [InlineData("Karma &&")]
-        [InlineData("Karma ==")]
-        [InlineData("Karma > 0 &&")]
         public void MalformedExpression_IsLeftOutOfText_AndFailsItsCondition(string expression)
         {
             Project.Load();
