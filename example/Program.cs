@@ -167,7 +167,7 @@ namespace FootballDrama.Example
         {
             foreach (DeAudioGroup group in DeAudioManager.audioGroups)
             {
-                foreach (DeAudioSource source in group.sources)
+                foreach (DeAudioSource source in group.sources.Where(source => source.clip != null))
                 {
                     Console.WriteLine(group.id + " (" + group.volume.ToString("0.00", CultureInfo.InvariantCulture) + "): " + source.clip.name + " "
                         + source.volume.ToString("0.00", CultureInfo.InvariantCulture) + (source.isPaused ? " paused" : "") + (source.isFading ? " fading" : ""));
