@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity UI): EventSystem with a geometric raycast over UI graphics, EventTrigger, pointer event data and handlers.
+// Stand-in for UnityEngine.EventSystems (Unity UI): EventSystem with a geometric raycast over UI graphics, the standalone input module, EventTrigger, pointer event data and handlers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,6 +102,9 @@ namespace UnityEngine.EventSystems
             foreach (Transform child in t.children.ToArray()) Collect(child, point, hits);
         }
     }
+
+    /// <summary>The input module Unity's EventSystem needs to receive pointer input; here the host's clicks reach the handlers without it.</summary>
+    public class StandaloneInputModule : UIBehaviour { }
 
     /// <summary>Runs the callbacks of its entries whose eventID matches the pointer event received.</summary>
     public class EventTrigger : MonoBehaviour, IPointerClickHandler

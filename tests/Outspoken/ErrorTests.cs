@@ -11,6 +11,8 @@ namespace FootballDrama.Tests.Outspoken
         [InlineData("Karma > > 0")]
         [InlineData("> 3")]
         [InlineData("Karma >")]
+        [InlineData("Karma > 0 ||")]
+        [InlineData("Karma > 1 + 2 * 3 *")]
         public void MalformedExpression_IsLeftOutOfText_AndFailsItsCondition(string expression)
         {
             Project.Load();
@@ -24,6 +26,32 @@ namespace FootballDrama.Tests.Outspoken
             dialogue.Next();
             dialogue.Next();
             Assert.Equal("cat-hiss", dialogue.Next(0).guid);
+        }
+
+        [Theory]
+        [InlineData("Karma < 5.5", "cat-purr")]
+        [InlineData("Karma == 5.5", "cat-hiss")]
+        public void IntVariable_ComparedWithFraction_KeepsTheFraction(string condition, string next)
+        {
+            Project.Load();
+            Dialogue dialogue = Project.LoadCat();
+            dialogue.GetNodeByGuid("karma-check").texts[0] = condition;
+            OutVar.Karma = 4;
+            Project.ToChoice(dialogue);
+            Assert.Equal(next, dialogue.Next(0).guid); // Petting makes Karma 5
+        }
+
+        [Theory]
+        [InlineData(":O", "")]
+        [InlineData(":OMeow.", "Meow.")]
+        public void MoodSymbol_WithoutSeparator_IsTakenOffWhole(string text, string shown)
+        {
+            Project.Load();
+            Dialogue dialogue = Project.LoadCat();
+            dialogue.GetNodeByGuid("cat-hello").texts[0] = text;
+            DialogueNode node = dialogue.Start();
+            Assert.Equal(shown, Project.Text(node));
+            Assert.Equal(MoodType.Surprised, node.parsedContents[0].mood);
         }
 
         [Fact]

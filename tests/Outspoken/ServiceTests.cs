@@ -47,6 +47,20 @@ namespace FootballDrama.Tests.Outspoken
         }
 
         [Fact]
+        public void SaveToStream_LeavesTheStreamOpen_ForLoading()
+        {
+            Project.Load();
+            OutVar.Karma = 7;
+            using (MemoryStream stream = new MemoryStream()) {
+                OutspokenSaveManager.SaveToStream(stream, Project.CatGuid, "cat-purr");
+                OutVar.Karma = 1;
+                stream.Position = 0;
+                Assert.Equal("cat-purr", OutspokenSaveManager.LoadFromStream(stream).nodeGuid);
+            }
+            Assert.Equal(7, OutVar.Karma);
+        }
+
+        [Fact]
         public void Console_ShowsLoggerMessages_WhenAllowed()
         {
             Project.Load();

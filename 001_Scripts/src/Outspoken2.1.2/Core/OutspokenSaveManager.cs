@@ -166,7 +166,7 @@ namespace DG.Outspoken
         /// Set it to FALSE if you only want to save global data</param>
         public static void SaveToStream(Stream stream, string dialogueGuid = null, string nodeGuid = null, bool saveLocalDialoguesData = true)
         {
-            using (StreamWriter writer = new StreamWriter(stream, _Encoding)) {
+            using (StreamWriter writer = new StreamWriter(stream, _Encoding, 1024, true)) {
                 string jsonString = GenerateSaveDataString(dialogueGuid, nodeGuid, saveLocalDialoguesData);
                 writer.Write(jsonString);
             }

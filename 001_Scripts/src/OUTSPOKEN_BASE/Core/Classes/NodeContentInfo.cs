@@ -24,7 +24,7 @@ namespace DG.Outspoken
                     hasMood = true;
                     mood = MoodManager.GetType(moodSymbol);
                     this.moodSymbol = moodSymbol;
-                    this.parsedText = this.parsedText.Substring(moodSymbol.Length + 1).TrimStart();
+                    this.parsedText = this.parsedText.Substring(moodSymbol.Length).TrimStart();
                     break;
                 }
             }

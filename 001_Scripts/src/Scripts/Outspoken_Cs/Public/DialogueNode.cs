@@ -349,7 +349,7 @@ namespace DG.Outspoken
                     return parsedContents[txtIndex];
                 } else {
                     string resultStr = isChoice
-                        ? dialogue.ParseText(this, RemoveChoiceTag(texts[txtIndex]), parseMode)
+                        ? dialogue.ParseText(this, RemoveChoiceTag(texts[txtIndex].TrimStart()), parseMode)
                         : dialogue.ParseText(this, texts[txtIndex], parseMode);
                     return new NodeContentInfo(this, texts[txtIndex], resultStr);
                 }

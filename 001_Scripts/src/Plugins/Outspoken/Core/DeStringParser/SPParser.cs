@@ -66,6 +66,9 @@ namespace DG.Outspoken.Core.DeStringParser
                             result_strb.Append(nextC);
                             i++;
                             break;
+                        default:
+                            result_strb.Append(c);
+                            break;
                         }
                     } else result_strb.Append(c);
                 } else {

@@ -54,7 +54,7 @@ namespace DG.Outspoken.Core.DeStringParser
             if (asSingleCondition) {
                 if (totStatements != 1 || totBlocks > 0) return false;
                 SEStatement statement = GetFirstStatement();
-                if (statement.startIndex != 0 || statement.type != SEStatementType.Invalid && statement.type != SEStatementType.Condition) return false;
+                if (statement.startIndex != 0 || statement.type != SEStatementType.Condition) return false;
                 if (!forceReturnAllowed && statement.forceReturn) return false;
             } else {
                 if (totStatements == 0 && totBlocks == 0) return true;

@@ -85,7 +85,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                 ) {
                     return false;
                 } else {
-                    switch (exp1.output.type) {
+                    switch (exp1.output.type == SEExpressionOutput.Int && exp2.output.type == SEExpressionOutput.Float ? SEExpressionOutput.Float : exp1.output.type) {
                     case SEExpressionOutput.Bool: {
                         // Check if members has && or ||
                         bool hasMultiComparisons = false;

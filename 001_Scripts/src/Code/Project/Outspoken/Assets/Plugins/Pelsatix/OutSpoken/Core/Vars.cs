@@ -205,7 +205,7 @@ namespace DG.Outspoken
 				case DialogueVarType.Int:
 					return IsGetter(id) ? GetterValue<int>(id).ToString() : _IdToIntValue[id].ToString();
 				case DialogueVarType.Float:
-					return IsGetter(id) ? GetterValue<float>(id).ToString(CultureInfo.InvariantCulture) : _IdToFloatValue[id].ToString();
+					return IsGetter(id) ? GetterValue<float>(id).ToString(CultureInfo.InvariantCulture) : _IdToFloatValue[id].ToString(CultureInfo.InvariantCulture);
 				case DialogueVarType.Bool:
 					return IsGetter(id) ? GetterValue<bool>(id).ToString() : _IdToBoolValue[id].ToString();
                 default:

@@ -57,7 +57,7 @@ namespace DG.Outspoken.OutspokenConsole
                 
                 // Create event system if needed
                 if (FindObjectOfType<UnityEngine.EventSystems.EventSystem>() == null) {
-                    new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+                    new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(UnityEngine.EventSystems.StandaloneInputModule));
                 }
             }
             
