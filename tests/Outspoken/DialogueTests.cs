@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using DG.Outspoken;
@@ -166,6 +167,75 @@ namespace FootballDrama.Tests.Outspoken
             Assert.Equal("Miao. Benvenuto a Calchester, mister.", Project.Text(hello));
             Assert.Equal("Una gatta parlante... Il mio karma è 0, il mio caos è 0.", Project.Text(dialogue.Next()));
             Assert.Equal(new[] { "Accarezza la gatta", "Scacciala" }, Project.Texts(dialogue.Next()));
+        }
+
+        [Fact]
+        public void GetFirstContentNode_LeavesThePlayingNodeWhereItWas()
+        {
+            Project.Load();
+            Dialogue dialogue = Project.LoadCat();
+            dialogue.Start();
+            Assert.Equal("rocco-thought", dialogue.GetFirstContentNode("rocco-thought").guid);
+            Assert.Null(dialogue.GetFirstContentNode("no-such-node"));
+            Assert.Equal("cat-hello", dialogue.GetCurrNode().guid);
+            Assert.Equal("rocco-thought", dialogue.Next().guid);
+        }
+
+        [Fact]
+        public void RunAsSetup_RunsTheLogicUpToAJumpToDialogue()
+        {
+            Project.Load();
+            Dialogue dialogue = Project.LoadCat();
+            DialogueNode purr = dialogue.GetNodeByGuid("cat-purr");
+            purr.type = DialogueNodeType.JumpToDialogue;
+            purr.dataStr = "THEME";
+            OutspokenManager.LoadDialogue(Project.CatGuid, out dialogue, LoadDialogueOptions.RunAsSetup);
+            Assert.Equal(1, OutVar.Karma); // First choice taken, condition passed, then the jump
+        }
+
+        [Fact]
+        public void Pooling_UnloadsOnlyDialoguesPastTheLimit()
+        {
+            Project.Load();
+            OutspokenManager.SetPooling(2);
+            try {
+                Project.LoadCat();
+                Dialogue theme, president;
+                OutspokenManager.LoadDialogue("THEME", out theme);
+                Assert.NotNull(OutspokenManager.GetLoadedDialogueByGuid(Project.CatGuid));
+                OutspokenManager.LoadDialogue("MEET_PRESIDENT", out president);
+                Assert.Null(OutspokenManager.GetLoadedDialogueByGuid(Project.CatGuid));
+                Assert.Same(theme, OutspokenManager.GetLoadedDialogueByGuid("THEME"));
+            } finally {
+                OutspokenManager.SetPooling(-1);
+            }
+        }
+
+        [Fact]
+        public void MissingDialogueFile_LoadsLaterOnceThere_AndLanguageStillSwitches()
+        {
+            string source = Application.streamingAssetsPath;
+            string root = Path.Combine(Path.GetTempPath(), "FD-sa-" + Guid.NewGuid().ToString("N"));
+            string theme = "/FootballDrama/Story/THEME.txt";
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories)) {
+                Directory.CreateDirectory(Path.GetDirectoryName(root + file.Substring(source.Length)));
+                if (!file.EndsWith(theme)) File.Copy(file, root + file.Substring(source.Length));
+            }
+            Environment.SetEnvironmentVariable("FD_STREAMING_ASSETS", root);
+            try {
+                Project.Load();
+                Dialogue dialogue;
+                OutspokenManager.LoadDialogue("THEME", out dialogue);
+                Assert.Null(OutspokenManager.GetLoadedDialogueByGuid("THEME"));
+                File.Copy(source + theme, root + theme);
+                OutspokenManager.LoadDialogue("THEME", out dialogue);
+                Assert.NotNull(OutspokenManager.GetLoadedDialogueByGuid("THEME"));
+                OutspokenManager.SwitchLanguage(SystemLanguage.Italian);
+                Assert.Equal("Italian", OutspokenManager.currLanguage);
+            } finally {
+                Environment.SetEnvironmentVariable("FD_STREAMING_ASSETS", null);
+                Directory.Delete(root, true);
+            }
         }
     }
 }

@@ -114,7 +114,7 @@ namespace DG.Outspoken.Core
                         node = dialogue.GetNodeByGuid(nodeGuid);
                         nodeTextIndex = -1;
                         readingText = false;
-                    } else if (node != null) {
+                    } else if (node != null && node.locMode != NodeLocMode.Ignored) {
                         if (line.StartsWith("msgstr \"")) {
                             nodeTextIndex++;
                             if (node.texts.Count - 1 >= nodeTextIndex) {

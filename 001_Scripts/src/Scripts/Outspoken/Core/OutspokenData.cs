@@ -116,7 +116,7 @@ namespace DG.Outspoken.Core
 
         public static bool Init()
         {
-            if (_initialized) return true;
+            if (_initialized) return I != null;
             
             _initialized = true;
             I = Resources.Load<OutspokenData>(ResourceId);

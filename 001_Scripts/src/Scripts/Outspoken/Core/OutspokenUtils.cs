@@ -49,10 +49,11 @@ namespace DG.Outspoken.Core
                         yield return new WaitForSeconds(extraLoadingTime);
                     }
                 }
-                var bLength = www.downloadHandler.data.Length;
+                var bLength = www.downloadHandler.data == null ? 0 : www.downloadHandler.data.Length;
                 if (www.isHttpError || www.isNetworkError) loadResult.error = true;
                 else loadResult.text = bLength < 4 ? null : (loadResult.encoding == Encoding.Default) ?
                     www.downloadHandler.text : loadResult.encoding.GetString(www.downloadHandler.data, 2, bLength - 2);
+                www.Dispose();
                 
                 if (loadResult.text != null) loadResult.text = loadResult.text.TrimStart(_TrimStart);
                 if (loadResult.error) Outlogger.IntLogWarning("WebRequest", "Error when loading: " + loadPath);

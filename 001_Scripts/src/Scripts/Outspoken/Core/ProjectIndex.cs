@@ -88,7 +88,10 @@ namespace DG.Outspoken.Core
             if (indexes.dialogue == collections[indexes.collection].dialogues.Length - 1) {
                 // No more collections, or collection locked
                 if (withinSameCollection || indexes.collection == collections.Length - 1) return null;
-                return collections[indexes.collection + 1].dialogues[0].guid;
+                for (int i = indexes.collection + 1; i < collections.Length; ++i) {
+                    if (collections[i].dialogues.Length > 0) return collections[i].dialogues[0].guid;
+                }
+                return null;
             }
             return collections[indexes.collection].dialogues[indexes.dialogue + 1].guid;
         }
@@ -108,8 +111,11 @@ namespace DG.Outspoken.Core
             if (indexes.dialogue == 0) {
                 // No more collections, or collection locked
                 if (withinSameCollection || indexes.collection == 0) return null;
-                CollectionIndex c = collections[indexes.collection - 1];
-                return c.dialogues[c.dialogues.Length - 1].guid;
+                for (int i = indexes.collection - 1; i > -1; --i) {
+                    CollectionIndex c = collections[i];
+                    if (c.dialogues.Length > 0) return c.dialogues[c.dialogues.Length - 1].guid;
+                }
+                return null;
             }
             return collections[indexes.collection].dialogues[indexes.dialogue - 1].guid;
         }

@@ -176,13 +176,14 @@ namespace DG.Outspoken {
 
         IEnumerator CO_LoadAllDialogues()
         {
+            loadedDialogues.Clear();
             foreach (var dIndex in _dialogueIndexes) {
                 Dialogue d;
                 FileManager.LoadDialogue(dIndex.guid, out d);
                 loadedDialogues.Add(d);
             }
             foreach (DialogueIndex dIndex in _dialogueIndexes) {
-                while (!FileManager.IsDialogueLoaded(dIndex.guid)) {
+                while (!FileManager.IsDialogueLoaded(dIndex.guid) && FileManager.DialoguesBeingLoaded.Contains(dIndex.guid)) {
                     yield return null;
                 }
             }

@@ -85,6 +85,7 @@ namespace DG.Outspoken.Core
         public static void Reset()
         {
             _ActiveContexts.Clear();
+            currContextIndex = -1;
         }
 
         // Returns TRUE if the dialogue was added from an already existing context
@@ -126,6 +127,7 @@ namespace DG.Outspoken.Core
                 } else {
                     _ActiveContexts.RemoveAt(i);
                     if (currContextIndex == i) currContextIndex = -1;
+                    else if (currContextIndex > i) currContextIndex--;
                 }
                 break;
             }

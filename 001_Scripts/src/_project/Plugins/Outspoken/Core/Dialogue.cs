@@ -231,11 +231,14 @@ namespace DG.Outspoken
                 _currentNode = GetNodeByGuid(fromNodeGuid);
                 if (_currentNode == null) {
                     Outlogger.IntLogError($"Dialogue.GetFirstContentNode (\"{title}\", fromNodeGuid: {fromNodeGuid})", "Node GUID not found");
+                    _currentNode = prevCurrentNode;
                     return null;
                 }
                 if (_currentNode != null && _currentNode.isContentNode) {
                     // Return current content node
-                    return _currentNode;
+                    var contentNode = _currentNode;
+                    _currentNode = prevCurrentNode;
+                    return contentNode;
                 }
             } else {
                 // Start from first node
@@ -324,6 +327,10 @@ namespace DG.Outspoken
                     return null;
                 }
             }
+            if (connectionIndex < 0 || connectionIndex >= _currentNode.nodeConnectionsGuids.Count) {
+                Outlogger.IntLogError($"Dialogue.Next (\"{title}\")", $"ConnectionIndex {connectionIndex} is out of range (total connections for this node: {_currentNode.nodeConnectionsGuids.Count})");
+                return null;
+            }
             if (mode != RunMode.Find) {
                 if (_currentNode.type == DialogueNodeType.Choice) {
                     if (mode == RunMode.Default) _contentHistory[_contentHistory.Count - 1].parsedText = _currNodeData.GetParsedText(connectionIndex);
@@ -355,10 +362,6 @@ namespace DG.Outspoken
             }
 
             // Determine new node
-            if (connectionIndex >= _currentNode.nodeConnectionsGuids.Count) {
-                Outlogger.IntLogError($"Dialogue.Next (\"{title}\")", $"ConnectionIndex {connectionIndex} is out of range (total connections for this node: {_currentNode.nodeConnectionsGuids.Count})");
-                return null;
-            }
             var currId = _currentNode.nodeConnectionsGuids[connectionIndex];
             var nextNode = GetNodeByGuid(currId);
             if (nextNode == null) {
@@ -435,7 +438,7 @@ namespace DG.Outspoken
                 if (n.HasParent()) continue;
                 
                 var node = DoStart(n.guid, false, false, RunMode.RunAsSetup);
-                while (node != null) {
+                while (node != null && node.type != DialogueNodeType.JumpToDialogue) {
                     // Automatically takes the correct connection index based on node type
                     node = Next(EvaluateConnectionIndex(_currentNode, RunMode.RunAsSetup), RunMode.RunAsSetup);
                 }

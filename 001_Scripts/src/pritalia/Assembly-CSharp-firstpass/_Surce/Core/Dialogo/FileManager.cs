@@ -65,7 +65,7 @@ public class FileManager
     {
         string saPath = ADBProjectDirToSAPath(adbProjectDir);
         
-        if (saPath == _currProjectSAPath) return null; // Already loaded
+        if (saPath == _currProjectSAPath && _currProjectHasLoaded) return null; // Already loaded
 
         UnloadProject();
         currProjectName = adbProjectDir.Substring(adbProjectDir.LastIndexOf("/") + 1);
@@ -405,6 +405,7 @@ public class FileManager
             yield return OutspokenUtils.WebRequest.WaitForLoad(dialogueSAPath, loadResult);
             if (loadResult.error) {
                 Outlogger.IntLogError(nameof(FileManager), $"Error while loading dialogue file \"{dialogueSAPath}\"");
+                DialoguesBeingLoaded.Remove(dialogueGuid);
                 yield break; // Error
             }
             loadedDialogue = JsonUtility.FromJson<Dialogue>(loadResult.text.Trim());
@@ -412,6 +413,7 @@ public class FileManager
         } else {
             if (!File.Exists(dialogueSAPath)) {
                 Outlogger.IntLogError(nameof(FileManager), $"Dialogue file doesn't exist: \"{dialogueSAPath}\"");
+                DialoguesBeingLoaded.Remove(dialogueGuid);
                 yield break; // Error
             }
 
@@ -493,12 +495,12 @@ public class FileManager
             }
         }
         foreach (DialogueReference dRef in dialogueReferences) {
-            while (IsDialogueLoaded(dRef.guid) == false) yield return null;
+            while (IsDialogueLoaded(dRef.guid) == false && DialoguesBeingLoaded.Contains(dRef.guid)) yield return null;
         }
-        // All dialogues referenced have been loaded
+        // All dialogues referenced have been loaded (or failed to load)
         if (lockAll) {
             foreach (DialogueReference dRef in dialogueReferences) {
-                GetLoadedDialogueByGuid(dRef.guid).locked = true;
+                if (IsDialogueLoaded(dRef.guid)) GetLoadedDialogueByGuid(dRef.guid).locked = true;
             }
         }
     }
@@ -514,12 +516,12 @@ public class FileManager
             LoadDialogue(guid, out temp, LoadDialogueOptions.None, null, true);
         }
         foreach (string guid in dialoguesGuids) {
-            while (IsDialogueLoaded(guid) == false) yield return null;
+            while (IsDialogueLoaded(guid) == false && DialoguesBeingLoaded.Contains(guid)) yield return null;
         }
-        // All dialogues referenced have been loaded
+        // All dialogues referenced have been loaded (or failed to load)
         if (lockAll) {
             foreach (string guid in dialoguesGuids) {
-                GetLoadedDialogueByGuid(guid).locked = true;
+                if (IsDialogueLoaded(guid)) GetLoadedDialogueByGuid(guid).locked = true;
             }
         }
     }
@@ -546,12 +548,13 @@ public class FileManager
         }
         for (int i = 0; i < prevDialogues.Length; ++i) {
             string guid = prevDialogues[i].guid;
-            while (IsDialogueLoaded(guid) == false) yield return null;
+            while (IsDialogueLoaded(guid) == false && DialoguesBeingLoaded.Contains(guid)) yield return null;
         }
         // Transfer all node strings from the reloaded Dialogues to the current ones
         for (int i = 0; i < prevDialogues.Length; ++i) {
             Dialogue prevD = prevDialogues[i];
             Dialogue currD = GetLoadedDialogueByGuid(prevD.guid);
+            if (currD == null) continue;
             currD.locked = prevD.locked; // Restore locked value
 
             foreach (DialogueNode n in currD.nodes) {
@@ -602,7 +605,7 @@ public class FileManager
     static void Pool(int totToAdd = 1)
     {
         int resultCount = LoadedDialogues.Count + totToAdd;
-        if (poolLimit <= 0 || resultCount < poolLimit) return;
+        if (poolLimit <= 0 || resultCount <= poolLimit) return;
 
         int toUnload = resultCount - poolLimit;
         int unloaded = 0;
