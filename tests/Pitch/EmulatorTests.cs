@@ -106,6 +106,15 @@ namespace FootballDrama.Tests.Pitch
             Assert.True(Pitch.Until(() => done, 3));
             Assert.Equal(centre.position + new Vector3(centre.GetComponent<SpriteRenderer>().bounds.size.x / 2, 0f, 0f), pitch.ActionFocus.position);
             Assert.Equal((int)BallAnimationManager.AnimationState.TO_DANGER, BallAnimationManager.I.BallAnimator.GetInteger("GamePlayState"));
+            // a wing turns the focus 45 degrees off the way the team in possession goes (north 90, south -90), after another wing or a flip too
+            pitch.UpdateFields(true, true, Zone.NORTH_EAST);
+            EngineLoop.Advance(2);
+            pitch.UpdateFields(true, true, Zone.NORTH_WEST);
+            EngineLoop.Advance(2);
+            Assert.Equal(135f, pitch.ActionFocus.localEulerAngles.z, 0.5f);
+            pitch.UpdateFields(false, true, Zone.SOUTH_EAST);
+            EngineLoop.Advance(2);
+            Assert.Equal(315f, pitch.ActionFocus.localEulerAngles.z, 0.5f);
 
             Color calc = TheMatch.I.Config.CalcesterColor;
             Assert.Equal(RS.IsCalcHome, pitch.SouthGoalOwner.color == calc);
@@ -154,6 +163,20 @@ namespace FootballDrama.Tests.Pitch
             {
                 Console.SetOut(console);
             }
+        }
+
+        [Fact]
+        public void AnActionWhoseLineAimsAtAnActorNotOnThePitchIsRestoredAndPlayed()
+        {
+            EmulatorManagerWithTester tester = Pitch.Tester();
+            ActionConfigAsset shipped = tester.AllConfigs.First(c => c.Players.Any(p => p.Contains("\"TargetActorId\":\"Attacker3\"")));
+            ActionConfigAsset config = UnityEngine.Object.Instantiate(shipped);
+            config.Players = shipped.Players.Select(p => p.Replace("\"TargetActorId\":\"Attacker3\"", "\"TargetActorId\":\"Attacker4\"")).ToList();
+            Ball.I.transform.position = Vector3.zero;
+            EmulatorManager.RestoreConfig(config);
+            Assert.Equal(config.BallPosition, Ball.I.transform.position);
+            tester.TestCurrent();
+            Assert.True(Pitch.Until(() => tester.ActionPhase == ActionPhaseConst.COMPLETED, 13));
         }
 
         /// <summary>The ball at a grid point while an action runs: what the next frame makes of it (a goal is celebrated, an out is stopped and closed)</summary>

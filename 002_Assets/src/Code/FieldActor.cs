@@ -107,6 +107,7 @@ namespace FootballDrama
             if (Setup.IsToBeSetupped())
             {
                 Setup.SetupCompleted();
+                EmulatorManager.EmulationStateChanged -= EmulationStateChanged;
                 EmulatorManager.EmulationStateChanged += EmulationStateChanged;
             }
             if (EmulatorManager.I().ActionPhase != EmulatorManager.ActionPhaseConst.RUNNING)

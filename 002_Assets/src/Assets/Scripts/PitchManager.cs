@@ -240,7 +240,7 @@ namespace FootballDrama {
                         }
                         latestMovedToPosition = position;
 
-                        float angleZ = ActionFocus.transform.localRotation.eulerAngles.z;
+                        float angleZ = controlIsAttackingNorth ? 90 : -90;
                         if (!isCentral) {
                             ActionFocus.transform.DOLocalRotate (new Vector3 (0, 0, angleZ + rotation), shortAnim);
 

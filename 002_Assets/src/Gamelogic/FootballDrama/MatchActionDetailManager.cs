@@ -311,9 +311,9 @@ namespace FootballDrama
                             return;
                         }
                         ShowResult();
-                    });
-                });
-            });
+                    }).SetId(DEFAULT_DETAIL_TWEEN_ID);
+                }).SetId(DEFAULT_DETAIL_TWEEN_ID);
+            }, DEFAULT_DETAIL_TWEEN_ID);
         }
 
         private void SetupPanels(TheMatchRunningState RS) {

@@ -23,22 +23,22 @@ namespace FootballDrama
 			FeedbackPanel.FadeInCallback(UI.FadeFast, () => {
 				DOVirtual.DelayedCall(UI.FadeFast, () => {
 					FeedbackIntro.FadeOut(UI.FadeFast, () => {
-						CheckPanel(delay, nameof(currentCard.DominanceBonusIfSucceeds), currentCard.DominanceBonusIfSucceeds);
-						CheckPanel(delay, nameof(currentCard.PassingSkillDelta), currentCard.PassingSkillDelta);
-						CheckPanel(delay, nameof(currentCard.AthleticConditionDelta), currentCard.AthleticConditionDelta);
-						CheckPanel(delay, nameof(currentCard.KarmaLevelDelta), currentCard.KarmaLevelDelta);
-						CheckPanel(delay, nameof(currentCard.ChaosLevelDelta), currentCard.ChaosLevelDelta);
-						CheckPanel(delay, nameof(currentCard.TechnicalSkillDelta), currentCard.TechnicalSkillDelta);
-						CheckPanel(delay, nameof(currentCard.TacticalSkillDelta), currentCard.TacticalSkillDelta);
-						CheckPanel(delay, nameof(currentCard.StaminaDelta), currentCard.StaminaDelta);
-						CheckPanel(delay, nameof(currentCard.AerialDelta), currentCard.AerialDelta);
-						CheckPanel(delay, nameof(currentCard.AttackDelta), currentCard.AttackDelta);
-						CheckPanel(delay, nameof(currentCard.MidfieldDelta), currentCard.MidfieldDelta);
-						CheckPanel(delay, nameof(currentCard.DefenseDelta), currentCard.DefenseDelta);
-						CheckPanel(delay, nameof(currentCard.GoalkeepingDelta), currentCard.GoalkeepingDelta);
-						CheckPanel(delay, nameof(currentCard.FreeKickPenaltyDelta), currentCard.FreeKickPenaltyDelta);
-						CheckPanel(delay, nameof(currentCard.TeamHarmonyDelta), currentCard.TeamHarmonyDelta);
-						CheckPanel(delay, nameof(currentCard.RobustnessLikelihoodDelta), currentCard.RobustnessLikelihoodDelta);
+						CheckPanel(ref delay, nameof(currentCard.DominanceBonusIfSucceeds), currentCard.DominanceBonusIfSucceeds);
+						CheckPanel(ref delay, nameof(currentCard.PassingSkillDelta), currentCard.PassingSkillDelta);
+						CheckPanel(ref delay, nameof(currentCard.AthleticConditionDelta), currentCard.AthleticConditionDelta);
+						CheckPanel(ref delay, nameof(currentCard.KarmaLevelDelta), currentCard.KarmaLevelDelta);
+						CheckPanel(ref delay, nameof(currentCard.ChaosLevelDelta), currentCard.ChaosLevelDelta);
+						CheckPanel(ref delay, nameof(currentCard.TechnicalSkillDelta), currentCard.TechnicalSkillDelta);
+						CheckPanel(ref delay, nameof(currentCard.TacticalSkillDelta), currentCard.TacticalSkillDelta);
+						CheckPanel(ref delay, nameof(currentCard.StaminaDelta), currentCard.StaminaDelta);
+						CheckPanel(ref delay, nameof(currentCard.AerialDelta), currentCard.AerialDelta);
+						CheckPanel(ref delay, nameof(currentCard.AttackDelta), currentCard.AttackDelta);
+						CheckPanel(ref delay, nameof(currentCard.MidfieldDelta), currentCard.MidfieldDelta);
+						CheckPanel(ref delay, nameof(currentCard.DefenseDelta), currentCard.DefenseDelta);
+						CheckPanel(ref delay, nameof(currentCard.GoalkeepingDelta), currentCard.GoalkeepingDelta);
+						CheckPanel(ref delay, nameof(currentCard.FreeKickPenaltyDelta), currentCard.FreeKickPenaltyDelta);
+						CheckPanel(ref delay, nameof(currentCard.TeamHarmonyDelta), currentCard.TeamHarmonyDelta);
+						CheckPanel(ref delay, nameof(currentCard.RobustnessLikelihoodDelta), currentCard.RobustnessLikelihoodDelta);
 					});
 
 					DOVirtual.DelayedCall(8, () => {
@@ -48,7 +48,7 @@ namespace FootballDrama
 			});
 		}
 
-		private void CheckPanel(float delay, string objectName, TT.RelativeFinNum change) {
+		private void CheckPanel(ref float delay, string objectName, TT.RelativeFinNum change) {
 			GlobalUISettings UI = FVManager.I().UISettings;
 			Transform card = FeedbackEffectsRoot.Search(objectName);
 			TextMeshProUGUI l = card.gameObject.FindGameObjectChildWithTag("CardFeedback/Label").GetComponent<TextMeshProUGUI>();

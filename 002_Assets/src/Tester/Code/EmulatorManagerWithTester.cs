@@ -50,7 +50,8 @@ namespace FootballDrama
                     Destroy(child.gameObject);
                 }
 
-                aFilePaths = Directory.GetFiles(Application.dataPath + "/Resources/Emulator/DirectorConfigs/");
+                string configsPath = Application.dataPath + "/Resources/Emulator/DirectorConfigs/";
+                if (Directory.Exists(configsPath)) aFilePaths = Directory.GetFiles(configsPath);
 
                 foreach (ActionConfigAsset config in AllConfigs) {
                     prefabBtn = Instantiate(ConfigButtonPrefab, ConfigButtonPanel) as UnityEngine.UI.Button;

@@ -149,8 +149,8 @@ namespace FootballDrama
                         calc = RS.OppLocalMatchState;
                         opp = RS.CalcLocalMatchState;
                     }
-                    float calcP = 100f * calc.TurnsInControl / (calc.TurnsInControl + opp.TurnsInControl);
-                    float oppP = 100f * opp.TurnsInControl / (calc.TurnsInControl + opp.TurnsInControl);
+                    float calcP = 100f * calc.TurnsInControl / Mathf.Max(1, calc.TurnsInControl + opp.TurnsInControl);
+                    float oppP = 100f * opp.TurnsInControl / Mathf.Max(1, calc.TurnsInControl + opp.TurnsInControl);
                     string calcStats = I18n.T("MATCH_POSSESSION")+" "+(int)calcP+"%\n"+
                                         I18n.T("MATCH_SHOTS")+" "+calc.NumberOfShots+"\n"+
                                         I18n.T("MATCH_CORNERS")+" "+calc.NumberOfCorners+"\n"+

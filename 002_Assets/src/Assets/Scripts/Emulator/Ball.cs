@@ -263,7 +263,7 @@ namespace FootballDrama {
 						minD = d;
 					} else if(secondMinActor!=null) {
 						var d2 = Vector3.Distance(this.transform.position,secondMinActor.transform.position);
-						if(d < d2) {
+						if(d < d2 || secondMinActor==minActor) {
 							secondMinActor = actor;
 						}
 					}

@@ -118,7 +118,7 @@ namespace FootballDrama {
 			LatestResult = EmulatorResult.NONE;
 			DOVirtual.DelayedCall(0.1f,()=>{
 				ActionPhase = ActionPhaseConst.RUNNING;
-			});
+			}).SetId("EMULATOR");
 			
 			if(AutoCloseOnExpiry) {
 				DOVirtual.DelayedCall(ExpiryTime,()=>{
@@ -199,7 +199,7 @@ namespace FootballDrama {
 				foreach(var l in actor.Data.Lines) { // not a this. iteration as we need a copy to overwrite the version in memory
 					var copy = l.Clone();
 					if(!string.IsNullOrEmpty(l.TargetActorId)) { // referenced actor
-						copy.TargetActor = GameObject.Find(l.TargetActorId).GetComponent<FieldActor>();
+						copy.TargetActor = GameObject.Find(l.TargetActorId)?.GetComponent<FieldActor>();
 					} else {
 						copy.TargetActor = null;
 					}

@@ -331,7 +331,7 @@ namespace FootballDrama
 			                           (int)CurrentWinState +
 			                           bonusForAI;
 			LastComputedTotalPowerOpp = LastComputedDominanceOpp + OppLocalMatchState.DefensivePower() +
-			                            OppLocalMatchState.ScoringPower() + bonusForAI;
+			                            OppLocalMatchState.ScoringPower();
 
 
 			LastComputedDominanceOpp += (int)(PlayMinuteSummed() / 10);

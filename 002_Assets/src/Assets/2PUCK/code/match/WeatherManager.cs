@@ -82,6 +82,7 @@ namespace FootballDrama {
             this.RainRipples.gameObject.SetActive(false);
             this.RainCover.gameObject.SetActive(false);
             this.RainCoverBold.gameObject.SetActive(false);
+            DOTween.Kill(this.RainCoverBold);
         }
 
     }

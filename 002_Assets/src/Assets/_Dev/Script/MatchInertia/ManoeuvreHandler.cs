@@ -10,12 +10,19 @@ namespace FootballDrama
         }
 
         private static int numberOfTimesSamePossAndStayOrOpening;
+        private static TheMatchRunningState countedMatch;
 
         public static ManoeuvreOutcome DetermineManoeuvreOutcome(TheMatch.TypeOfManoeuvre manoeuvre, TheMatch.TypeOfDefence defence, TheMatchRunningState RS)
         {
             FVManager fVManager = FVManager.I();
 
             MatchSceneTester.ResetManouvreInitiativeDebug();
+
+            if (countedMatch != RS)
+            {
+                countedMatch = RS;
+                numberOfTimesSamePossAndStayOrOpening = 0;
+            }
 
             ManoeuvreOutcome result = DetermineManoeuvreOutcomeByFactors(manoeuvre, defence, RS);
 

@@ -172,7 +172,6 @@ namespace FootballDrama
 			}
 			else {
 				openInfo = true;
-				changingInfo = false;
 				TT.FadeInCallback(InfoSymbolPanel, UI.FadeFast,() => {
 					changingInfo = false;
 				});
