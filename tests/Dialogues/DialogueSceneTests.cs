@@ -142,6 +142,31 @@ namespace FootballDrama.Tests.Dialogues
             Assert.Equal(new[] { "< Throw the radio out of the window.", "> Krrr... bzzz..." }, Play.Lines().TakeLast(2));
         }
 
+        [Fact]
+        public void ASecondDialogueInTheSameSceneOpensPlaysAndEndsAsTheFirst()
+        {
+            FVManager FVI = Play.Step(CAT_DIALOGUE);
+            int ended = 0;
+            DialogueManager.I.DialogueEnded += () => ended++;
+            for (int run = 1; run <= 2; run++)
+            {
+                if (run == 2)
+                {
+                    DialogueManager.I.RunDialogue(FVI.CurrentStoryStep.Dialogue);
+                    Play.Until(() => Play.Lines().Count == 0);
+                }
+                Play.Intro();
+                Assert.Equal(new[] { Hello }, Play.Lines());
+                new GameObject("DialogueManager").AddComponent<DialogueManager>(); // a duplicate, removed as it wakes
+                Play.Next();
+                Play.Next();
+                Play.Choose(0);
+                Assert.Equal("> Purr... You have a friend, coach.", Play.Lines().Last());
+                Play.ToCard();
+                Assert.Equal(run, ended);
+            }
+        }
+
         // ≡≡≡ The rules these rest on ≡≡≡
 
         /// <summary>Plays the current step's dialogue without its scene: the game's setup before it, the choices, the game's accounts after it</summary>

@@ -297,6 +297,7 @@ namespace FootballDrama.Tests.Intro
             Assert.DoesNotContain(music.sources, source => source.clip == tense.clip);
 
             Assert.Throws<Exception>(() => FVAudioManager.Play("NO_SUCH_SOUND"));
+            FVI.Audios.Setup(); // every entry remembered as played, in a shuffled order
         }
 
         [Fact]

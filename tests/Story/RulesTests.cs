@@ -57,6 +57,22 @@ namespace FootballDrama.Tests.Story
             Assert.Equal((1, 1, 0, 2, 1, 2), (calc.Won, calc.Draw, calc.Lost, calc.GoalsScored, calc.GoalsConceded, calc.GamesPlayed));
         }
 
+        [Fact]
+        public void AdvancingTheWeekKeepsThePlayedResultsAndCreditsEachJumpedWinOnce()
+        {
+            FVManager FVI = Story.Boot();
+            Story.Play(FVI, 3, 1, 1);
+            Match[] played = FVI.PlayedMatches.Cast<Match>().Take(15).ToArray();
+            FVI.DialogueJumpMatch = FVState.JumpedMatchResult.JUMP_WINNING;
+            int wallet = FVI.Rocco.WalletFromNotLosses;
+            ChampionshipGenerator.AddToChampionshipWeek(1);
+            ChampionshipGenerator.AddToChampionshipWeek(1);
+            Assert.Equal(5, FVI.AtChampionshipWeek);
+            Assert.Equal(played, FVI.PlayedMatches.Cast<Match>().Take(15));
+            Assert.Equal(3 + 6, ChampionshipGenerator.CurrentStandingOf(Story.Calchester).Points);
+            Assert.Equal(wallet + 6, FVI.Rocco.WalletFromNotLosses);
+        }
+
         [Theory]
         [InlineData(1, 10, GOOD)]
         [InlineData(2, 0, OK)]

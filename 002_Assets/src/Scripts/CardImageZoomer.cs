@@ -117,7 +117,7 @@ namespace FootballDrama
 			CardTitle.text = content;
 
 			TT.FadeIn(Root, UI.FadeFast, false, 2f, 0.5f, 1f, null);
-			closeCardEnabled = true;
+			closeCardEnabled = false;
 			DOVirtual.DelayedCall(1f, () =>
 			{
 				closeCardEnabled = true;

@@ -72,6 +72,7 @@ namespace FootballDrama {
 
         public void SetupDialogueUI(Dialogue dialogue) {
             this.DUI.IntroductionCoverGroup.alpha = 0;
+            didCloseDialogue = false;
             if (!FVManager.I().CurrentStoryStep.HasShortDesc) {
                 didCloseDialogue = true;
             }
@@ -84,6 +85,7 @@ namespace FootballDrama {
 
             latestChaosValue = 0;
             latestKarmaValue = 0;
+            latestNPCRelValue = 0;
             foreach (Transform child in DUI.InventoryRoot) {
                 child.gameObject.SetActive(false);
             }
@@ -308,7 +310,7 @@ namespace FootballDrama {
                     }
                     DOVirtual.DelayedCall(duration, () => {
                         DUI.PopupImage.transform.DORotate(new Vector3(0, 0, 180), 0.3f).SetEase(Ease.OutExpo).OnComplete(() => {
-                            DUI.PopupImage.transform.Rotate(0, 0, 0);
+                            DUI.PopupImage.transform.localEulerAngles = Vector3.zero;
                         });
                         DUI.PopupImage.transform.DOScale(.3f, 0.3f);
 

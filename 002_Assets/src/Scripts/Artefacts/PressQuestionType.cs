@@ -100,7 +100,7 @@ namespace FootballDrama {
                     if (!String.IsNullOrEmpty(CardsUnlocked.Trim())) {
                         string[] ArrayOfCards = CardsUnlocked.Trim().Split(',');
                         foreach (string CardUnlocked in ArrayOfCards) {
-                            PressQuestionOption.CardsUnlocked.Add(CardUnlocked);
+                            PressQuestionOption.CardsUnlocked.Add(CardUnlocked.Trim());
                         }
                     }
                 }

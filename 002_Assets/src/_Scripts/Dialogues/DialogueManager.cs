@@ -64,6 +64,7 @@ namespace FootballDrama
 			{
 				yield return null;
 			}
+			alreadyClosedLast = false;
 			yield return OutspokenManager.LoadDialogue(dialogueName.guid, out currentDialogue);
 			DialogueUIManager.I.SetupDialogueUI(CurrentDialogue);
 		}
@@ -177,7 +178,8 @@ namespace FootballDrama
 
 		private void OnDestroy()
 		{
-			SubscribedToOutspokenStepEvents = false;
+			if (I == this)
+				SubscribedToOutspokenStepEvents = false;
 			OutspokenNotifier.OnDialogueStep -= OnDialogueStep;
 			OutspokenNotifier.OnTrigger -= OnDialogueTrigger;
 		}

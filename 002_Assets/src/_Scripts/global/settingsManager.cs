@@ -139,8 +139,6 @@ namespace FootballDrama
                 QuitButton.gameObject.SetActive(false);
             }
 
-            AboutText.text = "Football Drama v. " + SimpleGameManager.Build + "\n\n" + I18n.T("ABOUT_TEXT");
-
             DOVirtual.DelayedCall(1.5f, () => {
                 AudioSlider.value = DeAudioManager.globalVolume;
             }, true);
@@ -160,16 +158,17 @@ namespace FootballDrama
             QuitText.text = I18n.T("SETTINGS_QUIT");
             RestartText.text = I18n.T("SETTINGS_RESTART");
             if (RestoreTutorial != null) RestoreTutorial.text = I18n.T("RESTORE_TUTORIAL");
+            AboutText.text = "Football Drama v. " + SimpleGameManager.Build + "\n\n" + I18n.T("ABOUT_TEXT");
         }
 
         public void OpenSettings()
         {
-            DeAudioManager.GetMixerGroup(0).audioMixer.FindSnapshot("musicCutoffSnapshot").TransitionTo(0.5f);
-
             GlobalUISettings settings = FVManager.I().UISettings;
 
             if (justClicked) return;
             if (settingsDisabled) return;
+
+            DeAudioManager.GetMixerGroup(0).audioMixer.FindSnapshot("musicCutoffSnapshot").TransitionTo(0.5f);
 
             if (Mathf.Approximately(SettingsPanel.alpha, 0)) {
                 ThreeDObjectsInOuterSpace();
@@ -279,9 +278,11 @@ namespace FootballDrama
 
         public void ChangeLanguage(string code)
         {
+            bool fullScreenLabel = VideoResolution.text == I18n.T("FULLSCREEN");
             I18n.CurrentLanguage = code.ToUpper();
             LocalAndCloudSaveLoad.I.SaveString("LANG", I18n.CurrentLanguage);
             TranslateLabels();
+            if (fullScreenLabel) VideoResolution.text = I18n.T("FULLSCREEN");
         }
 
         public void OpenInfo()

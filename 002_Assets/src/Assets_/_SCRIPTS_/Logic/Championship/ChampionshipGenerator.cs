@@ -169,7 +169,12 @@ namespace FootballDrama
 					
 					var fv = FVManager.I();
 					
-					if ((int)m.HomeID == 0)
+					if (fv.PlayedMatches[week, match] != null)
+					{
+						m = fv.PlayedMatches[week, match];
+						already = true;
+					}
+					else if ((int)m.HomeID == 0)
 					{
 						if (fv.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
 						{

@@ -138,7 +138,7 @@ namespace FootballDrama {
                     resultsRow.GetComponent<CanvasGroup>().alpha = 1;
                     resultsRow.transform.DOPunchScale(new Vector3(0.06f, 0.06f, 0f), 0.15f, 10, 20);
                     FVAudioManager.Play("PRRR",false);
-                });
+                }).SetId("ResultsRowAnim");
 
 
             }
@@ -148,7 +148,7 @@ namespace FootballDrama {
                 ToStandingsButton.DOFade(1, 0.3f);
                 ToStandingsButton.transform.DOPunchScale(new Vector3(0.06f, 0.06f, 0f), 0.15f, 10, 20);
                 FVAudioManager.Play("PRRR",false);
-            });
+            }).SetId("ResultsRowAnim");
 
 
         }

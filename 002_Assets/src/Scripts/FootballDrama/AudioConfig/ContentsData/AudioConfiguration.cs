@@ -33,8 +33,8 @@ namespace FootballDrama {
 
             List<AudioEntry> all = All();
 
+            TT.Shuffle(all);
             foreach (AudioEntry ae in all) {
-                TT.Shuffle(all);
                 FVManager.I().AudioPlayed.AddEpisode(ae.Name);
             }
         }
