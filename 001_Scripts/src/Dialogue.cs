@@ -143,9 +143,9 @@ namespace DG.Outspoken
             current = this;
             _isStarting = true;
             playState = DialoguePlayState.AtNavigationNode;
-            var dialogueStarted = Flow.StartDialogue(this);
+            var addedToExistingContext = Flow.StartDialogue(this);
             if (mode == RunMode.Default) {
-                if (dialogueStarted || _contentHistory == null) _contentHistory = new List<ContentHistory>();
+                if (addedToExistingContext || _contentHistory == null) _contentHistory = new List<ContentHistory>();
                 else _contentHistory.Clear();
             }
 
@@ -354,16 +354,16 @@ namespace DG.Outspoken
                         // Call Exit anyway even on EndNode, as that's not considered when exiting via node ref (ex: Choice)
                         prevNode.Exit(false);
                     }
-                    var endNode = Flow.End(this);
-                    if (endNode != null) return endNode.dialogue.Start(endNode.nodeConnectionsGuids[0]);
+                    var jumpBackNode = Flow.End(this);
+                    if (jumpBackNode != null) return jumpBackNode.dialogue.Start(jumpBackNode.nodeConnectionsGuids[0]);
                     // End without Flow node
                     return null;
                 }
             }
 
             // Determine new node
-            var currId = _currentNode.nodeConnectionsGuids[connectionIndex];
-            var nextNode = GetNodeByGuid(currId);
+            var nextNodeGuid = _currentNode.nodeConnectionsGuids[connectionIndex];
+            var nextNode = GetNodeByGuid(nextNodeGuid);
             if (nextNode == null) {
                 if (mode == RunMode.Default) Outlogger.IntLogError($"Dialogue.Next (\"{title}\")", "Couldn't find node by GUID");
                 return null;
@@ -670,11 +670,11 @@ namespace DG.Outspoken
                 int count = curr > 0 ? curr : 1;
                 int index;
                 switch (forNode.dataStr) {
-                case "1":
+                case DialogueNode.Switch_Loop:
                     // 2 options, change every 2 times
                     index = (count - 1) % forNode.nodeConnectionsGuids.Count;
                     break;
-                case "2":
+                case DialogueNode.Switch_Random:
                     // Random
                     int tot = forNode.nodeConnectionsGuids.Count;
                     bool isSmartRandom;
@@ -701,15 +701,15 @@ namespace DG.Outspoken
             }
             case DialogueNodeType.Condition: {
                 playState = DialoguePlayState.AtNavigationNode;
-                var evaluateAnd = forNode.dataStr == "3";
+                var evaluateOr = forNode.dataStr == DialogueNode.Switch_OR;
                 var conditionValid = true;
                 for (int i = 0; i < forNode.texts.Count; ++i) {
                     conditionValid = DeStringParser.SPParser.EvaluateAsSingleCondition(
                         forNode, OutspokenData.I.vars, localVars,
                         forNode.texts[i]
                     );
-                    if (!conditionValid && !evaluateAnd
-                        || conditionValid && evaluateAnd
+                    if (!conditionValid && !evaluateOr
+                        || conditionValid && evaluateOr
                     ) break;
                 }
                 return conditionValid ? 1 : 0;

@@ -98,7 +98,7 @@ namespace DG.Outspoken
         
         [NonSerialized] DialogueVar _var;
         [NonSerialized] DialogueVar _compareToVar;
-        [NonSerialized] bool _found, _compareTofound;
+        [NonSerialized] bool _found, _compareToFound;
 
         public DialogueVarReference(VarMode varMode)
         {
@@ -309,7 +309,7 @@ namespace DG.Outspoken
         DialogueVar Get(bool isCompareToVar)
         {
             DialogueVar res;
-            if ((isCompareToVar && !_compareTofound) || (!isCompareToVar && !_found)) {
+            if ((isCompareToVar && !_compareToFound) || (!isCompareToVar && !_found)) {
                 // Start caching var
                 DialogueVar v = OutspokenVars.ByGuid(isCompareToVar ? compareToVarGuid : guid);
                 if (v == null) {
@@ -318,7 +318,7 @@ namespace DG.Outspoken
                 }
                 if (isCompareToVar) {
                     res = _compareToVar = v;
-                    _compareTofound = true;
+                    _compareToFound = true;
                 } else {
                     res = _var = v;
                     _found = true;

@@ -354,19 +354,19 @@ namespace DG.Outspoken
             for (int i = 0; i < data.ids.Count; ++i) {
                 string id = data.ids[i];
                 DialogueVarType type = data.types[i];
-                int n = data.indexInTypeList[i];
+                int index = data.indexInTypeList[i];
                 switch (type) {
                 case DialogueVarType.Bool:
-                    SetBool(id, data.boolVals[n]);
+                    SetBool(id, data.boolVals[index]);
                     break;
                 case DialogueVarType.String:
-                    SetString(id, data.stringVals[n]);
+                    SetString(id, data.stringVals[index]);
                     break;
                 case DialogueVarType.Int:
-                    SetInt(id, data.intVals[n]);
+                    SetInt(id, data.intVals[index]);
                     break;
                 case DialogueVarType.Float:
-                    SetFloat(id, data.floatVals[n]);
+                    SetFloat(id, data.floatVals[index]);
                     break;
                 }
             }

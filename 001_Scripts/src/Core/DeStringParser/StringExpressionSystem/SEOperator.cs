@@ -7,7 +7,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
         
         public SEOperator(SEStatement statement, int startIndex, int endIndex) : base(statement, SEMemberType.Operator, startIndex, endIndex)
         {
-            bool hasFoundOperator = false;
+            bool isInvalid = false;
             
             switch (length) {
                 case 1:
@@ -21,7 +21,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                         case '-': operType = SEOperatorType.Subtract; break;
                         case '*': operType = SEOperatorType.Multiply; break;
                         case '/': operType = SEOperatorType.Divide; break;
-                        default: hasFoundOperator = true; break;
+                        default: isInvalid = true; break;
                     }
                     break;
                 case 2:
@@ -30,53 +30,53 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                     switch (operChar1) {
                         case '&':
                             if (operChar2 == '&') operType = SEOperatorType.And;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '|':
                             if (operChar2 == '|') operType = SEOperatorType.Or;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '!':
                             if (operChar2 == '=') operType = SEOperatorType.Unequal;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '=':
                             if (operChar2 == '=') operType = SEOperatorType.Equal;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '>':
                             if (operChar2 == '=') operType = SEOperatorType.GreaterOrEqual;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '<':
                             if (operChar2 == '=') operType = SEOperatorType.LessOrEqual;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '+':
                             if (operChar2 == '=') operType = SEOperatorType.AddAndAssign;
                             else if (operChar2 == '+') operType = SEOperatorType.Increment;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '-':
                             if (operChar2 == '=') operType = SEOperatorType.SubtractAndAssign;
                             else if (operChar2 == '-') operType = SEOperatorType.Decrement;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '*':
                             if (operChar2 == '=') operType = SEOperatorType.MultiplyAndAssign;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         case '/':
                             if (operChar2 == '=') operType = SEOperatorType.DivideAndAssign;
-                            else hasFoundOperator = true;
+                            else isInvalid = true;
                             break;
                         default:
-                            hasFoundOperator = true;
+                            isInvalid = true;
                             break;
                     }
                     break;
                     default:
-                        hasFoundOperator = true;
+                        isInvalid = true;
                         break;
             }
             
@@ -91,7 +91,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                 operCategory = SEOperatorCategory.Arithmetic;
             }
             
-            if (hasFoundOperator) {
+            if (isInvalid) {
                 statement.type = SEStatementType.Invalid;
                 type = SEMemberType.Invalid;
                 operCategory = SEOperatorCategory.Invalid;
