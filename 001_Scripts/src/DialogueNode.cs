@@ -316,7 +316,7 @@ namespace DG.Outspoken
                 _FilteredChoiceTextsAvailability.Clear();
                 _FilteredChoiceContentInfo.Clear();
             } else {
-                NodeContentInfo parsedContent = GetContentInfo(-1, (StringParserMode)(isSwitchLanguageReload ? 1 : 0));
+                NodeContentInfo parsedContent = GetContentInfo(-1, isSwitchLanguageReload ? StringParserMode.IgnoreAssignments : StringParserMode.Default);
                 parsedContents.Add(parsedContent);
                 parsedTexts.Add(parsedContent.parsedText);
             }
@@ -441,7 +441,7 @@ namespace DG.Outspoken
                     default:
                         if (hasParsedText) {
                             _TmpChoiceNIndex.Add(i);
-                            _TmpChoiceNValue.Add((int)choiceTag - 6);
+                            _TmpChoiceNValue.Add((int)choiceTag - (int)ChoiceTag.ShowIfN0);
                         }
                         _FilteredChoiceTextsAvailability.Add(false);
                         break;

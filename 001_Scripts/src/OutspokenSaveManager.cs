@@ -248,12 +248,11 @@ namespace DG.Outspoken
             else LocalDataStore.ResetAllToDefault();
 
             // Load result
-            OutspokenLoadResult loadResult = new OutspokenLoadResult()
+            return new OutspokenLoadResult()
             {
                 dialogueGuid = save.dialogueGuid,
                 nodeGuid = save.nodeGuid
             };
-            return loadResult;
         }
 
         static string GetDataFilePath(string id = null)

@@ -132,13 +132,13 @@ public class FileManager
     internal static YieldInstruction LoadDialogueByName(string dialogueName, out Dialogue result,
         LoadDialogueOptions options = LoadDialogueOptions.None, string fromNodeGuid = null, bool preventPooling = false)
     {
-        string relativePath = DialogueNameToDialogueGuid(dialogueName);
-        if (relativePath == null) {
+        string dialogueGuid = DialogueNameToDialogueGuid(dialogueName);
+        if (dialogueGuid == null) {
             result = null;
             return null;
         }
 
-        return LoadDialogue(relativePath, out result, options, fromNodeGuid, preventPooling);
+        return LoadDialogue(dialogueGuid, out result, options, fromNodeGuid, preventPooling);
     }
 
     internal static YieldInstruction LoadDialogueReferences(IList<DialogueReference> dialogueReferences, bool lockAll)
@@ -458,8 +458,7 @@ public class FileManager
             tmpLoadList.Add(result);
         } else {
             LoadedDialogues.Add(result);
-            string msg = $"Dialogue \"{result.title}\" loaded ({result.nodes.Count} nodes{(currProjectLanguage == null ? "" : " - " + currProjectLanguage)}) - Dialogues in memory: {LoadedDialogues.Count}";
-            Outlogger.IntLog("FileManager.LoadDialogue", msg);
+            Outlogger.IntLog("FileManager.LoadDialogue", $"Dialogue \"{result.title}\" loaded ({result.nodes.Count} nodes{(currProjectLanguage == null ? "" : " - " + currProjectLanguage)}) - Dialogues in memory: {LoadedDialogues.Count}");
             OutspokenNotifier.DispatchOnDialogueLoad(result);
         }
 

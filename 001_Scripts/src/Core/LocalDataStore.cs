@@ -8,7 +8,7 @@ namespace DG.Outspoken.Core
     // ALWAYS use this class instead of the social classes (LocalVars and SocialCounts) directly when reading/writing local data
     internal static class LocalDataStore
     {
-        static readonly List<string> _Tmp = new List<string>();
+        static readonly List<string> _DialogueGuidsToSave = new List<string>();
 
         // #################################################################################
         // CLASSES -----------------------------------------------------------------------
@@ -126,17 +126,16 @@ namespace DG.Outspoken.Core
                     }
                 }
                 if (_DialogueGuidToNodeGuidToTextsSelectedStates.ContainsKey(dialogueGuid)) {
-                    Dictionary<string, List<TextSelectedState>> nodeGuidToCountDict = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
+                    Dictionary<string, List<TextSelectedState>> nodeGuidToTextsSelectedStates = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
                     if (nodesData == null) {
                         nodesData = new SDDialogueNodesLocalData();
                         dialogueData.nodesData = nodesData;
                     }
-                    foreach (var kvp in nodeGuidToCountDict) {
+                    foreach (var kvp in nodeGuidToTextsSelectedStates) {
                         int index = nodesData.nodesGuids.IndexOf(kvp.Key);
                         if (index == -1) {
                             nodesData.nodesGuids.Add(kvp.Key);
-                            List<TextSelectedState> class_list = Clone(kvp.Value);
-                            nodesData.nodeData.Add(new SDNodeData(class_list));
+                            nodesData.nodeData.Add(new SDNodeData(Clone(kvp.Value)));
                         } else {
                             nodesData.nodeData[index].textsSelectedStates = Clone(kvp.Value);
                         }
@@ -161,12 +160,12 @@ namespace DG.Outspoken.Core
                     if (!StoredDialogueGuids.Contains(dialogueData.dialogueGuid)) {
                         StoredDialogueGuids.Add(dialogueData.dialogueGuid);
                     }
-                    Dictionary<string, List<TextSelectedState>> nodeGuidToCountDict = new Dictionary<string, List<TextSelectedState>>();
-                    _DialogueGuidToNodeGuidToTextsSelectedStates.Add(dialogueData.dialogueGuid, nodeGuidToCountDict);
+                    Dictionary<string, List<TextSelectedState>> nodeGuidToTextsSelectedStates = new Dictionary<string, List<TextSelectedState>>();
+                    _DialogueGuidToNodeGuidToTextsSelectedStates.Add(dialogueData.dialogueGuid, nodeGuidToTextsSelectedStates);
                     for (int i = 0; i < dialogueData.nodesData.nodesGuids.Count; ++i) {
-                        List<TextSelectedState> class_list = dialogueData.nodesData.nodeData[i].textsSelectedStates;
-                        if (class_list == null) continue;
-                        nodeGuidToCountDict.Add(dialogueData.nodesData.nodesGuids[i], Clone(class_list));
+                        List<TextSelectedState> textsSelectedStates = dialogueData.nodesData.nodeData[i].textsSelectedStates;
+                        if (textsSelectedStates == null) continue;
+                        nodeGuidToTextsSelectedStates.Add(dialogueData.nodesData.nodesGuids[i], Clone(textsSelectedStates));
                     }
                 }
             }
@@ -212,18 +211,18 @@ namespace DG.Outspoken.Core
             public static void ResetAllSelectedStatesForNode(string dialogueGuid, string nodeGuid)
             {
                 if (!_DialogueGuidToNodeGuidToTextsSelectedStates.ContainsKey(dialogueGuid)) return;
-                var nodeGuidToCountDict = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
-                if (!nodeGuidToCountDict.ContainsKey(nodeGuid)) return;
-                nodeGuidToCountDict.Remove(nodeGuid);
+                var nodeGuidToTextsSelectedStates = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
+                if (!nodeGuidToTextsSelectedStates.ContainsKey(nodeGuid)) return;
+                nodeGuidToTextsSelectedStates.Remove(nodeGuid);
             }
 
         
             public static bool GetSelectedState(string dialogueGuid, string nodeGuid, int textIndex)
             {
                 if (!_DialogueGuidToNodeGuidToTextsSelectedStates.ContainsKey(dialogueGuid)) return false;
-                var nodeGuidToCountDict = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
-                if (!nodeGuidToCountDict.ContainsKey(nodeGuid)) return false;
-                return GetStateByTxtIndex(nodeGuidToCountDict[nodeGuid], textIndex);
+                var nodeGuidToTextsSelectedStates = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
+                if (!nodeGuidToTextsSelectedStates.ContainsKey(nodeGuid)) return false;
+                return GetStateByTxtIndex(nodeGuidToTextsSelectedStates[nodeGuid], textIndex);
             }
 
             public static void SetSelectedState(string dialogueGuid, string nodeGuid, int textIndex, bool selected)
@@ -235,14 +234,14 @@ namespace DG.Outspoken.Core
                     if (!StoredDialogueGuids.Contains(dialogueGuid)) StoredDialogueGuids.Add(dialogueGuid);
                     return;
                 }
-                var nodeGuidToCountDict = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
-                if (!nodeGuidToCountDict.ContainsKey(nodeGuid)) {
+                var nodeGuidToTextsSelectedStates = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
+                if (!nodeGuidToTextsSelectedStates.ContainsKey(nodeGuid)) {
                     if (!selected) return;
                     List<TextSelectedState> list = new List<TextSelectedState> { new TextSelectedState(textIndex, true) };
-                    nodeGuidToCountDict.Add(nodeGuid, list);
+                    nodeGuidToTextsSelectedStates.Add(nodeGuid, list);
                     return;
                 }
-                var li = nodeGuidToCountDict[nodeGuid];
+                var li = nodeGuidToTextsSelectedStates[nodeGuid];
                 int index = GetTextSelectedStateIndexByTxtIndex(li, textIndex);
                 if (index == -1 && !selected) return;
                 if (selected) {
@@ -256,8 +255,8 @@ namespace DG.Outspoken.Core
                 if (index == -1) return;
                 li.RemoveAt(index);
                 if (li.Count == 0) {
-                    nodeGuidToCountDict.Remove(nodeGuid);
-                    if (nodeGuidToCountDict.Count == 0) {
+                    nodeGuidToTextsSelectedStates.Remove(nodeGuid);
+                    if (nodeGuidToTextsSelectedStates.Count == 0) {
                         _DialogueGuidToNodeGuidToTextsSelectedStates.Remove(dialogueGuid);
                         if (!_DialogueGuidToNodeGuidToCountDict.ContainsKey(dialogueGuid)) StoredDialogueGuids.Remove(dialogueGuid);
                     }
@@ -272,9 +271,9 @@ namespace DG.Outspoken.Core
  
                 int index = OutspokenUtils.Random.Range(0, totElements);
                 if (_DialogueGuidToNodeGuidToTextsSelectedStates.ContainsKey(dialogueGuid)) {
-                    var nodeGuidToCountDict = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
-                    if (nodeGuidToCountDict.ContainsKey(nodeGuid)) {
-                        if (nodeGuidToCountDict[nodeGuid].Count == totElements) {
+                    var nodeGuidToTextsSelectedStates = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
+                    if (nodeGuidToTextsSelectedStates.ContainsKey(nodeGuid)) {
+                        if (nodeGuidToTextsSelectedStates[nodeGuid].Count == totElements) {
                             // All are in the list: do a full reroll
                             int lastSelectedIndex = GetLastSelectedState(dialogueGuid, nodeGuid);
                             ResetAllSelectedStatesForNode(dialogueGuid, nodeGuid);
@@ -283,7 +282,7 @@ namespace DG.Outspoken.Core
                             }
                         } else {
                             // Reroll until index is not stored in the list
-                            while (GetStateByTxtIndex(nodeGuidToCountDict[nodeGuid], index)) index = OutspokenUtils.Random.Range(0, totElements);
+                            while (GetStateByTxtIndex(nodeGuidToTextsSelectedStates[nodeGuid], index)) index = OutspokenUtils.Random.Range(0, totElements);
                         }
                     }
                 }
@@ -311,9 +310,9 @@ namespace DG.Outspoken.Core
             static int GetLastSelectedState(string dialogueGuid, string nodeGuid)
             {
                 if (!_DialogueGuidToNodeGuidToTextsSelectedStates.ContainsKey(dialogueGuid)) return -1;
-                var nodeGuidToCountDict = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
-                if (!nodeGuidToCountDict.ContainsKey(nodeGuid)) return -1;
-                List<TextSelectedState> list = nodeGuidToCountDict[nodeGuid];
+                var nodeGuidToTextsSelectedStates = _DialogueGuidToNodeGuidToTextsSelectedStates[dialogueGuid];
+                if (!nodeGuidToTextsSelectedStates.ContainsKey(nodeGuid)) return -1;
+                List<TextSelectedState> list = nodeGuidToTextsSelectedStates[nodeGuid];
                 return list[list.Count - 1].txtIndex;
             }
         
@@ -357,22 +356,22 @@ namespace DG.Outspoken.Core
         // Saves all local data to the SceneSaveData class
         public static void SaveAllTo(List<SDDialogueLocalData> dataList)
         {
-            foreach (string guid in LocalVars.StoredDialogueGuids) _Tmp.Add(guid);
+            foreach (string guid in LocalVars.StoredDialogueGuids) _DialogueGuidsToSave.Add(guid);
             foreach (string guid in NodeLocalData.StoredDialogueGuids) {
-                if (!_Tmp.Contains(guid)) _Tmp.Add(guid);
+                if (!_DialogueGuidsToSave.Contains(guid)) _DialogueGuidsToSave.Add(guid);
             }
             
             // Check if there's any data to save
-            if (_Tmp.Count == 0) return;
+            if (_DialogueGuidsToSave.Count == 0) return;
 
-            foreach (string guid in _Tmp) {
+            foreach (string guid in _DialogueGuidsToSave) {
                 SDDialogueLocalData data = new SDDialogueLocalData(guid);
                 LocalVars.SaveDialogueDataTo(guid, data);
                 NodeLocalData.SaveDialogueDataTo(guid, data);
                 dataList.Add(data);
             }
             
-            _Tmp.Clear();
+            _DialogueGuidsToSave.Clear();
         }
 
         // Loads all local data from the SceneSaveData class

@@ -57,7 +57,7 @@ namespace DG.Outspoken.Core
                 
                 if (loadResult.text != null) loadResult.text = loadResult.text.TrimStart(_TrimStart);
                 if (loadResult.error) Outlogger.IntLogWarning("WebRequest", "Error when loading: " + loadPath);
-                else if (Outlogger.logWebRequests && Outlogger.logWebRequests) {
+                else if (Outlogger.logWebRequests) {
                     Outlogger.Log("WebRequest", string.Format("\"{0}\" loaded\n- has errors: {1}, text is NULL: {2}, text length: {3}, encoding: {4}" +
                                                               "\n---\n{5}\n---", loadPath, loadResult.error ? "YES" : "NO", loadResult.text == null ? "YES" : "NO",
                         loadResult.text == null ? 0 : loadResult.text.Length, loadResult.encoding, loadResult.text == null ? "(NULL)" : loadResult.text)

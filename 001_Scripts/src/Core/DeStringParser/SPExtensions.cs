@@ -8,8 +8,7 @@ namespace DG.Outspoken.Core.DeStringParser
         {
             while (continueFromIndex <= toIndex)
             {
-                char c = str[continueFromIndex];
-                strb.Append(c);
+                strb.Append(str[continueFromIndex]);
                 ++continueFromIndex;
             }
         }

@@ -205,8 +205,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
             // Go through operators first
             for (int i = 0; i < expression.members.Count; ++i) {
                 if (!(expression.members[i] is SEOperator operator_)) continue;
-                SEOperatorCategory operCategory = operator_.operCategory;
-                switch (operCategory) {
+                switch (operator_.operCategory) {
                     case SEOperatorCategory.Logical:
                     case SEOperatorCategory.Relational:
                         return new SEExpression.Output(SEExpressionOutput.Bool, false);
@@ -228,8 +227,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
             bool isFromLocalVar = false;
             for (int i = 0; i < expression.members.Count; ++i) {
                 SEMember member = expression.members[i];
-                SEMemberType memberType = member.type;
-                switch (memberType) {
+                switch (member.type) {
                     case SEMemberType.Value:
                         switch (((SEValue)member).valueType) {
                             case SEValueType.Int:
