@@ -20,16 +20,15 @@ namespace FootballDrama
         /// <summary>
         /// Start this and only this fx in the animation frame
         /// </summary>
-        /// <param name="fxObjectName1"></param>
-        public void PlayParticles(string fxObjectName1)
+        /// <param name="fxObjectName"></param>
+        public void PlayParticles(string fxObjectName)
         {
             foreach (var fx in Fxs)
             {
-                GameObject fx1 = fx.gameObject;
-                fx1.GetComponent<ParticleSystem>().Stop();
+                fx.gameObject.GetComponent<ParticleSystem>().Stop();
             }
             
-            AddPlayParticles(fxObjectName1);
+            AddPlayParticles(fxObjectName);
         }
         
         /// <summary>
@@ -37,12 +36,12 @@ namespace FootballDrama
         /// otherwise use the new syntax of method above (PlayParticles)
         /// to also stop all the other fxs.
         /// </summary>
-        /// <param name="fxObjectName1"></param>
-        public void AddPlayParticles(string fxObjectName1)
+        /// <param name="fxObjectName"></param>
+        public void AddPlayParticles(string fxObjectName)
         {
-            if (!string.IsNullOrWhiteSpace(fxObjectName1))
+            if (!string.IsNullOrWhiteSpace(fxObjectName))
             {
-                OL.TT.Search(transform, fxObjectName1).gameObject.GetComponent<ParticleSystem>().Play();   
+                OL.TT.Search(transform, fxObjectName).gameObject.GetComponent<ParticleSystem>().Play();   
             }
         }
     }

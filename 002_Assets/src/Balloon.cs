@@ -196,11 +196,11 @@ namespace FootballDrama
 			return height;
 		}
 
-		public void AddFeedback(EffectType karma, int i)
+		public void AddFeedback(EffectType type, int value)
 		{
 			var effect = new Effect();
-			effect.Type = karma;
-			effect.Value = i;
+			effect.Type = type;
+			effect.Value = value;
 			effects.Enqueue(effect);
 		}
 	}

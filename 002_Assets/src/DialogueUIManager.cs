@@ -98,15 +98,15 @@ namespace FootballDrama
       if (OutVar.RoccoBlink)
       {
         OutVar.RoccoBlink = false;
-        Image Blinker2 = DUI.FirstActorImage.gameObject.
+        Image blinker = DUI.FirstActorImage.gameObject.
           FindGameObjectChildWithTag(TT.FirstImage).GetComponent<Image>();
-        Blinker2.SetAlpha(0);
+        blinker.SetAlpha(0);
         DOVirtual.DelayedCall(UnityEngine.Random.Range(5,12),
           () =>
           {
-            Blinker2.DOFade( 1, 0);
+            blinker.DOFade( 1, 0);
             DOVirtual.DelayedCall(0.3F, 
-              () => Blinker2.DOFade(0, 0.2F));
+              () => blinker.DOFade(0, 0.2F));
           }).SetLoops(-1);
       }
 
@@ -263,8 +263,7 @@ namespace FootballDrama
                 DUI.MoraleText.gameObject.SetActive(false);
                 DUI.SpecialLayoutTitleText.text = I18n.T( "GAZZETTINO_SHORT_NEWS_DRAMA");
                 DUI.SpecialLayoutText.text = OutVar.FinalFeedback;
-                var currentScale = new Vector3( 0.3F, 0.3F, 1);
-                DUI.MoraleSpecialLayout.transform.localScale = currentScale;
+                DUI.MoraleSpecialLayout.transform.localScale = new Vector3( 0.3F, 0.3F, 1);
                 DUI.MoraleSpecialLayout.gameObject.SetActive(true);
                 DUI.Cover.DOFade( 0, 0.5F);
                 DUI.MoraleSpecialLayout.DOFade( 1, 0.5F);
@@ -373,10 +372,10 @@ namespace FootballDrama
     
       PlatformHapticManager.I.TriggerImpactLight();
 
-      var cardEv = DialogueInstanceHelper.DialogueComputeResultingCard();
-      if ( cardEv != null)
+      var resultingCard = DialogueInstanceHelper.DialogueComputeResultingCard();
+      if ( resultingCard != null)
       {
-        WonCardFeedback( cardEv);
+        WonCardFeedback( resultingCard);
       } else
       {
         ReadCardsOK();

@@ -6,10 +6,7 @@ namespace FootballDrama {
 
     public static void WriteUpEvent(MatchEvent matchEvent, TheMatchRunningState RS) {
       matchEvent.BasicMatchData = MatchUIManager.I.BasicMatchData();
-      MatchEventType matchEventType = matchEvent.Type;
-      bool calcHasPossession = TheMatch.I.RS.CalcHasPossession;
-
-      DoWrite(matchEvent, matchEventType, calcHasPossession, RS);
+      DoWrite(matchEvent, matchEvent.Type, TheMatch.I.RS.CalcHasPossession, RS);
     }
 
     public static void RewriteUpEvent(MatchEvent matchEvent, MatchEventType newType, TheMatchRunningState RS) {

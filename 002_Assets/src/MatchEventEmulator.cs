@@ -176,27 +176,27 @@ namespace FootballDrama
             var defenderBorder = EmulatorManager.I().GDefender.gameObject.FindGameObjectChildWithTag("PlayerBorder").GetComponent<SpriteRenderer>();
             var defenderCircle = EmulatorManager.I().GDefender.gameObject.FindGameObjectChildWithTag("PlayerCircle").GetComponent<SpriteRenderer>();
 
-            var during = attackerBorder.color;
-            var during2 = attackerCircle.color;
-            var during3 = defenderBorder.color;
-            var during4 = defenderCircle.color;
+            var attackerBorderColor = attackerBorder.color;
+            var attackerCircleColor = attackerCircle.color;
+            var defenderBorderColor = defenderBorder.color;
+            var defenderCircleColor = defenderCircle.color;
 
-            attackerBorder.color = during3;
-            attackerCircle.color = during4;
-            defenderBorder.color = during;
-            defenderCircle.color = during2;
+            attackerBorder.color = defenderBorderColor;
+            attackerCircle.color = defenderCircleColor;
+            defenderBorder.color = attackerBorderColor;
+            defenderCircle.color = attackerCircleColor;
 
             // Mass team colors
-            foreach (FieldActor foo in EmulatorManager.I().AllActors)
+            foreach (FieldActor actor in EmulatorManager.I().AllActors)
             {
-                if (foo.Type == FieldActor.FieldActorTypeConst.PLAYER)
+                if (actor.Type == FieldActor.FieldActorTypeConst.PLAYER)
                 {
-                    if (foo.Attacking)
+                    if (actor.Attacking)
                     {
-                        attacker = foo;
+                        attacker = actor;
                     } else
                     {
-                        defender = foo;
+                        defender = actor;
                     }
                     if (attacker != null && defender != null)
                     {
@@ -215,18 +215,18 @@ namespace FootballDrama
             Color defenderBorderAf = defenderBorderMass.color;
             Color defenderCircleAf = defenderCircleMass.color;
 
-            foreach (FieldActor foo in EmulatorManager.I().AllActors)
+            foreach (FieldActor actor in EmulatorManager.I().AllActors)
             {
-                if (foo.Type == FieldActor.FieldActorTypeConst.PLAYER)
+                if (actor.Type == FieldActor.FieldActorTypeConst.PLAYER)
                 {
-                    if (foo.Attacking)
+                    if (actor.Attacking)
                     {
-                        foo.gameObject.FindGameObjectChildWithTag("PlayerBorder").GetComponent<SpriteRenderer>().color = defenderBorderAf;
-                        foo.gameObject.FindGameObjectChildWithTag("PlayerCircle").GetComponent<SpriteRenderer>().color = defenderCircleAf;
+                        actor.gameObject.FindGameObjectChildWithTag("PlayerBorder").GetComponent<SpriteRenderer>().color = defenderBorderAf;
+                        actor.gameObject.FindGameObjectChildWithTag("PlayerCircle").GetComponent<SpriteRenderer>().color = defenderCircleAf;
                     } else
                     {
-                        foo.gameObject.FindGameObjectChildWithTag("PlayerBorder").GetComponent<SpriteRenderer>().color = attackerBorderAf;
-                        foo.gameObject.FindGameObjectChildWithTag("PlayerCircle").GetComponent<SpriteRenderer>().color = attackerCircleAf;
+                        actor.gameObject.FindGameObjectChildWithTag("PlayerBorder").GetComponent<SpriteRenderer>().color = attackerBorderAf;
+                        actor.gameObject.FindGameObjectChildWithTag("PlayerCircle").GetComponent<SpriteRenderer>().color = attackerCircleAf;
                     }
                 }
             }
@@ -234,8 +234,8 @@ namespace FootballDrama
 
         static void RotateCamera(EmulatorManagerForWorld EM)
         {
-            var temp = EM.EmulatorCamera.transform.position;
-            EM.EmulatorCamera.transform.position = new Vector3(-temp.x, temp.y, temp.z);
+            var cameraPosition = EM.EmulatorCamera.transform.position;
+            EM.EmulatorCamera.transform.position = new Vector3(-cameraPosition.x, cameraPosition.y, cameraPosition.z);
 
             EM.EmulatorCamera.transform.eulerAngles = new Vector3(EM.EmulatorCamera.transform.eulerAngles.x, EM.EmulatorCamera.transform.eulerAngles.y, - EM.EmulatorCamera.transform.eulerAngles.z);
         }
@@ -245,7 +245,7 @@ namespace FootballDrama
         /// </summary>
         public static EmulatorConfiguration.ActionGroup GetActionForEvent(TheMatch.TypeOfAttack attack, TheMatchRunningState RS, InitiativeHandler.InitiativeOutcome outcome)
         {
-            var s = EmulatorConfiguration.ActionGroup.NONE;
+            var action = EmulatorConfiguration.ActionGroup.NONE;
 
             if(outcome == InitiativeHandler.InitiativeOutcome.OFFSIDE)
             {
@@ -259,24 +259,24 @@ namespace FootballDrama
                 {
                     if (RS.CornerIsRight)
                     {
-                        s = EmulatorConfiguration.ActionGroup.CORNER_RIGHT_SOLO;
+                        action = EmulatorConfiguration.ActionGroup.CORNER_RIGHT_SOLO;
                     }
                     else
                     {
-                        s = EmulatorConfiguration.ActionGroup.CORNER_LEFT_SOLO; 
+                        action = EmulatorConfiguration.ActionGroup.CORNER_LEFT_SOLO; 
                     }
                 } else
                 {
                     if (RS.CornerIsRight)
                     {
-                        s = EmulatorConfiguration.ActionGroup.CORNER_RIGHT_TEAM;
+                        action = EmulatorConfiguration.ActionGroup.CORNER_RIGHT_TEAM;
                     }
                     else
                     {
-                        s = EmulatorConfiguration.ActionGroup.CORNER_LEFT_TEAM;
+                        action = EmulatorConfiguration.ActionGroup.CORNER_LEFT_TEAM;
                     }
                 }
-                return s;
+                return action;
             }
 
             // Use *setpieces* what *team* can control over.
@@ -284,12 +284,12 @@ namespace FootballDrama
             {
                 if (attack == TheMatch.TypeOfAttack.HERO)
                 {
-                     s = EmulatorConfiguration.ActionGroup.PENALTY;
+                     action = EmulatorConfiguration.ActionGroup.PENALTY;
                 } else
                 {
-                    s = EmulatorConfiguration.ActionGroup.PENALTY_SLOW;
+                    action = EmulatorConfiguration.ActionGroup.PENALTY_SLOW;
                 }
-                return s;
+                return action;
             }
 
             if (attack == TheMatch.TypeOfAttack.HERO)
@@ -297,23 +297,23 @@ namespace FootballDrama
                 // Subset when there's a SetPiece pending, via *player* HERO attack, do free kick
                 if (RS.SetPending == TheMatchRunningState.SetPiecePending.FREE_KICK)
                 {
-                    s = EmulatorConfiguration.ActionGroup.FREE_KICK_GOALSHOT;
+                    action = EmulatorConfiguration.ActionGroup.FREE_KICK_GOALSHOT;
                 } else
                 {
-                    s = EmulatorConfiguration.ActionGroup.GOAL_SOLO;
+                    action = EmulatorConfiguration.ActionGroup.GOAL_SOLO;
                 }
             } else
             {
                 if (RS.SetPending == TheMatchRunningState.SetPiecePending.FREE_KICK)
                 {
-                    s = EmulatorConfiguration.ActionGroup.FREE_KICK_TEAM_GOALSHOT;
+                    action = EmulatorConfiguration.ActionGroup.FREE_KICK_TEAM_GOALSHOT;
                 } else
                 {
-                    s = EmulatorConfiguration.ActionGroup.GOAL_TEAM;
+                    action = EmulatorConfiguration.ActionGroup.GOAL_TEAM;
                 }
             }
 
-            return s;
+            return action;
         }
     }
 }

@@ -152,7 +152,7 @@ namespace FootballDrama
 
         static void MessageAfterFieldUpdated(MatchEvent me, int atEvent, TheMatchRunningState RS, Action callback = null)
         {
-            if (me.Type.BreaksUpAction == true) {
+            if (me.Type.BreaksUpAction) {
                 TheMatch.I.PauseMatch();
                 MatchMessageWriter.MatchMessage(me, null, () => {
                         if (callback != null) callback();

@@ -236,8 +236,7 @@ namespace FootballDrama
             {
                 string minuteAsString;
                 int mePlayMinute = me.HappenedAtMinute;
-                int playMinute = mePlayMinute;
-                minuteAsString = playMinute.ToString();
+                minuteAsString = mePlayMinute.ToString();
                 
                 if (!RS.IsFirstHalf())
                 {
@@ -348,14 +347,14 @@ namespace FootballDrama
         {
             TheMatchRunningState RS = TheMatch.I.RS;
 
-            string bMD =
+            string basicMatchData =
                 RS.PlayMinute() + "' " +
                 RS.CurrentMatch.Home().Code + " " + RS.CurrentMatch.HomeScore + " - " +
                 RS.CurrentMatch.Visitors().Code + " " + RS.CurrentMatch.VisitorsScore;
 
             OpponentBadge.overrideSprite = RS.OppConfig.Logo;
 
-            return bMD;
+            return basicMatchData;
         }
 
         /// <summary>

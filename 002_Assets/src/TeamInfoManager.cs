@@ -37,14 +37,10 @@ namespace FootballDrama {
         }
 
         public void OpenCalcInfo() {
-            var T = TheMatch.I;
-            var S = T.RS;
-            this.OpenTeamInfo(S.IsCalcHome);
+            this.OpenTeamInfo(TheMatch.I.RS.IsCalcHome);
         }
         public void OpenOppInfo() {
-            var T = TheMatch.I;
-            var S = T.RS;
-            this.OpenTeamInfo(!S.IsCalcHome);
+            this.OpenTeamInfo(!TheMatch.I.RS.IsCalcHome);
         }
 
         bool openingOrClosing = false;

@@ -658,11 +658,11 @@ namespace FootballDrama
 		{
 			if (home == IsCalcHome)
 			{
-				return (100f * ((float)CalcLocalMatchState.TurnsInControl / (float)(CalcLocalMatchState.TurnsInControl + OppLocalMatchState.TurnsInControl)));
+				return (100f * ((float)CalcLocalMatchState.TurnsInControl / (CalcLocalMatchState.TurnsInControl + OppLocalMatchState.TurnsInControl)));
 			}
 			else
 			{
-				return (100f * ((float)OppLocalMatchState.TurnsInControl / (float)(OppLocalMatchState.TurnsInControl + CalcLocalMatchState.TurnsInControl)));
+				return (100f * ((float)OppLocalMatchState.TurnsInControl / (OppLocalMatchState.TurnsInControl + CalcLocalMatchState.TurnsInControl)));
 			}
 		}
 	}

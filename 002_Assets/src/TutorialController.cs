@@ -104,9 +104,9 @@ namespace FootballDrama
             {
                 if (!TheMatch.I.RS.IsCalcHome)
                 {
-                    string tempHolderPlz = AwayText.text;
+                    string awayText = AwayText.text;
                     AwayText.text = HomeText.text;
-                    HomeText.text = tempHolderPlz;
+                    HomeText.text = awayText;
                 }
             }
 
@@ -237,35 +237,35 @@ namespace FootballDrama
             TheMatchRunningState RS = TheMatch.I.RS;
             UI = FVManager.I().UISettings;
 
-            TextMeshPro HomeText = PitchManager.I.HomePowerText;
+            TextMeshPro homePowerText = PitchManager.I.HomePowerText;
             TextMeshPro HomeScore = PitchManager.I.HomePowerScore;
-            Transform HPB = PitchManager.I.HomePowerBadge;
-            ParticleSystem HPBPS = PitchManager.I.HomePowerBadgeParticles;
-            TextMeshPro AwayText = PitchManager.I.VisitorsPowerText;
+            Transform homePowerBadge = PitchManager.I.HomePowerBadge;
+            ParticleSystem homePowerParticles = PitchManager.I.HomePowerBadgeParticles;
+            TextMeshPro awayPowerText = PitchManager.I.VisitorsPowerText;
             TextMeshPro AwayScore = PitchManager.I.VisitorsPowerScore;
-            Transform VPB = PitchManager.I.VisitorsPowerBadge;
-            ParticleSystem VPBPS = PitchManager.I.VisitorsPowerBadgeParticles;
+            Transform awayPowerBadge = PitchManager.I.VisitorsPowerBadge;
+            ParticleSystem awayPowerParticles = PitchManager.I.VisitorsPowerBadgeParticles;
 
-            HPB.gameObject.SetActive(false);
-            VPB.gameObject.SetActive(false);
+            homePowerBadge.gameObject.SetActive(false);
+            awayPowerBadge.gameObject.SetActive(false);
 
-            HomeText.text = OL.I18n.T("MATCH_POWER");
-            AwayText.text = OL.I18n.T("MATCH_POWER");
+            homePowerText.text = OL.I18n.T("MATCH_POWER");
+            awayPowerText.text = OL.I18n.T("MATCH_POWER");
 
-            SpriteRenderer homeBadgeInsideR = OL.TT.FindGameObjectChildWithTag(HPB.gameObject, OL.TT.FifthImage).GetComponent<SpriteRenderer>();
-            SpriteRenderer awayBadgeInsideR = OL.TT.FindGameObjectChildWithTag(VPB.gameObject, OL.TT.FifthImage).GetComponent<SpriteRenderer>();
+            SpriteRenderer homeBadgeInsideR = OL.TT.FindGameObjectChildWithTag(homePowerBadge.gameObject, OL.TT.FifthImage).GetComponent<SpriteRenderer>();
+            SpriteRenderer awayBadgeInsideR = OL.TT.FindGameObjectChildWithTag(awayPowerBadge.gameObject, OL.TT.FifthImage).GetComponent<SpriteRenderer>();
             
             if (RS.IsCalcHome)
             {
                 HomeScore.text = RS.CalcLocalMatchState.TotalScore().ToString();
-                ParticleSystem.ColorOverLifetimeModule part = HPBPS.colorOverLifetime;
+                ParticleSystem.ColorOverLifetimeModule part = homePowerParticles.colorOverLifetime;
                 part.color = new ParticleSystem.MinMaxGradient(UI.PaleReddish);
                 homeBadgeInsideR.color = UI.PaleReddish;
                 homeBadgeInsideR.DOFade(0.75f, 0.2f);
 
 
                 AwayScore.text = RS.OppLocalMatchState.TotalScore().ToString();
-                part = VPBPS.colorOverLifetime;
+                part = awayPowerParticles.colorOverLifetime;
                 part.color = new ParticleSystem.MinMaxGradient(UI.Blueish);
                 awayBadgeInsideR.color = UI.Blueish;
                 awayBadgeInsideR.DOFade(0.75f, 0.2f);
@@ -273,14 +273,14 @@ namespace FootballDrama
             else
             {
                 HomeScore.text = RS.OppLocalMatchState.TotalScore().ToString();
-                ParticleSystem.ColorOverLifetimeModule part = HPBPS.colorOverLifetime;
+                ParticleSystem.ColorOverLifetimeModule part = homePowerParticles.colorOverLifetime;
                 part.color = new ParticleSystem.MinMaxGradient(UI.Blueish);
                 homeBadgeInsideR.color = UI.Blueish;
                 homeBadgeInsideR.DOFade(0.75f, 0.2f);
 
 
                 AwayScore.text = RS.CalcLocalMatchState.TotalScore().ToString();
-                part = VPBPS.colorOverLifetime;
+                part = awayPowerParticles.colorOverLifetime;
                 part.color = new ParticleSystem.MinMaxGradient(UI.PaleReddish);
                 awayBadgeInsideR.color = UI.PaleReddish;
                 awayBadgeInsideR.DOFade(0.75f, 0.2f);
@@ -288,25 +288,25 @@ namespace FootballDrama
 
             Vector3 small = new Vector3(0.1f, 0.1f, 1);
 
-            HPB.localScale = small;
-            HPB.gameObject.SetActive(true);
-            HPB.DOScale(1, UI.FadeSlow).SetEase(Ease.InOutBack).OnComplete(() =>
+            homePowerBadge.localScale = small;
+            homePowerBadge.gameObject.SetActive(true);
+            homePowerBadge.DOScale(1, UI.FadeSlow).SetEase(Ease.InOutBack).OnComplete(() =>
             {
                 DOVirtual.DelayedCall(2, () =>
                 {
-                    HPB.DOScale(small, UI.FadeFast).SetEase(Ease.InBack).OnComplete(() =>
+                    homePowerBadge.DOScale(small, UI.FadeFast).SetEase(Ease.InBack).OnComplete(() =>
                     {
-                        HPB.gameObject.SetActive(false);
+                        homePowerBadge.gameObject.SetActive(false);
                     });
-                    VPB.localScale = small;
-                    VPB.gameObject.SetActive(true);
-                    VPB.DOScale(1, UI.FadeSlow).SetEase(Ease.InOutBack).OnComplete(() =>
+                    awayPowerBadge.localScale = small;
+                    awayPowerBadge.gameObject.SetActive(true);
+                    awayPowerBadge.DOScale(1, UI.FadeSlow).SetEase(Ease.InOutBack).OnComplete(() =>
                     {
                         DOVirtual.DelayedCall(2, () =>
                         {
-                            VPB.DOScale(small, UI.FadeFast).SetEase(Ease.InBack).OnComplete(() =>
+                            awayPowerBadge.DOScale(small, UI.FadeFast).SetEase(Ease.InBack).OnComplete(() =>
                             {
-                                VPB.gameObject.SetActive(false);
+                                awayPowerBadge.gameObject.SetActive(false);
                                 MatchUIButtonsManager.I.DoRestore(TheMatch.I.RS);
                             });
                         });
