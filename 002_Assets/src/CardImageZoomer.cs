@@ -89,9 +89,8 @@ namespace FootballDrama
 			{
 				CardImage.SetAlpha(0);
 
-				var iSprite = image;
-				if (iSprite != null)
-					secondImage.overrideSprite = iSprite;
+				if (image != null)
+					secondImage.overrideSprite = image;
 
 				secondImage.gameObject.SetActive(true);
 			}
@@ -109,9 +108,8 @@ namespace FootballDrama
 					CardImage.transform.DOScale(OriginalScale, 0.3f).SetEase(Ease.OutQuint);
 				});
 
-				var iSprite = image;
-				if (iSprite != null)
-					CardImage.overrideSprite = iSprite;
+				if (image != null)
+					CardImage.overrideSprite = image;
 			}
 
 			CardTitle.text = content;
@@ -141,8 +139,7 @@ namespace FootballDrama
 
 		public void ExplainCard(CardType card)
 		{
-			var managerInstance = FVManager.I();
-			var UI = managerInstance.UISettings;
+			var UI = FVManager.I().UISettings;
 			ExplainTitle.text = card.Description();
 
 			Explanation.text = card.Explanation();

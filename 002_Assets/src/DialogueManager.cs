@@ -69,7 +69,7 @@ namespace FootballDrama
 			DialogueUIManager.I.SetupDialogueUI(CurrentDialogue);
 		}
 
-		void OnDialogueTrigger(TriggerType currentLayout, string arg2)
+		void OnDialogueTrigger(TriggerType currentLayout, string actionString)
 		{
 			CurrentLayout = currentLayout;
 		}

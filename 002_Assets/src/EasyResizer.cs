@@ -50,7 +50,7 @@ namespace FootballDrama
 
 		private void Start()
 		{
-			ScreenRatio = (float)Screen.width / (float)Screen.height;
+			ScreenRatio = (float)Screen.width / Screen.height;
 			BackgroundCanvasesEnabled = ScreenRatio > 1.25 - 0.001;
 			ThinnerThanHd = ScreenRatio < HD; // Smaller than HD but is not backcanvas applicable
 		}

@@ -143,23 +143,23 @@ namespace FootballDrama {
 			Vector3 target = Target(a);
 
 			float distance = Vector2.Distance(target, Ball.I.transform.position);
-			Ball.BallFloatingConfigConst bfcc = Ball.BallFloatingConfigConst.UNDEFINED;
+			Ball.BallFloatingConfigConst ballFloatingConfig = Ball.BallFloatingConfigConst.UNDEFINED;
 			Ball.BallBendTypeConst BallBendType = Ball.BallBendTypeConst.NONE;
 
 			switch (a.CurrentLine.Action) {
 				case FieldActor.Act.REACH_FOR_BALL:
-				bfcc = Ball.BallFloatingConfigConst.PASS;
+				ballFloatingConfig = Ball.BallFloatingConfigConst.PASS;
 				break;
 				case FieldActor.Act.KICK_BALL_TO_STRAIGHT:
-				bfcc = Ball.BallFloatingConfigConst.PASS;
+				ballFloatingConfig = Ball.BallFloatingConfigConst.PASS;
 				break;
 				case FieldActor.Act.KICK_BALL_TO_ROUND:
-				bfcc = Ball.BallFloatingConfigConst.ROUND_SHOT;
+				ballFloatingConfig = Ball.BallFloatingConfigConst.ROUND_SHOT;
 				break;
 			}
 
 
-			Ball.I.MoveTo(a, bfcc, target, BallBendType, false, false, false, distance > 7, 0, a.CurrentLine.ForceActionToLast, false, false, ()=>a.EndActionForCurrentLine());
+			Ball.I.MoveTo(a, ballFloatingConfig, target, BallBendType, false, false, false, distance > 7, 0, a.CurrentLine.ForceActionToLast, false, false, ()=>a.EndActionForCurrentLine());
 	
 		}
 
@@ -189,18 +189,18 @@ namespace FootballDrama {
 
 			Ball.I.LastShotResult = EmulatorManager.EmulatorResult.NONE;
 			Transform t = a.gameObject.transform;
-			Ball.BallFloatingConfigConst bfcc = Ball.BallFloatingConfigConst.UNDEFINED;
+			Ball.BallFloatingConfigConst ballFloatingConfig = Ball.BallFloatingConfigConst.UNDEFINED;
 			Ball.BallBendTypeConst BallBendType = Ball.BallBendTypeConst.NONE;
 
 			switch (a.CurrentLine.Action) {
 				case FieldActor.Act.SHOT_TO_GOAL_POWER:
-				bfcc = Ball.BallFloatingConfigConst.POWER_SHOT;
+				ballFloatingConfig = Ball.BallFloatingConfigConst.POWER_SHOT;
 				break;
 				case FieldActor.Act.SHOT_TO_GOAL_PRECISION:
-				bfcc = Ball.BallFloatingConfigConst.PASS;
+				ballFloatingConfig = Ball.BallFloatingConfigConst.PASS;
 				break;
 				case FieldActor.Act.SHOT_TO_GOAL_ROUND:
-				bfcc = Ball.BallFloatingConfigConst.ROUND_SHOT;
+				ballFloatingConfig = Ball.BallFloatingConfigConst.ROUND_SHOT;
 				BallBendType = Ball.BallBendTypeConst.FURTHER_FROM_GOAL;
 				break;
 			}
@@ -229,7 +229,7 @@ namespace FootballDrama {
 					);
 					Ball.I.LastShotResult = EmulatorManager.EmulatorResult.GOAL;
 				}
-				Ball.I.MoveTo(a, bfcc, VirtualGrid.I.FindPositionAtPoint(x,40), BallBendType, false, true, distance > 7, false, 0, a.CurrentLine.ForceActionToLast, false, false,
+				Ball.I.MoveTo(a, ballFloatingConfig, VirtualGrid.I.FindPositionAtPoint(x,40), BallBendType, false, true, distance > 7, false, 0, a.CurrentLine.ForceActionToLast, false, false,
 					()=>{
 						a.EndActionForCurrentLine();
 
@@ -291,20 +291,20 @@ namespace FootballDrama {
 					// ------------------ OUTS ------------------
 					case (EmulatorManager.EmulatorResult.NO_GOAL_OUT_WIDE):
 						EM.AttackLosePossession = EmulatorManager.AttackLosePossessionType.OUT;
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_WIDE, bfcc, BallBendType, rangeMin, rangeMax, false, false, 0, 1.5f);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_WIDE, ballFloatingConfig, BallBendType, rangeMin, rangeMax, false, false, 0, 1.5f);
 					break;
 					case (EmulatorManager.EmulatorResult.NO_GOAL_OUT_WIDE_ROW_Z):
 						EM.AttackLosePossession = EmulatorManager.AttackLosePossessionType.OUT;
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_WIDE_ROW_Z, bfcc, BallBendType, rangeMin, rangeMax, true, false, 0, 1.5f);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_WIDE_ROW_Z, ballFloatingConfig, BallBendType, rangeMin, rangeMax, true, false, 0, 1.5f);
 					break;
 					case (EmulatorManager.EmulatorResult.NO_GOAL_OUT_ABOVE_CROSSBAR):
 						EM.AttackLosePossession = EmulatorManager.AttackLosePossessionType.OUT;
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_ABOVE_CROSSBAR, bfcc, BallBendType, 13, 15, true, false, 0, 1.5f);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_ABOVE_CROSSBAR, ballFloatingConfig, BallBendType, 13, 15, true, false, 0, 1.5f);
 					break;
 
 					case (EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_CROSSBAR):
 						EM.AttackLosePossession = EmulatorManager.AttackLosePossessionType.OUT;
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_CROSSBAR, bfcc, BallBendType, 13, 15, true, false, Random.Range(-3f,3f), 2);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_CROSSBAR, ballFloatingConfig, BallBendType, 13, 15, true, false, Random.Range(-3f,3f), 2);
 					break;
 
 					case (EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_POST):
@@ -318,7 +318,7 @@ namespace FootballDrama {
 							post = 16;
 							xDeviation = Random.Range(0.0f, 5.0f);
 						}
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_POST, bfcc, BallBendType, post, post, true, false, xDeviation, 2);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_OUT_HIT_POST, ballFloatingConfig, BallBendType, post, post, true, false, xDeviation, 2);
 					break;
 
 					// ------------------ BOUNCE GOALKEEPER ------------------
@@ -329,14 +329,14 @@ namespace FootballDrama {
 						} else {
 							EM.DefenceLosePossession = EmulatorManager.DefenceLosePossessionType.BOUNCED_TO_ATTACK;
 						}
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_BOUNCED, bfcc, BallBendType, gkPoint.X, gkPoint.X, true, true, 0, 1, 38, false);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_BOUNCED, ballFloatingConfig, BallBendType, gkPoint.X, gkPoint.X, true, true, 0, 1, 38, false);
 					break;
 
 					// ------------------ GRABBED ------------------
 					case (EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_GRABBED):
 						EM.AttackLosePossession = EmulatorManager.AttackLosePossessionType.GRABBED;
 						Point gkPointGrab = VirtualGrid.I.FindPointAtPosition(EmulatorManager.I().GDefender.transform.position);
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_GRABBED, bfcc, BallBendType, gkPointGrab.X, gkPointGrab.X, true, false, 0, 1, 38, false, true);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_GRABBED, ballFloatingConfig, BallBendType, gkPointGrab.X, gkPointGrab.X, true, false, 0, 1, 38, false, true);
 					break;
 
 					
@@ -347,24 +347,24 @@ namespace FootballDrama {
 						} else {
 							EM.DefenceLosePossession = EmulatorManager.DefenceLosePossessionType.BOUNCED_TO_ATTACK;
 						}
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_CROSSBAR, bfcc, BallBendType, 13, 15, true, true, 0, 1, 39, false);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_CROSSBAR, ballFloatingConfig, BallBendType, 13, 15, true, true, 0, 1, 39, false);
 					break;
 
 					
 					// ------------------ BOUNCE POST ------------------
 					case (EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_POST):
-						int post2 = 0;
+						int bouncedPost = 0;
 						if (TT.BoolRND()) {
-							post2 = 12;
+							bouncedPost = 12;
 						} else {
-							post2 = 16;
+							bouncedPost = 16;
 						}
 						if (EM.DefenceKeepsPossession) {
 							EM.AttackLosePossession = EmulatorManager.AttackLosePossessionType.BOUNCED_TO_DEFENCE;
 						} else {
 							EM.DefenceLosePossession = EmulatorManager.DefenceLosePossessionType.BOUNCED_TO_ATTACK;
 						}
-						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_POST, bfcc, BallBendType, post2, post2, true, true, 0, 1, 39, false);
+						failShot(a, EmulatorManager.EmulatorResult.NO_GOAL_BOUNCED_POST, ballFloatingConfig, BallBendType, bouncedPost, bouncedPost, true, true, 0, 1, 39, false);
 					break;
 
 				}
@@ -372,13 +372,13 @@ namespace FootballDrama {
 			}
 		}
 
-		private static void failShot(FieldActor a, EmulatorManager.EmulatorResult result, Ball.BallFloatingConfigConst bfcc, Ball.BallBendTypeConst BallBendType, int rangeMin, int rangeMax, bool expand, bool bounceFromEnd, float xDeviation = 0, float targetMultiplier = 1, int Y = 39, bool goOnTop = true, bool stopOnGoalkeeper = false) {
+		private static void failShot(FieldActor a, EmulatorManager.EmulatorResult result, Ball.BallFloatingConfigConst ballFloatingConfig, Ball.BallBendTypeConst BallBendType, int rangeMin, int rangeMax, bool expand, bool bounceFromEnd, float xDeviation = 0, float targetMultiplier = 1, int Y = 39, bool goOnTop = true, bool stopOnGoalkeeper = false) {
 			
 			Ball.I.LastShotResult = result;
 			int outPointX = Random.Range(rangeMin,rangeMax+1);
 			Ball.I.StopAndReset();
 			FVAudioManager.Play("CROWD_MISSED_CHANCE");
-			Ball.I.MoveTo(a, bfcc, VirtualGrid.I.FindPositionAtPoint(outPointX, Y) * targetMultiplier, BallBendType, goOnTop, false, expand, bounceFromEnd,xDeviation,a.CurrentLine.ForceActionToLast, stopOnGoalkeeper, result == EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_BOUNCED,
+			Ball.I.MoveTo(a, ballFloatingConfig, VirtualGrid.I.FindPositionAtPoint(outPointX, Y) * targetMultiplier, BallBendType, goOnTop, false, expand, bounceFromEnd,xDeviation,a.CurrentLine.ForceActionToLast, stopOnGoalkeeper, result == EmulatorManager.EmulatorResult.NO_GOAL_GOALKEEPER_BOUNCED,
 				()=> { 
 					a.EndActionForCurrentLine();
 					EmulatorManager.I().OnEmulatorCompleted(result);
@@ -485,7 +485,7 @@ namespace FootballDrama {
 
 			Transform t = a.gameObject.transform;
 			if (!a.TweenInactive()) return;
-			if (a.CurrentLine.TargetActor == null || a.CurrentLine.TargetActor == null) {
+			if (a.CurrentLine.TargetActor == null) {
 				if (a.CurrentLine!=a.LastLoggedLine) {
 					a.LastLoggedLine = a.CurrentLine;
 				}

@@ -10,11 +10,11 @@ namespace FootballDrama
 
 		public Sprite GetSpriteForTag(string tag)
 		{
-			foreach (var anIdIma in Images)
+			foreach (var anIdImage in Images)
 			{
-				if (anIdIma.Name == tag)
+				if (anIdImage.Name == tag)
 				{
-					return anIdIma.Image;
+					return anIdImage.Image;
 				}
 			}
 

@@ -23,8 +23,8 @@ namespace FootballDrama
       bool BringSplatterDown = true;
       string PotentialSolution = "SPLATTER_BRING_DOWN_FAILURE";
 
-      StoryStepConfig.StepName ssn = FVI.Boris.NextPresidentMeeting();
-      if (ssn == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
+      StoryStepConfig.StepName nextPresidentMeeting = FVI.Boris.NextPresidentMeeting();
+      if (nextPresidentMeeting == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
       {
         OutVar.SwitchIncoming = 0;
       }
@@ -45,7 +45,7 @@ namespace FootballDrama
         // bring splatter down if coach has either recording call or bet receipt, and air result is favourable
         if ((Rocco.Inventory.Contains(CardsConfig.InventoryItem.RECORDING_CALL) ||
             Rocco.Inventory.Contains(CardsConfig.InventoryItem.SPLATTER_BET_RECEIPT)) &&
-            ssn == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
+            nextPresidentMeeting == StoryStepConfig.StepName.MATCH_MEET_THE_PRESIDENT_GOOD)
         {
           BringSplatterDown = true;
           PotentialSolution = "SPLATTER_BRING_DOWN_BY_AUTHORITY";

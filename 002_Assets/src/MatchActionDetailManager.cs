@@ -143,8 +143,8 @@ namespace FootballDrama
             }
             if (setup.NotSetuppedNorSetupping()) {
                 setup.Setupping(1);
-                foreach (var _TMP in Rows.GetComponentsInChildren<TextMeshProUGUI>()) {
-                    _TMP.text = I18n.T("CARD_FEEDBACK_LABEL_" + _TMP.text);
+                foreach (var label in Rows.GetComponentsInChildren<TextMeshProUGUI>()) {
+                    label.text = I18n.T("CARD_FEEDBACK_LABEL_" + label.text);
                 }
 
                 setup.SetupCompleted();
@@ -210,8 +210,8 @@ namespace FootballDrama
         /// <summary>This method is called from the TheNarratingTeamTurn BEFORE the start</summary>
         private void SetupButton(bool isRedOnTheLeft) {
             var UI = FVManager.I().UISettings;
-            Color c1 = UI.PaleReddish;
-            Color c2 = UI.PaleBlueish;
+            Color calcColor = UI.PaleReddish;
+            Color oppColor = UI.PaleBlueish;
             ResultShowButton.alpha = 0;
             LeftFilledImageButton.fillAmount = 0;
             RightFilledImageButton.fillAmount = 0;
@@ -230,8 +230,8 @@ namespace FootballDrama
                 // while in this case the fill image is blue because calc is on left
                 oppFiller = RightFilledImageButton;
                 // This is because of on left we put team that is home in the first half
-                FillerFromLeftHalfButton.color = c1;
-                BackgroundFilledHalfButton.color = c2;
+                FillerFromLeftHalfButton.color = calcColor;
+                BackgroundFilledHalfButton.color = oppColor;
                 FillerFromLeftHalfButton.fillAmount = LatestCalcActionMaxResult / ((float)LatestOppActionMaxResult + LatestCalcActionMaxResult);
             } else {
                 // here the blue fills the empty field partially RightFilledImage
@@ -239,12 +239,12 @@ namespace FootballDrama
                 // and here the red fills the empty field partially LeftFilledImage
                 oppFiller = LeftFilledImageButton;
                 // This is because of on left we put team that is not home in the first half
-                FillerFromLeftHalfButton.color = c2;
-                BackgroundFilledHalfButton.color = c1;
+                FillerFromLeftHalfButton.color = oppColor;
+                BackgroundFilledHalfButton.color = calcColor;
                 FillerFromLeftHalfButton.fillAmount = LatestOppActionMaxResult / ((float)LatestOppActionMaxResult + LatestCalcActionMaxResult);
             }
-            calcFiller.color = c1;
-            oppFiller.color = c2;
+            calcFiller.color = calcColor;
+            oppFiller.color = oppColor;
 
         }
 
@@ -329,31 +329,31 @@ namespace FootballDrama
                 LeftTeam.onClick.AddListener(() => {
                     TeamInfoManager.I.OpenCalcInfo();
                 });
-                var lefTeamImageRT = TT.FindGameObjectChildWithTag(LeftTeam.gameObject, TT.FirstImage);
-                Image img1 = lefTeamImageRT.GetComponent<Image>();
-                img1.overrideSprite = ClubInstance.Calc.GetConfig().Logo;
+                var leftTeamImageGO = TT.FindGameObjectChildWithTag(LeftTeam.gameObject, TT.FirstImage);
+                Image leftTeamImage = leftTeamImageGO.GetComponent<Image>();
+                leftTeamImage.overrideSprite = ClubInstance.Calc.GetConfig().Logo;
                 RightTeam.onClick.RemoveAllListeners();
                 RightTeam.onClick.AddListener(() => {
                     TeamInfoManager.I.OpenOppInfo();
                 });
-                var rigthTeamImageRT = TT.FindGameObjectChildWithTag(RightTeam.gameObject, TT.FirstImage);
-                Image img2 = rigthTeamImageRT.GetComponent<Image>();
-                img2.overrideSprite = RS.OppConfig.Logo;
+                var rightTeamImageGO = TT.FindGameObjectChildWithTag(RightTeam.gameObject, TT.FirstImage);
+                Image rightTeamImage = rightTeamImageGO.GetComponent<Image>();
+                rightTeamImage.overrideSprite = RS.OppConfig.Logo;
             } else {
                 LeftTeam.onClick.RemoveAllListeners();
                 LeftTeam.onClick.AddListener(() => {
                     TeamInfoManager.I.OpenOppInfo();
                 });
-                var lefTeamImageRT = TT.FindGameObjectChildWithTag(LeftTeam.gameObject, TT.FirstImage);
-                Image img1 = lefTeamImageRT.GetComponent<Image>();
-                img1.overrideSprite = RS.OppConfig.Logo;
+                var leftTeamImageGO = TT.FindGameObjectChildWithTag(LeftTeam.gameObject, TT.FirstImage);
+                Image leftTeamImage = leftTeamImageGO.GetComponent<Image>();
+                leftTeamImage.overrideSprite = RS.OppConfig.Logo;
                 RightTeam.onClick.RemoveAllListeners();
                 RightTeam.onClick.AddListener(() => {
                     TeamInfoManager.I.OpenCalcInfo();
                 });
-                var rigthTeamImageRT = TT.FindGameObjectChildWithTag(RightTeam.gameObject, TT.FirstImage);
-                Image img2 = rigthTeamImageRT.GetComponent<Image>();
-                img2.overrideSprite = ClubInstance.Calc.GetConfig().Logo;
+                var rightTeamImageGO = TT.FindGameObjectChildWithTag(RightTeam.gameObject, TT.FirstImage);
+                Image rightTeamImage = rightTeamImageGO.GetComponent<Image>();
+                rightTeamImage.overrideSprite = ClubInstance.Calc.GetConfig().Logo;
             }
         }
 
@@ -408,8 +408,8 @@ namespace FootballDrama
             FillerFromLeftHalf.fillAmount = 0.5f; // initial configuration
             BackgroundFilledHalf.fillAmount = 1f; // initial configuration
 
-            Color c1 = UI.PaleReddish;
-            Color c2 = UI.PaleBlueish;
+            Color calcColor = UI.PaleReddish;
+            Color oppColor = UI.PaleBlueish;
 
             Image calcFiller;
             Image oppFiller;
@@ -419,8 +419,8 @@ namespace FootballDrama
                 // while in this case the fill image is blue because calc is on left
                 oppFiller = RigthFilledImage;
                 // This is because of on left we put team that is home in the first half
-                FillerFromLeftHalf.color = c1;
-                BackgroundFilledHalf.color = c2;
+                FillerFromLeftHalf.color = calcColor;
+                BackgroundFilledHalf.color = oppColor;
                 FillerFromLeftHalf.fillAmount = LatestCalcActionMaxResult / ((float)LatestOppActionMaxResult + LatestCalcActionMaxResult);
             } else {
                 // here the blue fills the empty field partially RightFilledImage
@@ -428,12 +428,12 @@ namespace FootballDrama
                 // and here the red fills the empty field partially LeftFilledImage
                 oppFiller = LeftFilledImage;
                 // This is because of on left we put team that is not home in the first half
-                FillerFromLeftHalf.color = c2;
-                BackgroundFilledHalf.color = c1;
+                FillerFromLeftHalf.color = oppColor;
+                BackgroundFilledHalf.color = calcColor;
                 FillerFromLeftHalf.fillAmount = LatestOppActionMaxResult / ((float)LatestOppActionMaxResult + LatestCalcActionMaxResult);
             }
-            calcFiller.color = c1;
-            oppFiller.color = c2;
+            calcFiller.color = calcColor;
+            oppFiller.color = oppColor;
 
             FadeReasonWhyTo("WHY_COMBINE_CURRENT_CONDITIONS", null, DEFAULT_DETAIL_TWEEN_ID); // add a phrase to explain power
 

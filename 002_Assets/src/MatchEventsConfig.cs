@@ -23,9 +23,9 @@ namespace FootballDrama
 			return null;
 		}
 
-		public Sprite GetSpriteForTrainingCard(string cardTypeType) {
+		public Sprite GetSpriteForTrainingCard(string cardType) {
 			foreach (IdImage asset in TrainingPreview) {
-				if (asset.Name == cardTypeType) {
+				if (asset.Name == cardType) {
 					return asset.Image;
 				}
 			}

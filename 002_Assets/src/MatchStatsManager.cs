@@ -18,17 +18,17 @@ namespace FootballDrama
 
 		public static void ClassifyMatch(TheMatchRunningState RS)
 		{
-			ClassifiedGame cG = new ClassifiedGame();
-			cG.Result = RS.CurrentMatch.Result();
-			cG.GoalDelta = RS.CalcScore() - RS.CurrentMatch.OpponentScore();
-			cG.Points = (int) RS.CurrentMatch.CalcResult();
-			cG.CalcPower = RS.Calc.MatchStatePersistent.TotalScore();
-			cG.OppPower = RS.Opposition.MatchStatePersistent.TotalScore();
-			cG.CalcWoods = RS.CalcLocalMatchState.NumberOfWoods;
-			cG.OppWoods = RS.OppLocalMatchState.NumberOfWoods;
-			cG.SuccessfullCards = RS.CurrentMatch.NumberOfCalcCardsPlayedSuccess;
-			cG.FailedCards = RS.CurrentMatch.NumberOfCalcCardsPlayedFailure;
-			ClassifiedMatches.Add(cG);
+			ClassifiedGame classifiedGame = new ClassifiedGame();
+			classifiedGame.Result = RS.CurrentMatch.Result();
+			classifiedGame.GoalDelta = RS.CalcScore() - RS.CurrentMatch.OpponentScore();
+			classifiedGame.Points = (int) RS.CurrentMatch.CalcResult();
+			classifiedGame.CalcPower = RS.Calc.MatchStatePersistent.TotalScore();
+			classifiedGame.OppPower = RS.Opposition.MatchStatePersistent.TotalScore();
+			classifiedGame.CalcWoods = RS.CalcLocalMatchState.NumberOfWoods;
+			classifiedGame.OppWoods = RS.OppLocalMatchState.NumberOfWoods;
+			classifiedGame.SuccessfullCards = RS.CurrentMatch.NumberOfCalcCardsPlayedSuccess;
+			classifiedGame.FailedCards = RS.CurrentMatch.NumberOfCalcCardsPlayedFailure;
+			ClassifiedMatches.Add(classifiedGame);
 		}
 
 		public static void SetupDialogue()
@@ -246,22 +246,22 @@ namespace FootballDrama
 			HomeTeamStats.text = "";
 			VisitorsTeamStats.text = "";
 
-			TeamMatchState calcMatchState;
-			TeamMatchState oppMatchState;
+			TeamMatchState homeMatchState;
+			TeamMatchState visitorsMatchState;
 			
 			if (RS.IsCalcHome)
 			{
-				calcMatchState = RS.CalcLocalMatchState;
-				oppMatchState = RS.OppLocalMatchState;
-				HomeTeam.overrideSprite = RS.CalcConfig.Logo;;
-				VisitorsTeam.overrideSprite = RS.OppConfig.Logo;;
+				homeMatchState = RS.CalcLocalMatchState;
+				visitorsMatchState = RS.OppLocalMatchState;
+				HomeTeam.overrideSprite = RS.CalcConfig.Logo;
+				VisitorsTeam.overrideSprite = RS.OppConfig.Logo;
 				
 				calcWon = RS.CurrentMatch.HomeScore > RS.CurrentMatch.VisitorsScore;
 			}
 			else
 			{
-				oppMatchState = RS.CalcLocalMatchState;
-				calcMatchState = RS.OppLocalMatchState;
+				visitorsMatchState = RS.CalcLocalMatchState;
+				homeMatchState = RS.OppLocalMatchState;
 				HomeTeam.overrideSprite = RS.OppConfig.Logo;
 				VisitorsTeam.overrideSprite = RS.CalcConfig.Logo;
 				
@@ -275,18 +275,18 @@ namespace FootballDrama
 			HomeTeamName.text = RS.CurrentMatch.Home().DisplayName;
 			string homeStats = 
 			                   I18n.T("MATCH_POSSESSION") + " " + ((int)calcPossession) + "%\n" +
-			                   I18n.T("MATCH_SHOTS") + " " + calcMatchState.NumberOfShots + "\n" +
-			                   I18n.T("MATCH_CORNERS") + " " + calcMatchState.NumberOfCorners + "\n" +
-			                   I18n.T("MATCH_WOODS") + " " + calcMatchState.NumberOfWoods;
+			                   I18n.T("MATCH_SHOTS") + " " + homeMatchState.NumberOfShots + "\n" +
+			                   I18n.T("MATCH_CORNERS") + " " + homeMatchState.NumberOfCorners + "\n" +
+			                   I18n.T("MATCH_WOODS") + " " + homeMatchState.NumberOfWoods;
 			TT.RevealCharactersConfig rccHomeStats = new TT.RevealCharactersConfig(HomeTeamStats, homeStats,
 				FVManager.I().UISettings.TextCharWriteSpeedFast, 0);
 			
 			VisitorsTeamName.text = RS.CurrentMatch.Visitors().DisplayName;
 			string visitorsStats = 
 				I18n.T("MATCH_POSSESSION") + " " + ((int)oppPossession) + "%\n" +
-				I18n.T("MATCH_SHOTS") + " " + oppMatchState.NumberOfShots + "\n" +
-				I18n.T("MATCH_CORNERS") + " " + oppMatchState.NumberOfCorners + "\n" +
-				I18n.T("MATCH_WOODS") + " " + oppMatchState.NumberOfWoods;
+				I18n.T("MATCH_SHOTS") + " " + visitorsMatchState.NumberOfShots + "\n" +
+				I18n.T("MATCH_CORNERS") + " " + visitorsMatchState.NumberOfCorners + "\n" +
+				I18n.T("MATCH_WOODS") + " " + visitorsMatchState.NumberOfWoods;
 			TT.RevealCharactersConfig rccVisitorsStats = new TT.RevealCharactersConfig(VisitorsTeamStats, visitorsStats,
 				FVManager.I().UISettings.TextCharWriteSpeedFast, 0);
 			rccVisitorsStats.CallbackOnCompletionAfterPause = () =>

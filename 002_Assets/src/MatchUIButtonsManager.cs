@@ -67,12 +67,12 @@ namespace FootballDrama
             LastPressed = LastButtonPressed.NONE;
         }
 
-        public void AButtonPressed(bool righIsBlocked)
+        public void AButtonPressed(bool rightIsBlocked)
         {
             MatchActionDetailManager.I.Close();
             if (LastPressed == LastButtonPressed.RIGHT)
             {
-                if (righIsBlocked)
+                if (rightIsBlocked)
                 {
                     RedOutRisk();
                 }
@@ -124,12 +124,12 @@ namespace FootballDrama
             pressed.interactable = false;
             notpressed.interactable = false;
 
-            var controlImage = pressed.GetComponent<Image>();
-            controlImage.overrideSprite = PressedImage;
-            controlImage.transform.DOPunchScale(new Vector3(0.1f, 0.1f), 0.2f, 1, 0.5f)
+            var pressedButtonImage = pressed.GetComponent<Image>();
+            pressedButtonImage.overrideSprite = PressedImage;
+            pressedButtonImage.transform.DOPunchScale(new Vector3(0.1f, 0.1f), 0.2f, 1, 0.5f)
                 .OnComplete(() =>
                 {
-                    controlImage.transform.SetLocalScale(1f);
+                    pressedButtonImage.transform.SetLocalScale(1f);
                 });
 
             pressedText.DOFade(0.4f, UI.FadeFast);
@@ -224,66 +224,66 @@ namespace FootballDrama
         {
             var currentControlText = ControlText.text;
             
-            string ControlTextText = "BUTTON_MARK";
-            string RiskTextText = "BUTTON_TACKLE";
+            string ControlTextKey = "BUTTON_MARK";
+            string RiskTextKey = "BUTTON_TACKLE";
             switch (RS.GetPossessionState())
             {
                 case TheMatchRunningState.PossState.INITIATIVE:
                     if (RS.CalcHasPossession)
                     {
-                        ControlTextText = "BUTTON_TEAM";
-                        RiskTextText = "BUTTON_SOLO";
+                        ControlTextKey = "BUTTON_TEAM";
+                        RiskTextKey = "BUTTON_SOLO";
                     }
                     else
                     {
-                        ControlTextText = "BUTTON_PASSIVE_DEFENCE";
-                        RiskTextText = "BUTTON_ACTIVE_DEFENCE";
+                        ControlTextKey = "BUTTON_PASSIVE_DEFENCE";
+                        RiskTextKey = "BUTTON_ACTIVE_DEFENCE";
                     }
                     BallAnimationManager.I.SetAnimationTo(BallAnimationManager.AnimationState.PICK_SHOT);
                     break;
                 case TheMatchRunningState.PossState.FREE_KICK:
                     if (RS.CalcHasPossession)
                     {
-                        ControlTextText = "BUTTON_PASS";
-                        RiskTextText = "BUTTON_SHOOT";
+                        ControlTextKey = "BUTTON_PASS";
+                        RiskTextKey = "BUTTON_SHOOT";
                     }
                     BallAnimationManager.I.SetAnimationTo(BallAnimationManager.AnimationState.PICK_FREE_KICK);
                     break;
                 case TheMatchRunningState.PossState.SIDE_ATTACK:
                     if (RS.CalcHasPossession)
                     {
-                        ControlTextText = "BUTTON_CONTROL";
-                        RiskTextText = "BUTTON_RISK";
+                        ControlTextKey = "BUTTON_CONTROL";
+                        RiskTextKey = "BUTTON_RISK";
                     }
                     BallAnimationManager.I.SetAnimationTo(BallAnimationManager.AnimationState.PICK_SIDE_ATTACK);
                     break;
                 case TheMatchRunningState.PossState.MANOEUVRE:
                     if (RS.CalcHasPossession)
                     {
-                        ControlTextText = "BUTTON_CONTROL";
-                        RiskTextText = "BUTTON_RISK";
+                        ControlTextKey = "BUTTON_CONTROL";
+                        RiskTextKey = "BUTTON_RISK";
                     }
                     BallAnimationManager.I.SetAnimationTo(BallAnimationManager.AnimationState.CHOOSE_MANOUVRE);
                     break;
                 case TheMatchRunningState.PossState.PENALTY:
                     if (RS.CalcHasPossession)
                     {
-                        ControlTextText = "BUTTON_POWER";
-                        RiskTextText = "BUTTON_PRECISION";
+                        ControlTextKey = "BUTTON_POWER";
+                        RiskTextKey = "BUTTON_PRECISION";
                     }
                     else
                     {
-                        ControlTextText = "BUTTON_COOL";
-                        RiskTextText = "BUTTON_JUMP";
+                        ControlTextKey = "BUTTON_COOL";
+                        RiskTextKey = "BUTTON_JUMP";
                     }
                     BallAnimationManager.I.SetAnimationTo(BallAnimationManager.AnimationState.PICK_PENALTY);
                     break;
             }
-            if (!string.IsNullOrEmpty(currentControlText) && OL.I18n.T(ControlTextText) != currentControlText)
+            if (!string.IsNullOrEmpty(currentControlText) && OL.I18n.T(ControlTextKey) != currentControlText)
             {
                 Control.transform.DORotate(new Vector3(-260, 0, 0), 0.3f).OnComplete(() =>
                 {
-                    ControlText.text = OL.I18n.T(ControlTextText);
+                    ControlText.text = OL.I18n.T(ControlTextKey);
                     Control.transform.eulerAngles = new Vector3(80, 0, 0);
                     Control.transform.DORotate(new Vector3(0, 0, 0), UI.FadeFast).OnComplete(() =>
                     {
@@ -292,15 +292,15 @@ namespace FootballDrama
                 });
                 Risk.transform.DORotate(new Vector3(-260, 0, 0), UI.FadeFast).OnComplete(() =>
                 {
-                    RiskText.text = OL.I18n.T(RiskTextText);
+                    RiskText.text = OL.I18n.T(RiskTextKey);
                     Risk.transform.eulerAngles = new Vector3(80, 0, 0);
                     Risk.transform.DORotate(new Vector3(0, 0, 0), 0.3f);
                 });
             }
             else
             {
-                ControlText.text = OL.I18n.T(ControlTextText);            
-                RiskText.text = OL.I18n.T(RiskTextText);                            
+                ControlText.text = OL.I18n.T(ControlTextKey);            
+                RiskText.text = OL.I18n.T(RiskTextKey);                            
                 DoRestore(RS);
             }
         }
@@ -313,7 +313,7 @@ namespace FootballDrama
             RestoreControl();
 
             // RESTORE SPECIAL
-            bool SpecialIntereactivity = RS.CalcesterGameDeck.Count > 0;
+            bool SpecialInteractivity = RS.CalcesterGameDeck.Count > 0;
             
             // restore risk
             if (!RS.RiskIsBlocked())
@@ -326,7 +326,7 @@ namespace FootballDrama
                 OL.TT.FadeIn(RiskTooltip, 0.3f, true, 1.5f, 0.5f, 1f);
             }
 
-            UpdateSpecial(SpecialIntereactivity);
+            UpdateSpecial(SpecialInteractivity);
             FVAudioManager.Play("ROLLER_DRUMS", false);
 
             // SHOW POWER BALANCE

@@ -175,16 +175,16 @@ namespace FootballDrama
 
         private static void AnimateStands(MatchEvent me, TheMatchRunningState RS)
         {
-            int bosa = (int)me.BallOwnerStandState;
-            int bnosa = (int)me.BallNotOwnerStandState;
+            int ballOwnerStandState = (int)me.BallOwnerStandState;
+            int ballNotOwnerStandState = (int)me.BallNotOwnerStandState;
             DeAudioManager.Stop(DeAudioGroupId.Supporters);
             DeAudioManager.Stop(DeAudioGroupId.CrowdChants);
             if (me.ConcerningCalc == RS.IsCalcHome)
             {
                 if (PitchManager.I.SouthStand.GetInteger("StandState") != 3)
                 {
-                    PitchManager.I.SouthStand.SetInteger("StandState", bosa);
-                    switch (bosa)
+                    PitchManager.I.SouthStand.SetInteger("StandState", ballOwnerStandState);
+                    switch (ballOwnerStandState)
                     {
                         case 2:
                             FVAudioManager.Play("DRUM_RITUAL", true);
@@ -197,8 +197,8 @@ namespace FootballDrama
 
                 if (PitchManager.I.NorthStand.GetInteger("StandState") != 3)
                 {
-                    PitchManager.I.NorthStand.SetInteger("StandState", bnosa);
-                    switch (bnosa)
+                    PitchManager.I.NorthStand.SetInteger("StandState", ballNotOwnerStandState);
+                    switch (ballNotOwnerStandState)
                     {
                         case 2:
                             FVAudioManager.Play("DRUM_RITUAL", true);
@@ -213,8 +213,8 @@ namespace FootballDrama
             {
                 if (PitchManager.I.NorthStand.GetInteger("StandState") != 3)
                 {
-                    PitchManager.I.NorthStand.SetInteger("StandState", bosa);
-                    switch (bosa)
+                    PitchManager.I.NorthStand.SetInteger("StandState", ballOwnerStandState);
+                    switch (ballOwnerStandState)
                     {
                         case 2:
                             FVAudioManager.Play("SUPPORTER_EXCITED", true);
@@ -228,8 +228,8 @@ namespace FootballDrama
 
                 if (PitchManager.I.SouthStand.GetInteger("StandState") != 3)
                 {
-                    PitchManager.I.SouthStand.SetInteger("StandState", bnosa);
-                    switch (bnosa)
+                    PitchManager.I.SouthStand.SetInteger("StandState", ballNotOwnerStandState);
+                    switch (ballNotOwnerStandState)
                     {
                         case 2:
                             FVAudioManager.Play("SUPPORTER_EXCITED", true);

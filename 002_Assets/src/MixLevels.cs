@@ -9,14 +9,14 @@ namespace FootballDrama
 		public AudioMixer masterMixer;
 		private AudioMixerSnapshot startingSnapshot, musicCutoffSnapshot;
 
-		public void SetSoundEffectsLevel(float setSoundEffectsLevel)
+		public void SetSoundEffectsLevel(float soundEffectsLevel)
 		{
-			masterMixer.SetFloat("Sound Effects Level", setSoundEffectsLevel);
+			masterMixer.SetFloat("Sound Effects Level", soundEffectsLevel);
 		}
 
-		public void SetMusicLevel(float SetMusicLevel)
+		public void SetMusicLevel(float musicLevel)
 		{
-			masterMixer.SetFloat("Music Level", SetMusicLevel);
+			masterMixer.SetFloat("Music Level", musicLevel);
 		}
 
 		public void ClearVolume()

@@ -51,15 +51,15 @@ namespace FootballDrama
 		private void CheckPanel(ref float delay, string objectName, TT.RelativeFinNum change) {
 			GlobalUISettings UI = FVManager.I().UISettings;
 			Transform card = FeedbackEffectsRoot.Search(objectName);
-			TextMeshProUGUI l = card.gameObject.FindGameObjectChildWithTag("CardFeedback/Label").GetComponent<TextMeshProUGUI>();
-			TextMeshProUGUI v = card.gameObject.FindGameObjectChildWithTag("CardFeedback/Value").GetComponent<TextMeshProUGUI>();
-			l.text = I18n.T("CARD_FEEDBACK_LABEL_" + objectName);
+			TextMeshProUGUI labelText = card.gameObject.FindGameObjectChildWithTag("CardFeedback/Label").GetComponent<TextMeshProUGUI>();
+			TextMeshProUGUI valueText = card.gameObject.FindGameObjectChildWithTag("CardFeedback/Value").GetComponent<TextMeshProUGUI>();
+			labelText.text = I18n.T("CARD_FEEDBACK_LABEL_" + objectName);
 
 			CanvasGroup rootCG = card.GetComponent<CanvasGroup>();
 			if ((int)change != 0) {
 				rootCG.gameObject.SetActive(true);
 				delay += 1;
-				v.text = (int)change > 0 ? "+" + (int)change : ((int)change).ToString();
+				valueText.text = (int)change > 0 ? "+" + (int)change : ((int)change).ToString();
 				DOVirtual.DelayedCall(delay, () => {
 					rootCG.DOFade(1, UI.FadeFast).SetLoops(3, LoopType.Yoyo);
 				});

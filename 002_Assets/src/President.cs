@@ -156,8 +156,7 @@ namespace FootballDrama
     {
       if (Expectations == ChampionshipExpectations.NONE)
       {
-        ChampionshipExpectations result = (ChampionshipExpectations)OutVar.SpecialFocusedIntValue;
-        Expectations = result;
+        Expectations = (ChampionshipExpectations)OutVar.SpecialFocusedIntValue;
       }
     }
   }

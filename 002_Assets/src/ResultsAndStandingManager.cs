@@ -254,8 +254,8 @@ namespace FootballDrama {
                 stats[2].GetComponent<TextMeshProUGUI>().text = s.Lost+"";
                 TextMeshProUGUI goalStatus = stats[3].GetComponent<TextMeshProUGUI>();
                 string goalStatusString = "";
-                int goalsTogether = s.GoalsScored - s.GoalsConceded;
-                if (goalsTogether >= 0) { goalStatusString = "+" + goalsTogether; } else { goalStatusString = goalsTogether + ""; }
+                int goalDifference = s.GoalsScored - s.GoalsConceded;
+                if (goalDifference >= 0) { goalStatusString = "+" + goalDifference; } else { goalStatusString = goalDifference + ""; }
                 goalStatus.text = goalStatusString;
                 stats[4].GetComponent<TextMeshProUGUI>().text = s.Points+"";
                 

@@ -38,14 +38,14 @@ namespace FootballDrama
 				return;
 			}
 			Rect safeArea = Screen.safeArea;
-			Vector2 position = safeArea.position;
-			Vector2 vector = safeArea.position + safeArea.size;
-			position.x /= this.canvas.pixelRect.width;
-			position.y /= this.canvas.pixelRect.height;
-			vector.x /= this.canvas.pixelRect.width;
-			vector.y /= this.canvas.pixelRect.height;
-			this.SafeAreaRect.anchorMin = position;
-			this.SafeAreaRect.anchorMax = vector;
+			Vector2 anchorMin = safeArea.position;
+			Vector2 anchorMax = safeArea.position + safeArea.size;
+			anchorMin.x /= this.canvas.pixelRect.width;
+			anchorMin.y /= this.canvas.pixelRect.height;
+			anchorMax.x /= this.canvas.pixelRect.width;
+			anchorMax.y /= this.canvas.pixelRect.height;
+			this.SafeAreaRect.anchorMin = anchorMin;
+			this.SafeAreaRect.anchorMax = anchorMax;
 		}
 	}
 }
