@@ -102,8 +102,8 @@ namespace FootballDrama {
 		
 		public bool IsGoal() {
 			SetTileForThisFrame();
-			bool x = (currentPoint.Y >= 39 && TT.Between(currentPoint.X,12,16, true));
-			if(x&&!didEnterballInNet) {
+			bool inNet = (currentPoint.Y >= 39 && TT.Between(currentPoint.X,12,16, true));
+			if(inNet&&!didEnterballInNet) {
 				didEnterballInNet = true;
 				EmulatorManager.I().OnBallInNet(LastShotResult);
 				Light.DOFade(0f,FVManager.I().UISettings.FadeMedium);
@@ -112,7 +112,7 @@ namespace FootballDrama {
 				return false;
 			}
 			
-			return x;
+			return inNet;
 		}
 
 		public void MoveTo(FieldActor KickedBy, BallFloatingConfigConst currentIntentBallFloatingConfig, Vector3 target, BallBendTypeConst bend, bool goOnTop, bool rollAroundEnd = false, bool alsoResize = false, bool bounceFromEnd = false, float xDeviation = 0f, float forcedDuration = 0f, bool stopOnGoalkeeper = false, bool bounceOnGoalkeeper = false, Action callback = null) {
@@ -126,16 +126,15 @@ namespace FootballDrama {
 			LastKickedByActor = KickedBy;
 			CurrentTweenY = null; // to remove any residual left from flow interruptions or halts
 			CurrentTarget = target;
-			EmulatorConfiguration.FloatingConfig o = EmulatorManager.I().Config.Get(currentIntentBallFloatingConfig);
+			EmulatorConfiguration.FloatingConfig floatingConfig = EmulatorManager.I().Config.Get(currentIntentBallFloatingConfig);
 			BallFloatingConfig = currentIntentBallFloatingConfig;
 			float currentIntentDuration = Mathf.Abs(Vector3.Distance(CurrentTarget, this.transform.position));
 			bool forwards = VirtualGrid.I.FindPointAtPosition(this.transform.position).X<=14;
 
-			var easeX = o.Easing;
+			var easeX = floatingConfig.Easing;
 
 			AnimationCurve curveX = null;
-			var currentIntentBallBendType = bend;
-			switch(currentIntentBallBendType) {
+			switch(bend) {
 			case BallBendTypeConst.FURTHER_FROM_GOAL:
 				if(forwards) {
 					curveX = cg.OutBend;
@@ -155,7 +154,7 @@ namespace FootballDrama {
 			}
 			
 			
-			float forcedDurationAdjusted = currentIntentDuration * o.TimeRequestedPerUnit;
+			float forcedDurationAdjusted = currentIntentDuration * floatingConfig.TimeRequestedPerUnit;
 			if(!Mathf.Approximately(forcedDuration,0f)) {
 				forcedDurationAdjusted = forcedDuration;
 			}
@@ -206,11 +205,11 @@ namespace FootballDrama {
 				Ball.I.GetComponent<SpriteRenderer>().sortingOrder = 9999;
 			}
 			transform.DORotate(transform.eulerAngles+new Vector3(0,0,100), forcedDurationAdjusted,RotateMode.Fast).SetId("EMULATOR");
-			CurrentTweenY = transform.DOMoveY(CurrentTarget.y,forcedDurationAdjusted).SetId("EMULATOR").SetEase(o.Easing).OnComplete(()=>{
+			CurrentTweenY = transform.DOMoveY(CurrentTarget.y,forcedDurationAdjusted).SetId("EMULATOR").SetEase(floatingConfig.Easing).OnComplete(()=>{
 				GetComponent<SpriteRenderer>().sortingOrder = 1;
 				if(rollAroundEnd) { // do not put rollAround's kill under a stopOnGoalkeeper routine as it will clash with configuration
-					var zPos = VirtualGrid.I.FindPositionAtPoint(14,40);
-					this.CurrentTarget = this.transform.position+(zPos-this.transform.position)/7;
+					var netPos = VirtualGrid.I.FindPositionAtPoint(14,40);
+					this.CurrentTarget = this.transform.position+(netPos-this.transform.position)/7;
 					this.transform.DOMove(this.CurrentTarget,.5f).SetId("EMULATOR").OnComplete(()=>{
 						if(callback!=null) callback();
 					});

@@ -338,13 +338,11 @@ namespace FootballDrama
 
                     if (row.Type.EndsWith("_REQUIRES"))
                     {
-                        TeamMatchState required = row.GenerateState();
-                        lastLoadedCardType.Requires = required;
+                        lastLoadedCardType.Requires = row.GenerateState();
                     }
                     else if (row.Type.EndsWith("_AMPLIFIED"))
                     {
-                        TeamMatchState required = row.GenerateState();
-                        lastLoadedCardType.AmplifiedBy = required;
+                        lastLoadedCardType.AmplifiedBy = row.GenerateState();
                     }
                     else
                     {
@@ -371,11 +369,11 @@ namespace FootballDrama
             }
         }
 
-        private static void SetDesc(string descriptionIT, string lang, CardType t, string name)
+        private static void SetDesc(string description, string lang, CardType t, string name)
         {
-            if (!TT.IsNullOrWhitespace(descriptionIT.Trim()))
+            if (!TT.IsNullOrWhitespace(description.Trim()))
             {
-                t.Descriptions[lang] = descriptionIT.Trim();
+                t.Descriptions[lang] = description.Trim();
             }
             else
             {
@@ -397,7 +395,7 @@ namespace FootballDrama
 
         private TeamMatchState GenerateState()
         {
-            TeamMatchState s = new TeamMatchState
+            return new TeamMatchState
             {
                 PassingSkill = (FinNum)this.PassingSkillDelta,
                 AthleticCondition = (int)this.AthleticConditionDelta,
@@ -412,7 +410,6 @@ namespace FootballDrama
                 Defense = (FinNum)this.DefenseDelta,
                 Goalkeeping = (FinNum)this.GoalkeepingDelta
             };
-            return s;
         }
 
         public Dictionary<string, RelativeFinNum> GetAlteredDimensions()
@@ -523,25 +520,25 @@ namespace FootballDrama
 
             int colour = this.SuccessDescription(true).IndexOf("(C)");
 
-            string download, commentator;
+            string main, commentator;
 
             if (colour > -1)
             {
-                download = this.SuccessDescription(true).Substring(0, colour).Trim();
+                main = this.SuccessDescription(true).Substring(0, colour).Trim();
                 commentator = this.SuccessDescription(true).Substring(colour + "(C)".Length).Trim();
 
-                download = download.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
+                main = main.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
                 commentator = commentator.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
 
-                med.AddDescription(I18n.CurrentLanguage, download, commentator);
+                med.AddDescription(I18n.CurrentLanguage, main, commentator);
             }
             else
             {
 
-                download = this.SuccessDescription(true);
-                download = download.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
+                main = this.SuccessDescription(true);
+                main = main.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
 
-                med.AddDescription(I18n.CurrentLanguage, download, null);
+                med.AddDescription(I18n.CurrentLanguage, main, null);
             }
         }
 
@@ -553,25 +550,25 @@ namespace FootballDrama
 
             int colour = this.FailureDescription(true).IndexOf("(C)");
 
-            string download, commentator;
+            string main, commentator;
 
             if (colour > -1)
             {
-                download = this.FailureDescription(true).Substring(0, colour).Trim();
+                main = this.FailureDescription(true).Substring(0, colour).Trim();
                 commentator = this.FailureDescription(true).Substring(colour + "(C)".Length).Trim();
 
-                download = download.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
+                main = main.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
                 commentator = commentator.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
 
-                med.AddDescription(I18n.CurrentLanguage, download, commentator);
+                med.AddDescription(I18n.CurrentLanguage, main, commentator);
             }
             else
             {
 
-                download = this.FailureDescription(true);
-                download = download.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
+                main = this.FailureDescription(true);
+                main = main.Replace("BALL_CONTROLLER_TEAM", TheMatch.I.RS.Calc.CommentaryName);
 
-                med.AddDescription(I18n.CurrentLanguage, download, null);
+                med.AddDescription(I18n.CurrentLanguage, main, null);
             }
         }
 

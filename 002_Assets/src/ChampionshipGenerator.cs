@@ -174,7 +174,7 @@ namespace FootballDrama
 						m = fv.PlayedMatches[week, match];
 						already = true;
 					}
-					else if ((int)m.HomeID == 0)
+					else if (m.HomeID == AI.ClubName.Calchester_Assembled)
 					{
 						if (fv.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
 						{
@@ -191,7 +191,7 @@ namespace FootballDrama
 							already = true;
 						}
 					}
-					else if ((int)m.VisitorsID == 0)
+					else if (m.VisitorsID == AI.ClubName.Calchester_Assembled)
 					{
 						if (fv.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
 						{
@@ -243,7 +243,7 @@ namespace FootballDrama
 			
 			foreach (AI.ClubName[] pair in fixture)
 			{
-				if (previousCalcMatch != null && (pair[0] == 0 || pair[1] == 0))
+				if (previousCalcMatch != null && (pair[0] == AI.ClubName.Calchester_Assembled || pair[1] == AI.ClubName.Calchester_Assembled))
 				{
 					FVManager.I().PlayedMatches[week, match] = previousCalcMatch;
 				}
@@ -268,12 +268,12 @@ namespace FootballDrama
 			
 			var matches = FVManager.I().PlayedMatches;
 			
-			int n1 = matches.GetUpperBound(0);
-			int n2 = matches.GetUpperBound(1);
+			int lastWeekIndex = matches.GetUpperBound(0);
+			int lastMatchIndex = matches.GetUpperBound(1);
 			
-			for (int i = matches.GetLowerBound(0); i <= n1; ++i)
+			for (int i = matches.GetLowerBound(0); i <= lastWeekIndex; ++i)
 			{
-				for (int j = matches.GetLowerBound(1); j <= n2; ++j)
+				for (int j = matches.GetLowerBound(1); j <= lastMatchIndex; ++j)
 				{
 					var m = matches[i,j];
 
@@ -359,20 +359,20 @@ namespace FootballDrama
 				}
 			}
 			
-			standings.Sort((pair1, pair2) => {
-				if (pair1.Points != pair2.Points)
+			standings.Sort((a, b) => {
+				if (a.Points != b.Points)
 				{
-					return pair2.Points.CompareTo(pair1.Points);
+					return b.Points.CompareTo(a.Points);
 				}
-				return (pair2.GoalsScored - pair2.GoalsConceded).CompareTo(pair1.GoalsScored - pair1.GoalsConceded);
+				return (b.GoalsScored - b.GoalsConceded).CompareTo(a.GoalsScored - a.GoalsConceded);
 			});
 			
-			int i2 = 1;
+			int position = 1;
 			
 			foreach (var standing in standings)
 			{
-				standing.Position = i2;
-				i2++;
+				standing.Position = position;
+				position++;
 			}
 			
 			return standings;

@@ -46,52 +46,49 @@ namespace FootballDrama
 
 		public static void DialogueComputeKarmaChaos()
 		{
-			var karma = ClubInstance.Calc.MatchStatePersistent;
-			karma.Karma += OutVar.Karma;
-			karma.Chaos += OutVar.Chaos;
+			var persistentState = ClubInstance.Calc.MatchStatePersistent;
+			persistentState.Karma += OutVar.Karma;
+			persistentState.Chaos += OutVar.Chaos;
 		}
 
 		public static CardType DialogueComputeResultingCard()
 		{
-			CardType ngc = null;
+			CardType resultingCard = null;
 
 			//	Special card first
 			if (!OL.TT.IsNullOrWhitespace( OutVar.SpecialCard1))
 			{
-				ngc = CardType.CardTypes[OutVar.SpecialCard1];
+				resultingCard = CardType.CardTypes[OutVar.SpecialCard1];
 			}
 			else
 			{
 				if (OutVar.GenerateChaosCard)
 				{
-					var category = CardType.CardCategory.CHAOTIC_BEHAVIOUR;
-					ngc = CardType.GetCardByCategory(category, FVManager.I().CardsGained);
+					resultingCard = CardType.GetCardByCategory(CardType.CardCategory.CHAOTIC_BEHAVIOUR, FVManager.I().CardsGained);
 				}
 				else if (OutVar.GenerateNeutralCard)
 				{
-					var category = CardType.CardCategory.TECHNICAL;
-					ngc = CardType.GetCardByCategory(category, FVManager.I().CardsGained);
+					resultingCard = CardType.GetCardByCategory(CardType.CardCategory.TECHNICAL, FVManager.I().CardsGained);
 				}
 				else if (OutVar.GenerateKarmaCard)
 				{
-					var category = CardType.CardCategory.KARMISH_BEHAVIOUR;
-					ngc = CardType.GetCardByCategory(category, FVManager.I().CardsGained);
+					resultingCard = CardType.GetCardByCategory(CardType.CardCategory.KARMISH_BEHAVIOUR, FVManager.I().CardsGained);
 				}
 			}
 
-			if(ngc == null && !FVManager.I().Production)
+			if(resultingCard == null && !FVManager.I().Production)
 			{
 				DG.Debugging.Delogger.Log("DialogueComputeResultingCard", "No card from dialogue " + DialogueManager.I.CurrentDialogue.title);
 			}
 
-			return ngc;
+			return resultingCard;
 		}
 
 		public static void DialogueComputeRelationshipChanges()
 		{
 			var rel = FVManager.I().CurrentStoryStep.SecondActor.RelationshipWithCoach;
-			var rel2 = OL.TT.ModifyRelativeFinNum(rel, OutVar.NPCRel);
-			FVManager.I().CurrentStoryStep.SecondActor.RelationshipWithCoach = rel2;
+			var newRel = OL.TT.ModifyRelativeFinNum(rel, OutVar.NPCRel);
+			FVManager.I().CurrentStoryStep.SecondActor.RelationshipWithCoach = newRel;
 		}
 	}
 }

@@ -44,7 +44,7 @@ namespace FootballDrama
         {
             if (!DebugPanel.gameObject.activeSelf) 
             {
-                UnityEngine.UI.Button prefabBtn;
+                UnityEngine.UI.Button configButton;
 
                 foreach (Transform child in ConfigButtonPanel.transform) {
                     Destroy(child.gameObject);
@@ -54,18 +54,18 @@ namespace FootballDrama
                 if (Directory.Exists(configsPath)) aFilePaths = Directory.GetFiles(configsPath);
 
                 foreach (ActionConfigAsset config in AllConfigs) {
-                    prefabBtn = Instantiate(ConfigButtonPrefab, ConfigButtonPanel) as UnityEngine.UI.Button;
-                    prefabBtn.name = config.Name;
+                    configButton = Instantiate(ConfigButtonPrefab, ConfigButtonPanel);
+                    configButton.name = config.Name;
 
-                    string thumb = config.Name;
-                    thumb = thumb.Replace("_", " ");
+                    string label = config.Name;
+                    label = label.Replace("_", " ");
 
-                    (prefabBtn.GetComponentInChildren<TextMeshProUGUI>() as TextMeshProUGUI).text = thumb;
+                    configButton.GetComponentInChildren<TextMeshProUGUI>().text = label;
 
-                    ActionConfigAsset child = config;
-                    prefabBtn.onClick.AddListener(() => {
+                    ActionConfigAsset buttonConfig = config;
+                    configButton.onClick.AddListener(() => {
                             StopAllActionAndReset();  
-                            RestoreConfig(Resources.Load("Emulator/DirectorConfigs/" + child.Name) as ActionConfigAsset); });
+                            RestoreConfig(Resources.Load("Emulator/DirectorConfigs/" + buttonConfig.Name) as ActionConfigAsset); });
                 }
 
                 SuccessButtonText.text = "GOAL " + ActionSuccessful.ToString();

@@ -15,9 +15,9 @@ namespace FootballDrama
 
         public static void Play(string name, bool loop = false)
         {
-            var d = FVManager.I().Audios.GetAudioByGroup(name);
-            if (d == null) d = FVManager.I().Audios.GetAudioByName(name);
-            if (d == null) 
+            var clipData = FVManager.I().Audios.GetAudioByGroup(name);
+            if (clipData == null) clipData = FVManager.I().Audios.GetAudioByName(name);
+            if (clipData == null) 
             {
                 Delogger.Log("No audio for", name);
                 if (!FVManager.I().Production)
@@ -29,10 +29,9 @@ namespace FootballDrama
                     return;
                 }
             }
-            DeAudioClipData e = d;
-            DeAudioGroup group = DeAudioManager.GetAudioGroup(e.groupId);
+            DeAudioGroup group = DeAudioManager.GetAudioGroup(clipData.groupId);
 
-            DeAudioManager.Play(e, volumeRelativeToGroup: null, pitchMultiplier: null, loop: loop);
+            DeAudioManager.Play(clipData, volumeRelativeToGroup: null, pitchMultiplier: null, loop: loop);
         }
 
         public static void FadeIn(string name)
@@ -97,17 +96,17 @@ namespace FootballDrama
         /// Fade out an ambiental track indefinitely (until called back)
         /// </summary>
         /// <param name="group">usually DeAudioGroupId.Ambiental</param>
-        /// <param name="f">duration of fade</param>
-        public static void FadeOutAndRestore(DeAudioGroupId group, float f)
+        /// <param name="duration">duration of fade</param>
+        public static void FadeOutAndRestore(DeAudioGroupId group, float duration)
         {
             float ambVol = FVAudioManager.GetVolume(group);            
-            FadeOut(group, f, () => SetVolume(group, ambVol));
+            FadeOut(group, duration, () => SetVolume(group, ambVol));
         }
 
         public static void Crossfade(string name, bool loop = false, float duration = 1.5f)
         {
-            DeAudioClipData deAudioClip1 = FVManager.I().Audios.GetAudioByName(name);
-            DeAudioManager.Crossfade(deAudioClip1.groupId, deAudioClip1.clip, deAudioClip1.volume, 1f, loop, duration, true, FadeBehaviour.Pause);
+            DeAudioClipData clipData = FVManager.I().Audios.GetAudioByName(name);
+            DeAudioManager.Crossfade(clipData.groupId, clipData.clip, clipData.volume, 1f, loop, duration, true, FadeBehaviour.Pause);
         }
 
         public static void Stop(string name)

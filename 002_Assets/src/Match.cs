@@ -27,7 +27,7 @@ namespace FootballDrama
 		{
 			ResultType res = ResultType.DRAW;
 
-			if ((int) HomeID == 0)
+			if (HomeID == ClubInstance.ClubName.Calchester_Assembled)
 			{
 				if (HomeScore > VisitorsScore)
 				{
@@ -60,7 +60,7 @@ namespace FootballDrama
 
 		public int CalcScore()
 		{
-			if ((int) Home().ID == 0)
+			if (Home().ID == ClubInstance.ClubName.Calchester_Assembled)
 			{
 				return HomeScore;
 			}
@@ -70,7 +70,7 @@ namespace FootballDrama
 		
 		public int OpponentScore()
 		{
-			if ((int) HomeID != 0)
+			if (HomeID != ClubInstance.ClubName.Calchester_Assembled)
 			{
 				return HomeScore;
 			}

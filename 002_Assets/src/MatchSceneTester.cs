@@ -58,11 +58,11 @@ namespace FootballDrama
 
         public void TestPitch ()
         {
-            FieldZone test1 = FieldZones[UnityEngine.Random.Range(0,9)];
-            bool N = true;
-            bool second = TT.BoolRND();
-            FieldZone test2 = GetRandomZone(test1, N, second);
-            TestText.text+="from "+test1+(N?(second?" >N ":" >S "):" ")+test2+"\n";
+            FieldZone fromZone = FieldZones[UnityEngine.Random.Range(0,FieldZones.Length)];
+            bool directed = true;
+            bool towardsNorth = TT.BoolRND();
+            FieldZone toZone = GetRandomZone(fromZone, directed, towardsNorth);
+            TestText.text+="from "+fromZone+(directed?(towardsNorth?" >N ":" >S "):" ")+toZone+"\n";
         }
 
         public void TestEvents()

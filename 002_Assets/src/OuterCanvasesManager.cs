@@ -159,8 +159,8 @@ namespace FootballDrama
 		private void Start()
 		{
 			OuterCanvasesManager.ScreenRatio = (float)Screen.width / (float)Screen.height;
-			OuterCanvasesManager.SideCanvasesEnabled = ((double)OuterCanvasesManager.ScreenRatio > 1.249);
-			OuterCanvasesManager.ThinnerThanHd = ((double)OuterCanvasesManager.ScreenRatio < (double)OuterCanvasesManager.HD);
+			OuterCanvasesManager.SideCanvasesEnabled = (OuterCanvasesManager.ScreenRatio > 1.249);
+			OuterCanvasesManager.ThinnerThanHd = (OuterCanvasesManager.ScreenRatio < OuterCanvasesManager.HD);
 			this.Root.alpha = 0f;
 			this.Root.gameObject.SetActive(OuterCanvasesManager.SideCanvasesEnabled);
 		}
@@ -186,27 +186,26 @@ namespace FootballDrama
 					Transform[] toBeResized = this.ToBeResized;
 					for (int i = 0; i < toBeResized.Length; i++)
 					{
-						Transform transform = toBeResized[i];
-						if (transform != null)
+						Transform root = toBeResized[i];
+						if (root != null)
 						{
-							transform.DOScale(this.Uis.DesktopReduceBy, 0f);
+							root.DOScale(this.Uis.DesktopReduceBy, 0f);
 						}
 					}
 					this.ReduceSprites(this.Uis.DesktopReduceBy);
 					if (this.CameraResize != null)
 					{
-						float num = 1f + (1f - this.Uis.DesktopReduceBy);
-						CameraResize.orthographicSize *= num;
+						CameraResize.orthographicSize *= 1f + (1f - this.Uis.DesktopReduceBy);
 						this.CameraResize.transform.position = new Vector3(1.8f, this.CameraResize.transform.position.y, this.CameraResize.transform.position.z);
 					}
 				}
 				else if (OuterCanvasesManager.ThinnerThanHd)
 				{
-					float num2 = OuterCanvasesManager.ScreenRatio / OuterCanvasesManager.HD;
-					this.ReduceSprites(num2);
+					float reduceBy = OuterCanvasesManager.ScreenRatio / OuterCanvasesManager.HD;
+					this.ReduceSprites(reduceBy);
 					if (this.CameraResize != null)
 					{
-						this.CameraResize.orthographicSize *= 1f + (1f - num2);
+						this.CameraResize.orthographicSize *= 1f + (1f - reduceBy);
 						this.CameraResize.transform.position = new Vector3(2.1f, this.CameraResize.transform.position.y, this.CameraResize.transform.position.z);
 						this.CameraResize.rect = new Rect(new Vector2(this.CameraResize.rect.position.x, -0.3f), this.CameraResize.rect.size);
 					}
@@ -226,8 +225,8 @@ namespace FootballDrama
 
 		public static void OutlinePanelBorderActivate(GameObject OutlinePanelBorder)
 		{
-			bool flag = (float)Screen.width / (float)Screen.height <= OuterCanvasesManager.HD_UPPER;
-			if (Screen.orientation == ScreenOrientation.Portrait & flag)
+			bool isStandardSplitScreen = (float)Screen.width / (float)Screen.height <= OuterCanvasesManager.HD_UPPER;
+			if (Screen.orientation == ScreenOrientation.Portrait & isStandardSplitScreen)
 			{
 				OutlinePanelBorder.SetActive(false);
 			}
@@ -263,13 +262,13 @@ namespace FootballDrama
 			{
 				this.VisitorImage.transform.parent.parent.gameObject.SetActive(false);
 				this.VisitorText.gameObject.SetActive(false);
-				string text = this.DescribeTeam(ClubInstance.ClubName.Calchester_Assembled);
+				string teamDescription = this.DescribeTeam(ClubInstance.ClubName.Calchester_Assembled);
 				this.HomeText.text = string.Concat(new object[]
 				{
 					"<b><size=50>",
 					ClubInstance.ClubInstances[ClubInstance.ClubName.Calchester_Assembled].DisplayName,
 					"</size></b>\n\n",
-					text
+					teamDescription
 				});
 				this.Commenters.gameObject.SetActive(false);
 				this.MatchLog.gameObject.SetActive(false);
@@ -279,53 +278,53 @@ namespace FootballDrama
 				LogTitle.gameObject.SetActive(false);
 				CoachState.gameObject.SetActive(false);
 				this.UpdateKarmaChaosText(false);
-				string text2 = "";
+				string cardsAvailable = "";
 				foreach (string key in FVManager.I().Rocco.CardInventory.Keys)
 				{
 					if (FVManager.I().Rocco.CardInventory[key] > 0)
 					{
-						text2 = text2 + "\n<sprite index=4 color=#708988>" + CardType.CardTypes[key].Description();
+						cardsAvailable = cardsAvailable + "\n<sprite index=4 color=#708988>" + CardType.CardTypes[key].Description();
 					}
 				}
-				CoachCardsAvailable.text = "<size=37><line-height=25%>" + I18n.T("CARDS_AVAILABLE").ToUpper() + "</size>\n<line-height=90%>" + text2;
+				CoachCardsAvailable.text = "<size=37><line-height=25%>" + I18n.T("CARDS_AVAILABLE").ToUpper() + "</size>\n<line-height=90%>" + cardsAvailable;
 				break;
 			}
 			case OuterCanvasesManager.FillUpType.FROM_CURRENT_MATCH:
 			{
 				TheMatchRunningState rS = TheMatch.I.RS;
-				ClubInstance clubInstance = rS.IsCalcHome ? rS.Calc : rS.Opposition;
-				ClubInstance clubInstance2 = !rS.IsCalcHome ? rS.Calc : rS.Opposition;
-				this.HomeImage.overrideSprite = clubInstance.GetConfig().LogoDUO;
-				this.VisitorImage.overrideSprite = clubInstance2.GetConfig().LogoDUO;
-				string text3 = this.DescribeTeam(clubInstance.ID);
-				string text4 = rS.CurrentMatch.Home().DisplayName;
-				if (text4.Length <= 15)
+				ClubInstance homeClub = rS.IsCalcHome ? rS.Calc : rS.Opposition;
+				ClubInstance visitorClub = !rS.IsCalcHome ? rS.Calc : rS.Opposition;
+				this.HomeImage.overrideSprite = homeClub.GetConfig().LogoDUO;
+				this.VisitorImage.overrideSprite = visitorClub.GetConfig().LogoDUO;
+				string homeDescription = this.DescribeTeam(homeClub.ID);
+				string homeName = rS.CurrentMatch.Home().DisplayName;
+				if (homeName.Length <= 15)
 				{
-					text4 += "\n";
+					homeName += "\n";
 				}
 				this.HomeText.text = string.Concat(new object[]
 				{
 					"<size=100>",
 					rS.CurrentMatch.HomeScore,
 					"</size>\n<size=40>",
-					text4,
+					homeName,
 					"</size>\n",
-					(!FVManager.I().SingleMatch) ? ("\n<size=37>" + text3) : ""
+					(!FVManager.I().SingleMatch) ? ("\n<size=37>" + homeDescription) : ""
 				});
-				string text5 = rS.CurrentMatch.Visitors().DisplayName;
-				if (text5.Length <= 15)
+				string visitorName = rS.CurrentMatch.Visitors().DisplayName;
+				if (visitorName.Length <= 15)
 				{
-					text5 += "\n";
+					visitorName += "\n";
 				}
-				string text6 = this.DescribeTeam(clubInstance2.ID);
+				string visitorDescription = this.DescribeTeam(visitorClub.ID);
 				this.VisitorText.text = string.Concat(new object[]
 				{
 					"<size=100>",
 					rS.CurrentMatch.VisitorsScore,
 					"</size>\n<size=40>",
-					text5,
+					visitorName,
 					"</size>\n",
-					(!FVManager.I().SingleMatch) ? ("\n<size=37>" + text6 + "</size>") : ""
+					(!FVManager.I().SingleMatch) ? ("\n<size=37>" + visitorDescription + "</size>") : ""
 				});
 				this.VisitorImage.transform.parent.parent.gameObject.SetActive(true);
 				this.VisitorText.gameObject.SetActive(true);
@@ -345,39 +344,39 @@ namespace FootballDrama
 			case OuterCanvasesManager.FillUpType.FROM_LATEST_MATCH:
 			{
 				Match latestCompletedCalcMatch = FVManager.I().LatestCompletedCalcMatch;
-				ClubInstance clubInstance3 = latestCompletedCalcMatch.Home();
-				ClubInstance clubInstance4 = latestCompletedCalcMatch.Visitors();
-				this.HomeImage.overrideSprite = clubInstance3.GetConfig().LogoDUO;
-				this.VisitorImage.overrideSprite = clubInstance4.GetConfig().LogoDUO;
-				string text7 = this.DescribeTeam(clubInstance3.ID);
-				string text8 = clubInstance3.DisplayName;
-				if (text8.Length <= 15)
+				ClubInstance homeClub = latestCompletedCalcMatch.Home();
+				ClubInstance visitorClub = latestCompletedCalcMatch.Visitors();
+				this.HomeImage.overrideSprite = homeClub.GetConfig().LogoDUO;
+				this.VisitorImage.overrideSprite = visitorClub.GetConfig().LogoDUO;
+				string homeDescription = this.DescribeTeam(homeClub.ID);
+				string homeName = homeClub.DisplayName;
+				if (homeName.Length <= 15)
 				{
-					text8 += "\n";
+					homeName += "\n";
 				}
 				this.HomeText.text = string.Concat(new object[]
 				{
 					"<size=100>",
 					latestCompletedCalcMatch.HomeScore,
 					" </size>\n<size=40>",
-					text8,
+					homeName,
 					"</size>\n\n",
-					text7
+					homeDescription
 				});
-				string text9 = this.DescribeTeam(clubInstance4.ID);
-				string text10 = clubInstance4.DisplayName;
-				if (text10.Length <= 15)
+				string visitorDescription = this.DescribeTeam(visitorClub.ID);
+				string visitorName = visitorClub.DisplayName;
+				if (visitorName.Length <= 15)
 				{
-					text10 += "\n";
+					visitorName += "\n";
 				}
 				this.VisitorText.text = string.Concat(new object[]
 				{
 					"<size=100>",
 					latestCompletedCalcMatch.VisitorsScore,
 					" </size>\n<size=40>",
-					text10,
+					visitorName,
 					"</size>\n\n",
-					text9
+					visitorDescription
 				});
 				this.VisitorImage.transform.parent.parent.gameObject.SetActive(true);
 				this.VisitorText.gameObject.SetActive(true);
@@ -389,15 +388,15 @@ namespace FootballDrama
 				RightCoachPartTop.gameObject.SetActive(true);
 				RightCoachPartBottom.gameObject.SetActive(true);
 				this.UpdateKarmaChaosText(false);
-				string text11 = "";
-				foreach (string key2 in FVManager.I().Rocco.CardInventory.Keys)
+				string cardsAvailable = "";
+				foreach (string key in FVManager.I().Rocco.CardInventory.Keys)
 				{
-					if (FVManager.I().Rocco.CardInventory[key2] > 0)
+					if (FVManager.I().Rocco.CardInventory[key] > 0)
 					{
-						text11 = text11 + "\n<sprite index=4 color=#708988>" + CardType.CardTypes[key2].Description();
+						cardsAvailable = cardsAvailable + "\n<sprite index=4 color=#708988>" + CardType.CardTypes[key].Description();
 					}
 				}
-				CoachCardsAvailable.text = "<size=37><line-height=10%>" + I18n.T("CARDS_AVAILABLE").ToUpper() + "</size>\n<line-height=90%>" + text11;
+				CoachCardsAvailable.text = "<size=37><line-height=10%>" + I18n.T("CARDS_AVAILABLE").ToUpper() + "</size>\n<line-height=90%>" + cardsAvailable;
 				break;
 			}
 			}
@@ -409,14 +408,14 @@ namespace FootballDrama
 
 		private void UpdateKarmaChaosText(bool useQuestion = false)
 		{
-			string text = (!useQuestion) ? ClubInstance.Calc.MatchStatePersistent.Karma.ToString() : "?";
-			string text2 = (!useQuestion) ? ClubInstance.Calc.MatchStatePersistent.Chaos.ToString() : "?";
+			string karma = (!useQuestion) ? ClubInstance.Calc.MatchStatePersistent.Karma.ToString() : "?";
+			string chaos = (!useQuestion) ? ClubInstance.Calc.MatchStatePersistent.Chaos.ToString() : "?";
 			this.KarmaText.text = string.Concat(new string[]
 			{
 				"<size=37>",
 				I18n.T("KARMA"),
 				"</size>\n<size=100>",
-				text,
+				karma,
 				"</size><size=100><sprite index=6 color=#4C736D></size>"
 			});
 			this.ChaosText.text = string.Concat(new string[]
@@ -424,14 +423,14 @@ namespace FootballDrama
 				"<size=37>",
 				I18n.T("CHAOS"),
 				"</size>\n<size=100>",
-				text2,
+				chaos,
 				"</size><size=100><sprite index=7 color=#4C736D></size>"
 			});
 		}
 
 		private string DescribeTeam(ClubInstance.ClubName club)
 		{
-			string text = "<size=37>" + I18n.T("WEEK_%_/_%", string.Concat(new object[]
+			string weekText = "<size=37>" + I18n.T("WEEK_%_/_%", string.Concat(new object[]
 			{
 				"\n<size=80>",
 				FVManager.I().AtChampionshipWeek
@@ -443,7 +442,7 @@ namespace FootballDrama
 			ChampionshipGenerator.Standing standing = ChampionshipGenerator.CurrentStandingOf(club);
 			return string.Concat(new string[]
 			{
-				text,
+				weekText,
 				"\n<size=37>",
 				I18n.T("CHAMPIONSHIP_POINTS_%", "</size>\n<size=80>" + ((standing != null) ? standing.Points : 0) + "</size>"),
 				"\n<size=37>",
@@ -458,10 +457,10 @@ namespace FootballDrama
 				Transform[] spritesToBeResized = this.SpritesToBeResized;
 				for (int i = 0; i < spritesToBeResized.Length; i++)
 				{
-					Transform transform = spritesToBeResized[i];
-					if (transform != null)
+					Transform sprite = spritesToBeResized[i];
+					if (sprite != null)
 					{
-						transform.DOScale(transform.localScale.x * reduceBy, 0f);
+						sprite.DOScale(sprite.localScale.x * reduceBy, 0f);
 					}
 				}
 			}
@@ -470,12 +469,12 @@ namespace FootballDrama
 				Transform[] spritesToBeResizedAndMovedY = this.SpritesToBeResizedAndMovedY;
 				for (int j = 0; j < spritesToBeResizedAndMovedY.Length; j++)
 				{
-					Transform aTransform = spritesToBeResizedAndMovedY[j];
-					if (aTransform != null)
+					Transform sprite = spritesToBeResizedAndMovedY[j];
+					if (sprite != null)
 					{
-						aTransform.DOScale(aTransform.localScale.x * reduceBy, 0f).OnComplete(delegate
+						sprite.DOScale(sprite.localScale.x * reduceBy, 0f).OnComplete(delegate
 						{
-							aTransform.DOMoveY(aTransform.transform.position.y * reduceBy, 0f, false);
+							sprite.DOMoveY(sprite.transform.position.y * reduceBy, 0f, false);
 						});
 					}
 				}
@@ -492,16 +491,15 @@ namespace FootballDrama
 			{
 				this.Commenters.gameObject.SetActive(false);
 				MatchLog matchLog = TheMatch.I.RS.Logs.Dequeue();
-				RectTransform rectTransform = UnityEngine.Object.Instantiate<RectTransform>(this.LogLinePrefab, this.LogLinesContainer);
-				CanvasGroup component = rectTransform.GetComponent<CanvasGroup>();
-				component.alpha = 0f;
+				RectTransform logLine = UnityEngine.Object.Instantiate<RectTransform>(this.LogLinePrefab, this.LogLinesContainer);
+				CanvasGroup canvasGroup = logLine.GetComponent<CanvasGroup>();
+				canvasGroup.alpha = 0f;
 				TheMatchConfig config = TheMatch.I.Config;
-				TT.FindGameObjectChildWithTag(rectTransform.gameObject, "CardImage").GetComponent<Image>().overrideSprite = ((!matchLog.IsMainCommenter) ? config.ColourCommentator : config.MainCommentator);
-				TT.FindGameObjectChildWithTag(rectTransform.gameObject, "BackgroundImage").GetComponent<Image>().color = (matchLog.IsCalcControl ? config.CalcesterColor : config.OppositionColor);
-				rectTransform.GetComponentInChildren<TextMeshProUGUI>().text = matchLog.MinuteOfPlay + "'. " + matchLog.Content;
-				rectTransform.SetAsFirstSibling();
-				GlobalUISettings uISettings = FVManager.I().UISettings;
-				TT.FadeIn(component, uISettings.FadeMedium, false, 2f, 0.5f, 1f, null, null);
+				TT.FindGameObjectChildWithTag(logLine.gameObject, "CardImage").GetComponent<Image>().overrideSprite = ((!matchLog.IsMainCommenter) ? config.ColourCommentator : config.MainCommentator);
+				TT.FindGameObjectChildWithTag(logLine.gameObject, "BackgroundImage").GetComponent<Image>().color = (matchLog.IsCalcControl ? config.CalcesterColor : config.OppositionColor);
+				logLine.GetComponentInChildren<TextMeshProUGUI>().text = matchLog.MinuteOfPlay + "'. " + matchLog.Content;
+				logLine.SetAsFirstSibling();
+				TT.FadeIn(canvasGroup, FVManager.I().UISettings.FadeMedium, false, 2f, 0.5f, 1f, null, null);
 				if (this.LogLinesContainer.childCount > 6)
 				{
 					Transform child = this.LogLinesContainer.GetChild(this.LogLinesContainer.childCount - 1);

@@ -196,8 +196,8 @@ namespace FootballDrama {
 
                     if (latestMovedToPosition == position) {
                         if (latestCalcHasPossession == calcHasPossession) {
-                            ParticleSystem.ColorOverLifetimeModule psfc = OL.TT.Search (ActionFocus, "FX_SamePlaceSamePossession", true).GetComponent<ParticleSystem> ().GetComponentInChildren<ParticleSystem> ().colorOverLifetime;
-                            psfc.color = new ParticleSystem.MinMaxGradient (controlColorBallCircle);
+                            ParticleSystem.ColorOverLifetimeModule colorOverLifetime = OL.TT.Search (ActionFocus, "FX_SamePlaceSamePossession", true).GetComponent<ParticleSystem> ().GetComponentInChildren<ParticleSystem> ().colorOverLifetime;
+                            colorOverLifetime.color = new ParticleSystem.MinMaxGradient (controlColorBallCircle);
 
                             BallAnimationManager.I.SetAnimationTo (BallAnimationManager.AnimationState.TO_SAME_PLACE_SAME_POSSESSION);
 
@@ -205,8 +205,8 @@ namespace FootballDrama {
                                 BallCircle.DOColor (controlColorBallCircle, shortAnim);
                             });
                         } else {
-                            ParticleSystem.ColorOverLifetimeModule psdc = OL.TT.Search (ActionFocus, "FX_SamePlaceChangePossession", true).GetComponent<ParticleSystem> ().GetComponentInChildren<ParticleSystem> ().colorOverLifetime;
-                            psdc.color = new ParticleSystem.MinMaxGradient (controlColorBallCircle);
+                            ParticleSystem.ColorOverLifetimeModule colorOverLifetime = OL.TT.Search (ActionFocus, "FX_SamePlaceChangePossession", true).GetComponent<ParticleSystem> ().GetComponentInChildren<ParticleSystem> ().colorOverLifetime;
+                            colorOverLifetime.color = new ParticleSystem.MinMaxGradient (controlColorBallCircle);
 
                             BallAnimationManager.I.SetAnimationTo (BallAnimationManager.AnimationState.TO_SAME_PLACE_CHANGE_POSSESSION);
 
@@ -311,7 +311,7 @@ namespace FootballDrama {
             TechAreatext.text = "LIMBO";
         }
         bool rotating;
-        void MoveActionFocus (FieldZoneUICOnfig current, bool towardsNorthInPossession, float longAnim, Action callback = null) {
+        void MoveActionFocus (FieldZoneUICOnfig current, bool towardsNorthInPossession, float duration, Action callback = null) {
             Vector3 destination = current.BallCenter.transform.position;
             float spriteWidth = current.BallCenter.GetComponent<SpriteRenderer> ().bounds.size.x;
 
@@ -319,9 +319,9 @@ namespace FootballDrama {
             float offset = (towardsNorthInPossession ? 0.5f : -0.5f) * spriteWidth;
             destination += new Vector3 (offset, 0f, 0f);
             DOVirtual.DelayedCall (0.2f, () => {
-                DeAudioManager.FadeIn (FVManager.I().Audios.GetAudioByGroup("MATCH_CROWD_SHORT"), longAnim / 2, true);
+                DeAudioManager.FadeIn (FVManager.I().Audios.GetAudioByGroup("MATCH_CROWD_SHORT"), duration / 2, true);
             });
-            ActionFocus.DOMove (destination, longAnim).OnComplete (delegate {
+            ActionFocus.DOMove (destination, duration).OnComplete (delegate {
                 if (callback != null) callback ();
             });
         }

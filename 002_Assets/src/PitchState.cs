@@ -158,7 +158,7 @@ namespace FootballDrama {
             int cnt = 1;
             var rngMap = new System.Collections.Generic.Dictionary<FieldZone, int[]>();
             var fromPos = Position(from);
-            int dieTotalFaces;
+            int dieRoll;
             foreach (var z in FieldZones) {
                 if (z == from) continue;
                 var zPos = Position(z);
@@ -168,20 +168,20 @@ namespace FootballDrama {
                     if ((towardsNorth && wPos < wFrom) || (!towardsNorth && wPos > wFrom))
                         continue;
                 }
-                var d = (int)fromPos.Distance(zPos);
-                int w = 50 - d; //distance
-                if (w < 26) {
-                    w /= 2;
-                } else if (w >= 40) {
-                    w = (int)(w * 1.5f);
+                var distance = (int)fromPos.Distance(zPos);
+                int weight = 50 - distance; //distance
+                if (weight < 26) {
+                    weight /= 2;
+                } else if (weight >= 40) {
+                    weight = (int)(weight * 1.5f);
                 }
-                rngMap[z] = new int[]{ cnt, cnt + w - 1 };
-                cnt += w;
+                rngMap[z] = new int[]{ cnt, cnt + weight - 1 };
+                cnt += weight;
             }
 
-            dieTotalFaces = UnityEngine.Random.Range(1, cnt);
+            dieRoll = UnityEngine.Random.Range(1, cnt);
             foreach (var rngKv in rngMap) {
-                if (rngKv.Value[0] <= dieTotalFaces && dieTotalFaces <= rngKv.Value[1]) {
+                if (rngKv.Value[0] <= dieRoll && dieRoll <= rngKv.Value[1]) {
                     return rngKv.Key;
                 }
             }

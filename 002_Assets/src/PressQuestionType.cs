@@ -52,9 +52,9 @@ namespace FootballDrama {
                             PressQuestionType.Result = (Match.ResultType)ResultInt;
                         }
                         PressQuestionType.ValidFor = (CoachBase.ChampionshipPhase)int.Parse(ValidFor);
-                        int Last4IsDone = int.Parse(Last4Results);
-                        if (Last4IsDone < 3) {
-                            PressQuestionType.Last4Results = (CoachBase.Last4ResultsAggregate)Last4IsDone;
+                        int Last4ResultsInt = int.Parse(Last4Results);
+                        if (Last4ResultsInt < 3) {
+                            PressQuestionType.Last4Results = (CoachBase.Last4ResultsAggregate)Last4ResultsInt;
                         }
                         PressQuestionType.TopRelationshipCompatible = (OL.TT.FinNum)int.Parse(TopRelationshipCompatible);
                         PressQuestionType.Question["EN"] = QuestionEn.Trim();
@@ -109,15 +109,15 @@ namespace FootballDrama {
         public static PressQuestionType AskQuestion() {
             FVManager.I().Rocco.UpdateSituation();
             Match.ResultType CurrentResult = FVManager.I().LatestCompletedCalcMatch.CalcResult();
-            List<PressQuestionType> OptiousPicks = new List<PressQuestionType>();
+            List<PressQuestionType> PossiblePicks = new List<PressQuestionType>();
             foreach (PressQuestionType Opt in PressQuestionTypes) {
                 if (Opt.SatisfiesCurrentState(CurrentResult)) {
-                    OptiousPicks.Add(Opt);
+                    PossiblePicks.Add(Opt);
                 }
             }
-            if (OptiousPicks.Count > 0) {
-                TT.Shuffle(OptiousPicks);
-                return OptiousPicks[0];
+            if (PossiblePicks.Count > 0) {
+                TT.Shuffle(PossiblePicks);
+                return PossiblePicks[0];
             } else {
                 throw new System.Exception("No question fitting current situation");
             }

@@ -225,7 +225,7 @@ namespace FootballDrama
         public void NextResolution(bool less)
         {
             if (atRes == -1) {
-                atRes = less == true ? Screen.resolutions.Length - 1 : 0;
+                atRes = less ? Screen.resolutions.Length - 1 : 0;
                 Resolution resolution = Screen.resolutions[atRes];
                 VideoResolution.text = PrintResolution(resolution);
                 return;

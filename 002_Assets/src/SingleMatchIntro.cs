@@ -35,7 +35,7 @@ namespace FootballDrama {
         }
 
         public void Show() { 
-            var m = FVManager.I();
+            var fv = FVManager.I();
 
             Title.text = I18n.T("SINGLE_MATCH_EXPLAIN");
             OkButton.text = I18n.T("SINGLE_MATCH_EXPLAIN_OK");
@@ -44,7 +44,7 @@ namespace FootballDrama {
             SingleMatchPanel.FadeInCallback(0.3f, null, null);
             this.Buttons.alpha = 0;
             int i = 0;
-            foreach (var cardCode in m.Rocco.CardInventory.Keys) {
+            foreach (var cardCode in fv.Rocco.CardInventory.Keys) {
                 if (this.CardLabels.Count <= i) break; //safety
                 var cardRow = this.CardsRows[i];
                 var cType = CardType.CardTypes[cardCode];

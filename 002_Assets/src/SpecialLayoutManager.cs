@@ -384,19 +384,19 @@ namespace FootballDrama {
                 if (i < latestNodeParsedTexts.Count)
                 {
 
-                    Button obj = ChoiceNode[i];
+                    Button choiceButton = ChoiceNode[i];
 
-                    obj.GetComponentsInChildren<TextMeshProUGUI>(true).First().text = latestNodeParsedTexts[i].parsedText;
-                    obj.gameObject.SetActive(true);
-                    obj.GetComponent<CanvasGroup>().alpha = 0;
+                    choiceButton.GetComponentsInChildren<TextMeshProUGUI>(true).First().text = latestNodeParsedTexts[i].parsedText;
+                    choiceButton.gameObject.SetActive(true);
+                    choiceButton.GetComponent<CanvasGroup>().alpha = 0;
 
                     DOVirtual.DelayedCall(2 + (i * 0.3f), () =>
                     {
                         FVAudioManager.Play("PRRR");
-                        obj.GetComponent<CanvasGroup>().DOFade(1, UI.FadeFast);
+                        choiceButton.GetComponent<CanvasGroup>().DOFade(1, UI.FadeFast);
                         DOVirtual.DelayedCall(0.1f, () =>
                         {
-                            obj.gameObject.transform.DOPunchScale(new Vector3(0.2f, 0.2f), 0.2f, 10);
+                            choiceButton.gameObject.transform.DOPunchScale(new Vector3(0.2f, 0.2f), 0.2f, 10);
                         });
                     });
                 }

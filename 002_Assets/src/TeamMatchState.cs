@@ -27,14 +27,14 @@ namespace FootballDrama
 				return true;
 			}
 
-			FinNum f = card.Difficulty;
+			FinNum difficulty = card.Difficulty;
 
 			if (Satisfies(card.AmplifiedBy))
 			{
-				f = DecreaseFinNum(f);
+				difficulty = DecreaseFinNum(difficulty);
 			}
 
-			return Random.Range(0, 6) > (int)f;
+			return Random.Range(0, 6) > (int)difficulty;
 		}
 
 		public void SuccessfullyApplyCard(CardType card)
@@ -174,14 +174,14 @@ namespace FootballDrama
 
 		public int ScoringPower()
 		{
-			int difference = 0;
+			int chaosBonus = 0;
 
 			if (Chaos > 2)
 			{
-				difference = 2 + Chaos / 5;
+				chaosBonus = 2 + Chaos / 5;
 			}
 
-			return difference +
+			return chaosBonus +
 			       (int)PassingSkill + // passing skill is important for scoring
 			       (int)TechnicalSkill * 2 +
 			       (int)Aerial +
@@ -193,14 +193,14 @@ namespace FootballDrama
 
 		public int DefensivePower()
 		{
-			int difference = 0;
+			int karmaBonus = 0;
 
 			if (Karma > 2)
 			{
-				difference = 2 + Karma / 5;
+				karmaBonus = 2 + Karma / 5;
 			}
 
-			return difference +
+			return karmaBonus +
 			       Mathf.Min((int)AthleticCondition, 3) +
 			       (int)TacticalSkill +
 			       (int)Stamina +
