@@ -168,7 +168,7 @@ namespace FootballDrama
 						Attack = (OL.TT.FinNum) Math.Max((int)OL.TT.RandomFinNum(), 1),
 						Midfield = OL.TT.FinNum.One,
 						Defense = OL.TT.FinNum.One,
-						Goalkeeping = (OL.TT.FinNum) Math.Max((int)2, 1),
+						Goalkeeping = (OL.TT.FinNum) Math.Max(2, 1),
 						FreeKickPenalty = (OL.TT.FinNum) Math.Max((int)OL.TT.RandomPosFinNum(), 1),
 						TeamHarmony = (OL.TT.FinNum) Math.Max((int)OL.TT.RandomFinNum(), 1),
 						Robustness = (OL.TT.FinNum) Math.Max((int)OL.TT.RandomFinNum(), 1),

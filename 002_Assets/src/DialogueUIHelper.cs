@@ -184,8 +184,7 @@ namespace FootballDrama {
                     });
                 }, ignoreTimeScale: true);
                 DUI.IntroductionImage.overrideSprite = introSprite;
-                string title = I18n.T(dialogue.title);
-                DUI.IntroductionTitle.text = title;
+                DUI.IntroductionTitle.text = I18n.T(dialogue.title);
                 DUI.IntroductionShortDesc.text = "";
                 if (FVManager.I().CurrentStoryStep.HasShortDesc) {
                     var charConfig =
@@ -367,8 +366,8 @@ namespace FootballDrama {
                 
                 DUI.DialogueIntroductionBackground.alpha = 0;
                 
-                var previousAlpha = Mathf.Approximately(DUI.DialogueIntroduction.alpha, 1f);
-                if (!previousAlpha) {
+                var alreadyVisible = Mathf.Approximately(DUI.DialogueIntroduction.alpha, 1f);
+                if (!alreadyVisible) {
                     DUI.DialogueIntroduction.gameObject.SetActive(true);
                     DUI.DialogueIntroduction.DOFade(1, UI.FadeFast);
                 }
@@ -378,7 +377,7 @@ namespace FootballDrama {
 
                 DUI.FullScreenText.transform.DOScale(new Vector3(1, 1, 0.3f), 0);
                 DUI.FullScreenText.transform.DOScale(new Vector3(1.2f, 1.2f, 0.3f), 3f);
-                DUI.DialogueIntroductionBackground.DOFade(1, previousAlpha ? UI.FadeSlow : UI.FadeFast).OnComplete(() => {
+                DUI.DialogueIntroductionBackground.DOFade(1, alreadyVisible ? UI.FadeSlow : UI.FadeFast).OnComplete(() => {
                         DOVirtual.DelayedCall(OutVar.IntroBalloonDuration + DUI.FullScreenText.text.Length * UI.TextCharWriteSpeedFast, () => {
                                 DUI.DialogueIntroductionBackground.DOFade(0, UI.FadeMedium).OnComplete(() => {
                                     DialogueManager.I.NextStep();
@@ -463,15 +462,15 @@ namespace FootballDrama {
         
         void AnimateActor(string animationParamName, Image ActorImage){
             ActorAnimation animToggle = (ActorAnimation)Enum.Parse(typeof(ActorAnimation), animationParamName);
-            var firstActorAnimator = ActorImage.GetComponent<Animator>();
+            var actorAnimator = ActorImage.GetComponent<Animator>();
             
             if (animToggle == ActorAnimation.NORMAL) {
-                firstActorAnimator.SetInteger("AnimationTypeActor", 0);
+                actorAnimator.SetInteger("AnimationTypeActor", 0);
                 return;
             }
             
-            firstActorAnimator.SetInteger("AnimationTypeActor", (int)animToggle);
-            firstActorAnimator.enabled = true;
+            actorAnimator.SetInteger("AnimationTypeActor", (int)animToggle);
+            actorAnimator.enabled = true;
         }
 
         public void PlayNodeAudios(){
@@ -498,14 +497,14 @@ namespace FootballDrama {
 
         protected void MoveCurrentBalloonsUp() {
             var h = ((RectTransform)FocusedNodeBalloon.BackgroundImage.transform).sizeDelta.y;
-            var ofsetOne = h;
+            var prevHeight = h;
             if (previousBalloon != null) {
-                ofsetOne = previousBalloon.sizeDelta.y;
+                prevHeight = previousBalloon.sizeDelta.y;
             }
             
             foreach (var balloon in this.OldBalloons) {
                 balloon.MoveUp(
-                    h: ofsetOne / 2 + // Prev half height (gets center of Prev Balloon)
+                    h: prevHeight / 2 + // Prev half height (gets center of Prev Balloon)
                     h / 2 + // Next half height (gets center of Next Balloon)
                     30, // Padding
                     translation: 150); // Rate of movement scaled (negative means inverse)

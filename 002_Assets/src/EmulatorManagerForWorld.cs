@@ -127,7 +127,7 @@ namespace FootballDrama
             var RS = TheMatch.I.RS;
             var UI = FVManager.I().UISettings;
 
-            var d = RS.CurrentPitchState;
+            var pitchState = RS.CurrentPitchState;
 
             DOVirtual.DelayedCall(2, () =>
             {
@@ -151,7 +151,7 @@ namespace FootballDrama
                 if (EM.DefenceLosePossession == DefenceLosePossessionType.BOUNCED_TO_ATTACK)
                 {
                     MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(
-                        new MatchEvent(RS.CalcHasPossession, d.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("BOUNCED_OUT_TO_ATTACK", false), MatchEvent.HowExcitingKind.EXCITING)
+                        new MatchEvent(RS.CalcHasPossession, pitchState.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("BOUNCED_OUT_TO_ATTACK", false), MatchEvent.HowExcitingKind.EXCITING)
                         {
                             BallOwnerStandState = MatchEvent.SupportersState.EXCITED
                         }, RS
@@ -160,27 +160,27 @@ namespace FootballDrama
                 {
                     RS.SwitchControl();
                     MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(
-                        new MatchEvent(RS.CalcHasPossession, d.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("BOUNCED_OUT_TO_DEFENCE", false), MatchEvent.HowExcitingKind.EXCITING), RS
+                        new MatchEvent(RS.CalcHasPossession, pitchState.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("BOUNCED_OUT_TO_DEFENCE", false), MatchEvent.HowExcitingKind.EXCITING), RS
                     );
 
                 } else // Goalkeeper trajectory with possibility of losing ball
                 {
                     RS.SwitchControl();
                     if (RS.IsControllerTheOneAttackingNorth()) {
-                        d.SetCurrentPosition(PitchState.FieldZone.SOUTH_CENTRE);
+                        pitchState.SetCurrentPosition(PitchState.FieldZone.SOUTH_CENTRE);
                     } else {
-                        d.SetCurrentPosition(PitchState.FieldZone.NORTH_CENTRE);
+                        pitchState.SetCurrentPosition(PitchState.FieldZone.NORTH_CENTRE);
                     }
 
                     MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(
-                        new MatchEvent(RS.CalcHasPossession, d.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("GOALKEEPER_KICK", false), MatchEvent.HowExcitingKind.SO_SO), RS
+                        new MatchEvent(RS.CalcHasPossession, pitchState.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("GOALKEEPER_KICK", false), MatchEvent.HowExcitingKind.SO_SO), RS
                     );
 
                     var possibilities = new List<PitchState.FieldZone> {
                     PitchState.FieldZone.MIDFIELD_MIDFIELD
                 };
 
-                if (d.CurrentPosition() == PitchState.FieldZone.NORTH_CENTRE)
+                if (pitchState.CurrentPosition() == PitchState.FieldZone.NORTH_CENTRE)
                 {
                     possibilities.Add(PitchState.FieldZone.MIDFIELD_NORTH);
                 } else
@@ -188,17 +188,17 @@ namespace FootballDrama
                     possibilities.Add(PitchState.FieldZone.MIDFIELD_SOUTH);
                 }
                 TT.Shuffle(possibilities);
-                d.SetCurrentPosition(possibilities[0]);
+                pitchState.SetCurrentPosition(possibilities[0]);
                 if (Random.Range(0f, 1f) < TheMatch.I.Likelyhoods.ChanceOfLosingBallFromGoalkeeperKick())
                 {
                     RS.SwitchControl();
                     MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(
-                        new MatchEvent(RS.CalcHasPossession, d.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("GOALKEEPER_KICK_LOST_BALL", false), MatchEvent.HowExcitingKind.EXCITING), RS
+                        new MatchEvent(RS.CalcHasPossession, pitchState.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("GOALKEEPER_KICK_LOST_BALL", false), MatchEvent.HowExcitingKind.EXCITING), RS
                     );
                 } else
                 {
                     MatchEventBuilder.MakeEventHappenAndAddToDisplayQueue(
-                        new MatchEvent(RS.CalcHasPossession, d.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("GOALKEEPER_KICK_AFTER", false), MatchEvent.HowExcitingKind.SO_SO), RS
+                        new MatchEvent(RS.CalcHasPossession, pitchState.CurrentPosition(), RS.CurrentMatch.HomeScore, RS.CurrentMatch.VisitorsScore, true, MatchEventType.Get("GOALKEEPER_KICK_AFTER", false), MatchEvent.HowExcitingKind.SO_SO), RS
                     );
                 }
             }

@@ -279,7 +279,7 @@ namespace FootballDrama
 
       PanelTransitionIn();
       Image3.transform.DOScale(1.1f, 4);
-      DOVirtual.DelayedCall(Application.isEditor == false || FVManager.I().Production ? (Application.isMobilePlatform ? 4.5f : 4.0f) : 0.5f, () =>
+      DOVirtual.DelayedCall(!Application.isEditor || FVManager.I().Production ? (Application.isMobilePlatform ? 4.5f : 4.0f) : 0.5f, () =>
       {
         FootballDramaLogoMessageClose();
       });
@@ -417,8 +417,7 @@ namespace FootballDrama
       {
         isNewGame = false;
       });
-      var pos = new Vector3(0, 5, 0);
-      WarningBox.transform.position = pos;
+      WarningBox.transform.position = new Vector3(0, 5, 0);
       WarningBox.alpha = 1;
       WarningBox.transform.DOLocalMoveY(0, 0.5f).SetEase(Ease.OutExpo);
     }

@@ -13,7 +13,7 @@ namespace FootballDrama
     public override void Setup()
     {
       BasicSetup();
-      Love = FootballDrama.Lady.LoveState.NONE;
+      Love = LoveState.NONE;
     }
 
     public override void DialogueSetupCall()
@@ -37,8 +37,7 @@ namespace FootballDrama
     {
       if (Love == LoveState.NONE)
       {
-        FootballDrama.Lady.LoveState result = (FootballDrama.Lady.LoveState)OutVar.SpecialFocusedIntValue;
-        Love = result;
+        Love = (LoveState)OutVar.SpecialFocusedIntValue;
       }
     }
   }

@@ -204,7 +204,7 @@ namespace FootballDrama
             if (cardType != null)
             {
                 string cardTypeStr = cardType.Type.ToString();
-                deckBuilderCardInstance.name = "" + cardTypeStr;
+                deckBuilderCardInstance.name = cardTypeStr;
                 deckBuilderCardInstance.GetComponentInChildren<TextMeshProUGUI>().text = cardType.Description();
                 Sprite cardImage = cardType.Image();
                 if (cardImage != null)
@@ -359,7 +359,7 @@ namespace FootballDrama
 
             }
 
-            DOVirtual.DelayedCall((float)this.CardRows.Length * 0.2f, () =>
+            DOVirtual.DelayedCall(this.CardRows.Length * 0.2f, () =>
             {
                 this.ButtonsContainer.DOFade(1f, UI.FadeFast);
                 ButtonsContainer.transform.DOPunchScale(new Vector3(0.06f, 0.06f, 0f), 0.15f, 10, 20);

@@ -33,7 +33,7 @@ namespace FootballDrama {
     public static void SetupCommentary(string csv, bool isMeta) {
       List<List<string>> csvContent = TT.ParseCSV(csv);
 
-      MatchEventType cSet = null;
+      MatchEventType matchEventType = null;
 
       foreach (List<string> matchLine in csvContent) {
         if (matchLine.Count < 22 || string.IsNullOrEmpty(matchLine[0]) || string.IsNullOrEmpty(matchLine[1])) {
@@ -123,29 +123,29 @@ namespace FootballDrama {
           }
         }
 
-        cSet = Get(eventType, true);
-        if (cSet == null) {
-          cSet = new MatchEventType();
-          cSet.Name = eventType;
-          cSet.Intensity = (TT.FinNum) intensity;
-          cSet.DurationInMinutes = duration;
-          cSet.BreaksUpAction = breaksUp;
-          cSet.ExtraTime = extraTime;
+        matchEventType = Get(eventType, true);
+        if (matchEventType == null) {
+          matchEventType = new MatchEventType();
+          matchEventType.Name = eventType;
+          matchEventType.Intensity = (TT.FinNum) intensity;
+          matchEventType.DurationInMinutes = duration;
+          matchEventType.BreaksUpAction = breaksUp;
+          matchEventType.ExtraTime = extraTime;
 
-          cSet.Descriptions = new List<MatchEventDescription>();
+          matchEventType.Descriptions = new List<MatchEventDescription>();
         }
 
-        MatchEventDescription cmc = new MatchEventDescription();
-        cSet.Descriptions.Add(cmc);
+        MatchEventDescription description = new MatchEventDescription();
+        matchEventType.Descriptions.Add(description);
 
-        cmc.AddDescription("EN", englishRoot, ColourEnglishRoot);
-        cmc.AddDescription("IT", italianRoot, ColourItalianRoot);
-        cmc.AddDescription("FR", frenchRoot, ColourFrenchRoot);
-        cmc.AddDescription("ES", spanishRoot, ColourSpanishRoot);
-        cmc.AddDescription("DE", germanRoot, ColourGermanRoot);
-        cmc.AddDescription("RU", russianRoot, ColourRussianRoot);
-        cmc.AddDescription("CH", chineeseRoot, ColourChineeseRoot);
-        cmc.AddDescription("PT", portugueseRoot, ColourPortugueseRoot);
+        description.AddDescription("EN", englishRoot, ColourEnglishRoot);
+        description.AddDescription("IT", italianRoot, ColourItalianRoot);
+        description.AddDescription("FR", frenchRoot, ColourFrenchRoot);
+        description.AddDescription("ES", spanishRoot, ColourSpanishRoot);
+        description.AddDescription("DE", germanRoot, ColourGermanRoot);
+        description.AddDescription("RU", russianRoot, ColourRussianRoot);
+        description.AddDescription("CH", chineeseRoot, ColourChineeseRoot);
+        description.AddDescription("PT", portugueseRoot, ColourPortugueseRoot);
       }
     }
 

@@ -17,11 +17,11 @@ namespace FootballDrama
     {
       RelationshipWithCoach = TT.RelativeFinNum.Zero;
 
-      Match LatestCheckedCalcMatch = FVManager.I().LatestCompletedCalcMatch;
+      Match latestCompletedCalcMatch = FVManager.I().LatestCompletedCalcMatch;
       Match.ResultType result;
-      if (LatestCheckedCalcMatch != null)
+      if (latestCompletedCalcMatch != null)
       {
-        result = LatestCheckedCalcMatch.CalcResult();
+        result = latestCompletedCalcMatch.CalcResult();
       }
       else // for testing, generate a random result arbitrarily
       {
@@ -30,19 +30,19 @@ namespace FootballDrama
 
       OutVar.SwitchIncoming = (int)result;
 
-      if (LatestCheckedCalcMatch != null)
+      if (latestCompletedCalcMatch != null)
       {
         TT.FinNum relationship;
-        if (FVI.Rocco.RelationshipWithOtherCoachesState.ContainsKey(LatestCheckedCalcMatch.Opponent().ID))
+        if (FVI.Rocco.RelationshipWithOtherCoachesState.ContainsKey(latestCompletedCalcMatch.Opponent().ID))
         {
-          relationship = FVI.Rocco.RelationshipWithOtherCoachesState[LatestCheckedCalcMatch.Opponent().ID];
+          relationship = FVI.Rocco.RelationshipWithOtherCoachesState[latestCompletedCalcMatch.Opponent().ID];
         }
         else
         {
-          relationship = (TT.FinNum)LatestCheckedCalcMatch.Opponent().TrainerCharacter;
+          relationship = (TT.FinNum)latestCompletedCalcMatch.Opponent().TrainerCharacter;
         }
         OutVar.SwitchIncomingTwo = (int)relationship;
-        OutVar.SpecialIncomingStringValue = LatestCheckedCalcMatch.Opponent().Trainer;
+        OutVar.SpecialIncomingStringValue = latestCompletedCalcMatch.Opponent().Trainer;
       }
       else
       {

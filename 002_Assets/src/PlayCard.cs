@@ -133,9 +133,9 @@ namespace FootballDrama
 			TT.FadeInCallback(CardsContainer, 0.5f, delegate{
 				if (!flippedSample){
 					flippedSample = true;
-					Transform ct = cards[cards.Count / 2];
+					Transform sampleCard = cards[cards.Count / 2];
 					DOVirtual.DelayedCall(0.5f, delegate {
-						string cardType = ct.name.Substring("DECK_CARD_".Length);
+						string cardType = sampleCard.name.Substring("DECK_CARD_".Length);
 						ExplainCard(cardType);
 						DOVirtual.DelayedCall(1, delegate {CloseExplanation(cardType);});
 					});

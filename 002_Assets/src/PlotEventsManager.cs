@@ -188,8 +188,7 @@ namespace FootballDrama {
 		public void CelebrateEnding() {
 			LocalAndCloudSaveLoad.I.DeleteSavedGame();
 			
-			OL.State FVS = FVManager.I().FrameworkAndPlayState;
-			FVS.Pause();
+			FVManager.I().FrameworkAndPlayState.Pause();
 
 			CalchesterBadge.transform.DOScale(0.6f, 1f).SetEase(Ease.OutQuad);
 			WhyGameOverText.text = "";

@@ -111,9 +111,9 @@ namespace FootballDrama
 			{
 				var fv = FVManager.I();
 				StoryStep s = null;
-				foreach (var stepichek in fv.StoryStepsDialogues.StorySteps)
+				foreach (var storyStep in fv.StoryStepsDialogues.StorySteps)
 				{
-					if (stepichek.Step == step) s = stepichek;
+					if (storyStep.Step == step) s = storyStep;
 				}
 				if (s == null)
 				{

@@ -213,14 +213,14 @@ namespace FootballDrama
 			jump.GetComponentInChildren<TextMeshProUGUI>().text = "POST BET";
 			jump.GetComponent<Button>().onClick.AddListener(() =>
 			{
-				var j = FVI.DialogueJumpMatch;
+				var savedJumpMatch = FVI.DialogueJumpMatch;
 
 				ChampionshipGenerator.AddToChampionshipWeek(9);
 				FVI.Splatter.FixMatchDealResult = FifaPresident.FixMatchDealConst.MAYBE_DEAL;
 				FVI.Rocco.Inventory.Add(CardsConfig.InventoryItem.RECORDING_CALL);
 				FVI.Rocco.Inventory.Add(CardsConfig.InventoryItem.SPLATTER_BET_RECEIPT);
 				FVI.Rocco.WalletFromNotLosses = 30;
-				FVI.DialogueJumpMatch = j;
+				FVI.DialogueJumpMatch = savedJumpMatch;
 				FVI.DialogueJumpTheme =  true;
 				FVI.DialogueJumpIntros = true;
 				FVI.DialogueJumpFillers = true;

@@ -40,14 +40,13 @@ namespace FootballDrama {
             this.TurnOffAllSpecialWeather();
             switch (currentWeather) {
                 case TheMatchRunningState.Weather.FOGGY: {
-                        var fog = this.FogEffect;
-                        fog.gameObject.SetActive(true);
+                        this.FogEffect.gameObject.SetActive(true);
                         break;
                     }
                 case TheMatchRunningState.Weather.RAINY: {
                         var rain = this.RainParticles;
-                        var mr = rain.main;
-                        mr.maxParticles = 200;
+                        var rainMain = rain.main;
+                        rainMain.maxParticles = 200;
                         rain.gameObject.SetActive(true);
                         this.RainRipples.gameObject.SetActive(true);
                         this.RainCover.gameObject.SetActive(true);
@@ -55,8 +54,8 @@ namespace FootballDrama {
                     }
                 case TheMatchRunningState.Weather.STORM: {
                         var rain = this.RainParticles;
-                        var mr = rain.main;
-                        mr.maxParticles = 1500;
+                        var rainMain = rain.main;
+                        rainMain.maxParticles = 1500;
                         rain.gameObject.SetActive(true);
                         this.RainRipples.gameObject.SetActive(true);
                         this.RainCover.gameObject.SetActive(true);
@@ -66,8 +65,7 @@ namespace FootballDrama {
                         break;
                     }
                 case TheMatchRunningState.Weather.SNOWING: {
-                        var snow = this.SnowParticles;
-                        snow.gameObject.SetActive(true);
+                        this.SnowParticles.gameObject.SetActive(true);
                         this.SnowCover.gameObject.SetActive(true);
                         break;
                     }

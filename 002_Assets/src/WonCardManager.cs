@@ -126,8 +126,7 @@ namespace FootballDrama {
             }
             callbackOnCovered?.Invoke();
 
-            Vector3 scale = new Vector3(0.1f, 0.1f, 1);
-            WonCardIntro.transform.localScale = scale;
+            WonCardIntro.transform.localScale = new Vector3(0.1f, 0.1f, 1);
 
             DOVirtual.DelayedCall(1f, () => {
                 WonCardIntro.gameObject.SetActive(true);
