@@ -69,7 +69,7 @@ namespace DG.Outspoken
 
             SPParser.Init();
             Outlogger.logLevel = OutspokenData.I.options.logLevel;
-            Outlogger.logFlowIfverbose = OutspokenData.I.options.logFlowIfVerbose;
+            Outlogger.logFlowIfVerbose = OutspokenData.I.options.logFlowIfVerbose;
             Outlogger.logWebRequestsIfVerbose = OutspokenData.I.options.logWebRequestsIfVerbose;
             Outlogger.stripHtmlTags = OutspokenData.I.options.stripHtmlTagsFromBuildLogs;
             if (OutspokenData.I.options.showConsole) OutspokenConsole.OutConsole.Open();

@@ -25,7 +25,7 @@ namespace DG.Outspoken.Core.Logging
         /// If FALSE logFlow will be FALSE<para/>
         /// Ignored if the LogLevel is not set to Verbose.
         /// </summary>
-        public static bool logFlowIfverbose;
+        public static bool logFlowIfVerbose;
         /// <summary>
         /// If FALSE logWebRequests will be FALSE<para/>
         /// Ignored if the LogLevel is not set to Verbose.
@@ -39,7 +39,7 @@ namespace DG.Outspoken.Core.Logging
 
         public static bool logFlow
         {
-            get { return enabledAndVerbose && logFlowIfverbose; }
+            get { return enabledAndVerbose && logFlowIfVerbose; }
         }
 
         public static bool logWebRequests

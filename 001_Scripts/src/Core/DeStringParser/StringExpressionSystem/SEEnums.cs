@@ -15,8 +15,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
         Operator,
         Expression,
         Variable,
-        Value,
-        Constant = Value
+        Value
     }
 
     // Order matters: SEOperator determines the category by range

@@ -186,7 +186,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                 switch (member.type) {
                 case SEMemberType.Expression:
                 case SEMemberType.Variable:
-                case SEMemberType.Constant:
+                case SEMemberType.Value:
                     if (i == 0) {
                         result = member.GetInt();
                     } else {
@@ -215,7 +215,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                 switch (member.type) {
                 case SEMemberType.Expression:
                 case SEMemberType.Variable:
-                case SEMemberType.Constant:
+                case SEMemberType.Value:
                     if (i == 0) {
                         result = member.GetFloat();
                     } else {
@@ -250,7 +250,7 @@ namespace DG.Outspoken.Core.DeStringParser.StringExpressionSystem
                 switch (member.type) {
                 case SEMemberType.Expression:
                 case SEMemberType.Variable:
-                case SEMemberType.Constant:
+                case SEMemberType.Value:
                     result += member.GetString(ignoreMissingWarning);
                     break;
                 }
