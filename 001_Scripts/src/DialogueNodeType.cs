@@ -15,14 +15,6 @@ namespace DG.Outspoken
         MultiCondition = 8,
         Switch = 9,
         Random = 10,
-        Layout = 11,
-
-        // Names used by the game for the same node types
-        /// <summary>Same as <see cref="Text"/></summary>
-        normal = Text,
-        /// <summary>Same as <see cref="Text"/></summary>
-        Special = Text,
-        /// <summary>Same as <see cref="Choice"/></summary>
-        multipleChoice = Choice
+        Layout = 11
     }
 }

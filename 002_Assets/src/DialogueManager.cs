@@ -76,8 +76,8 @@ namespace FootballDrama
 
 		public void EnterCurrentNode(DG.Outspoken.DialogueNode node)
 		{
-			if ((node.type != DG.Outspoken.DialogueNodeType.Special && node.type != DG.Outspoken.DialogueNodeType.Choice) ||
-				(node.type == DG.Outspoken.DialogueNodeType.Special && FVManager.I().DialogueJumpNodes && !FVManager.I().Production && node.HasNext()) )
+			if ((node.type != DG.Outspoken.DialogueNodeType.Text && node.type != DG.Outspoken.DialogueNodeType.Choice) ||
+				(node.type == DG.Outspoken.DialogueNodeType.Text && FVManager.I().DialogueJumpNodes && !FVManager.I().Production && node.HasNext()) )
 			{
 				DOVirtual.DelayedCall(0.1f, () =>
 				{

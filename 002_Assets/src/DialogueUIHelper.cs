@@ -392,7 +392,7 @@ namespace FootballDrama {
                         DUI.DialogueIntroduction.gameObject.SetActive(false);
                     });
                 switch (LatestNode.type) {
-                    case DialogueNodeType.normal:
+                    case DialogueNodeType.Text:
                         SetWhichClick(WhichClicksToListen.SIMPLE_NO_CLICK);
 
                         if (WhichClick() != WhichClicksToListen.SIMPLE_NO_CLICK) {
@@ -427,7 +427,7 @@ namespace FootballDrama {
                                 }
                             });
                         break;
-                    case DialogueNodeType.multipleChoice:
+                    case DialogueNodeType.Choice:
                         SetWhichClick(WhichClicksToListen.CHOICE_NO_CLICK);
 
                         DUI.ChoicesContainer.alpha = 0;
@@ -464,7 +464,7 @@ namespace FootballDrama {
             ActorAnimation animToggle = (ActorAnimation)Enum.Parse(typeof(ActorAnimation), animationParamName);
             var actorAnimator = ActorImage.GetComponent<Animator>();
             
-            if (animToggle == ActorAnimation.NORMAL) {
+            if (animToggle == ActorAnimation.NONE) {
                 actorAnimator.SetInteger("AnimationTypeActor", 0);
                 return;
             }
@@ -567,8 +567,8 @@ namespace FootballDrama {
                             }
                             
                             // Auto-next only in consecutive normal
-                            if (LatestNode.type == DialogueNodeType.normal && 
-                                LatestNode.GetNextContentNode() != null && LatestNode.GetNextContentNode().type == DialogueNodeType.multipleChoice
+                            if (LatestNode.type == DialogueNodeType.Text && 
+                                LatestNode.GetNextContentNode() != null && LatestNode.GetNextContentNode().type == DialogueNodeType.Choice
                                 && WhichClick() == WhichClicksToListen.SIMPLE_NO_CLICK) {
                               DialogueManager.I.NextStep();
                             }                            

@@ -51,7 +51,6 @@ namespace FootballDrama
 		public enum ActorAnimation
 		{
 			NONE = 0,
-			NORMAL = NONE,
 			ICHING
 		}
 
