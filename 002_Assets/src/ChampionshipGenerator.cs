@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using AI = FootballDrama.ClubInstance;
 
 namespace FootballDrama
 {
@@ -11,7 +10,7 @@ namespace FootballDrama
 	{
 		public class Standing
 		{
-			public AI.ClubName Name;
+			public ClubInstance.ClubName Name;
 			
 			public int Won;
 			public int Draw;
@@ -38,59 +37,59 @@ namespace FootballDrama
 			fv.AtChampionshipWeek = newWeek;
 		}
 
-		public static List<List<AI.ClubName[]>> SetupRandom()
+		public static List<List<ClubInstance.ClubName[]>> SetupRandom()
 		{
-			var fullList = Enum.GetValues(typeof(AI.ClubName)).Cast<AI.ClubName>().ToList();
+			var fullList = Enum.GetValues(typeof(ClubInstance.ClubName)).Cast<ClubInstance.ClubName>().ToList();
 			OL.TT.Shuffle(fullList);
 			
 			var list = fullList.GetRange(0, 10);
 			
-			if (!list.Contains(AI.ClubName.Calchester_Assembled))
+			if (!list.Contains(ClubInstance.ClubName.Calchester_Assembled))
 			{
 				list = fullList.GetRange(0, 9);
-				list.Add(AI.ClubName.Calchester_Assembled);
+				list.Add(ClubInstance.ClubName.Calchester_Assembled);
 			}
 			
 			return GenerateFixtures(list);
 		}
 
-		public static List<List<AI.ClubName[]>> Setup10Teams()
+		public static List<List<ClubInstance.ClubName[]>> Setup10Teams()
 		{
-			FVManager.I().LeagueTeams = new List<AI.ClubName>();
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Calchester_Assembled);
+			FVManager.I().LeagueTeams = new List<ClubInstance.ClubName>();
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Calchester_Assembled);
 
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Barcina_Carthaginiensis);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Chickens_from_the_Galaxy);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Barcina_Carthaginiensis);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Chickens_from_the_Galaxy);
 
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Pediludium_Senectutis);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.FC_Bollywood);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Paris_Ta_Gueule_PTG);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.London_Pensioners);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Blunted_Weapons);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Abu_Dhabi_Reserve);
-			FVManager.I().LeagueTeams.Add(AI.ClubName.Volscinone_FC);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Pediludium_Senectutis);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.FC_Bollywood);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Paris_Ta_Gueule_PTG);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.London_Pensioners);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Blunted_Weapons);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Abu_Dhabi_Reserve);
+			FVManager.I().LeagueTeams.Add(ClubInstance.ClubName.Volscinone_FC);
 
 			OL.TT.Shuffle(FVManager.I().LeagueTeams);
 
 			return GenerateFixtures(FVManager.I().LeagueTeams);
 		}
 
-		public static List<List<AI.ClubName[]>> GenerateFixtures(List<AI.ClubName> listTeamConfig)
+		public static List<List<ClubInstance.ClubName[]>> GenerateFixtures(List<ClubInstance.ClubName> listTeamConfig)
 		{
-			List<AI.ClubName> listTeamShuffled = new List<AI.ClubName>(listTeamConfig);
+			List<ClubInstance.ClubName> listTeamShuffled = new List<ClubInstance.ClubName>(listTeamConfig);
 			OL.TT.Shuffle(listTeamShuffled);
 			
-			listTeamShuffled.Remove(AI.ClubName.Calchester_Assembled);
-			listTeamShuffled.Insert(0, AI.ClubName.Calchester_Assembled);
+			listTeamShuffled.Remove(ClubInstance.ClubName.Calchester_Assembled);
+			listTeamShuffled.Insert(0, ClubInstance.ClubName.Calchester_Assembled);
 			
-			var allFixtures = new List<List<AI.ClubName[]>>();
+			var allFixtures = new List<List<ClubInstance.ClubName[]>>();
 
 			int numRounds = listTeamShuffled.Count - 1;
 			
 			int numTeamsSplitIn2 = listTeamShuffled.Count / 2;
 		    
 			// rotation of fixtures... no need to Shuffle
-		    var listTeamShiftingAmongWeeks = new List<AI.ClubName>();
+		    var listTeamShiftingAmongWeeks = new List<ClubInstance.ClubName>();
 		    listTeamShiftingAmongWeeks.AddRange(listTeamShuffled.Skip(numTeamsSplitIn2).Take(numTeamsSplitIn2));
 		    listTeamShiftingAmongWeeks.AddRange(listTeamShuffled.Skip(1).Take(numTeamsSplitIn2 - 1).ToArray().Reverse());
 
@@ -98,7 +97,7 @@ namespace FootballDrama
 		    
 		    for (int round = 0; round < numRounds; round++)
 		    {
-			    var fixtureWeek = new List<AI.ClubName[]>();
+			    var fixtureWeek = new List<ClubInstance.ClubName[]>();
 			    int roundShift = round % numRotatedRounds;
 
 			    if (!OL.TT.IsEven(round))
@@ -131,11 +130,11 @@ namespace FootballDrama
 		    }
 		    
 		    
-			var allFixturesCopy = new List<List<AI.ClubName[]>>(allFixtures);
+			var allFixturesCopy = new List<List<ClubInstance.ClubName[]>>(allFixtures);
 			
 			foreach (var fixture in allFixturesCopy)
 			{
-				var fixtureReverse = new List<AI.ClubName[]>();
+				var fixtureReverse = new List<ClubInstance.ClubName[]>();
 				
 				foreach (var match in fixture)
 				{
@@ -148,7 +147,7 @@ namespace FootballDrama
 			return allFixtures;
 		}
 
-		public static Match[,] GeneratePlayedMatches(int upToWeek, List<List<AI.ClubName[]>> allFixtures)
+		public static Match[,] GeneratePlayedMatches(int upToWeek, List<List<ClubInstance.ClubName[]>> allFixtures)
 		{
 			var result = new Match[allFixtures.Count, allFixtures[0].Count];
 			
@@ -158,7 +157,7 @@ namespace FootballDrama
 			{
 				int match = 0;
 				
-				foreach (AI.ClubName[] pair in fixture)
+				foreach (ClubInstance.ClubName[] pair in fixture)
 				{
 					Match m = new Match();
 					
@@ -174,7 +173,7 @@ namespace FootballDrama
 						m = fv.PlayedMatches[week, match];
 						already = true;
 					}
-					else if (m.HomeID == AI.ClubName.Calchester_Assembled)
+					else if (m.HomeID == ClubInstance.ClubName.Calchester_Assembled)
 					{
 						if (fv.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
 						{
@@ -191,7 +190,7 @@ namespace FootballDrama
 							already = true;
 						}
 					}
-					else if (m.VisitorsID == AI.ClubName.Calchester_Assembled)
+					else if (m.VisitorsID == ClubInstance.ClubName.Calchester_Assembled)
 					{
 						if (fv.DialogueJumpMatch == FVState.JumpedMatchResult.JUMP_WINNING)
 						{
@@ -241,9 +240,9 @@ namespace FootballDrama
 			
 			int match = 0;
 			
-			foreach (AI.ClubName[] pair in fixture)
+			foreach (ClubInstance.ClubName[] pair in fixture)
 			{
-				if (previousCalcMatch != null && (pair[0] == AI.ClubName.Calchester_Assembled || pair[1] == AI.ClubName.Calchester_Assembled))
+				if (previousCalcMatch != null && (pair[0] == ClubInstance.ClubName.Calchester_Assembled || pair[1] == ClubInstance.ClubName.Calchester_Assembled))
 				{
 					FVManager.I().PlayedMatches[week, match] = previousCalcMatch;
 				}
@@ -378,7 +377,7 @@ namespace FootballDrama
 			return standings;
 		}
 
-		public static Standing CurrentStandingOf(AI.ClubName club)
+		public static Standing CurrentStandingOf(ClubInstance.ClubName club)
 		{
 			foreach (var standing in CurrentStandings())
 			{

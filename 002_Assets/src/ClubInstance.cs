@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using AI = FootballDrama.ClubInstance;
 
 namespace FootballDrama
 {
@@ -69,9 +68,9 @@ namespace FootballDrama
 
 		//--
 
-		public static Dictionary<ClubName, AI> ClubInstances; 
+		public static Dictionary<ClubName, ClubInstance> ClubInstances; 
 
-		public static AI Calc;
+		public static ClubInstance Calc;
 		
 		public static bool ClubInstancesSetupped = false;
 
@@ -120,7 +119,7 @@ namespace FootballDrama
 						continue;
 					}
 					
-					var newClub = new AI(id);
+					var newClub = new ClubInstance(id);
 					newClub.DisplayName = _DisplayName;
 					newClub.Code = _Code;
 					newClub.CommentaryName = _CommentaryName;
@@ -174,19 +173,19 @@ namespace FootballDrama
 						Robustness = (OL.TT.FinNum) Math.Max((int)OL.TT.RandomFinNum(), 1),
 					};
 					
-					if (newClub.TrainerCharacter == AI.TrainerKind.TECHNICAL)
+					if (newClub.TrainerCharacter == ClubInstance.TrainerKind.TECHNICAL)
 					{
 						state.Midfield = OL.TT.IncreaseFinNum(state.Midfield);
 						state.TechnicalSkill = OL.TT.IncreaseFinNum(state.TechnicalSkill);
 						state.TacticalSkill = OL.TT.IncreaseFinNum(state.TacticalSkill);
 					}
-					else if (newClub.TrainerCharacter == AI.TrainerKind.KARMATIC)
+					else if (newClub.TrainerCharacter == ClubInstance.TrainerKind.KARMATIC)
 					{
 						state.Karma += 2;
 						state.Midfield = OL.TT.IncreaseFinNum(state.Midfield);
 						state.TeamHarmony = OL.TT.IncreaseFinNum(state.TeamHarmony);
 					}
-					else if (newClub.TrainerCharacter == AI.TrainerKind.CHAOTIC)
+					else if (newClub.TrainerCharacter == ClubInstance.TrainerKind.CHAOTIC)
 					{
 						state.Chaos += 2;
 						state.Attack = OL.TT.IncreaseFinNum(state.Attack);
