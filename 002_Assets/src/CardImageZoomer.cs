@@ -124,8 +124,6 @@ namespace FootballDrama
 
 		public void CloseCard()
 		{
-			var UI = FVManager.I().UISettings;
-
 			if (!closeCardEnabled)
 				return;
 

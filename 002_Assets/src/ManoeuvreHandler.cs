@@ -14,8 +14,6 @@ namespace FootballDrama
 
         public static ManoeuvreOutcome DetermineManoeuvreOutcome(TheMatch.TypeOfManoeuvre manoeuvre, TheMatch.TypeOfDefence defence, TheMatchRunningState RS)
         {
-            FVManager fVManager = FVManager.I();
-
             MatchSceneTester.ResetManouvreInitiativeDebug();
 
             if (countedMatch != RS)
@@ -45,8 +43,6 @@ namespace FootballDrama
 
         private static ManoeuvreOutcome DetermineManoeuvreOutcomeByFactors(TheMatch.TypeOfManoeuvre manoeuvre, TheMatch.TypeOfDefence defence, TheMatchRunningState RS)
         {
-            FVManager fVManager = FVManager.I();
-
             RS.RecomputeDominance();
 
             // ATTACK

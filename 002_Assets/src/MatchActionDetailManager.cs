@@ -531,7 +531,6 @@ namespace FootballDrama
             if (TT.IsNullOrWhitespace(tweenId)) {
                 tweenId = TT.DEFAULT_TWEEN_ID;
             }
-            var UI = FVManager.I().UISettings;
             if (callback != null) {
                 callback();
             }

@@ -138,8 +138,6 @@ namespace FootballDrama {
 			}
 
 			if (Setup.IsToBeSetupped()) {
-				GlobalUISettings UIS = FVManager.I().UISettings;
-
 				Setup.SetupCompleted(false);
 
 				// update texts
